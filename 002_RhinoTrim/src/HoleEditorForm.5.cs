@@ -1,0 +1,67 @@
+using Eto.Forms;
+using Eto.Drawing;
+
+partial class HoleEditorForm : Form
+{
+    partial class LeadSettingsPanel
+    {
+        void ClearLeadsButtonClick() => data.ClearLeads();
+        void SwapLeadInOutButtonClick() => data.SwapLeadInOut();
+
+        /// <summary>
+        /// The flag passed to SyncLeads turns linking of lead-in and lead-out on (true) or off
+        /// (false).
+        /// </summary>
+        void OnSyncLeadsButtonClick() => data.SyncLeads(true);
+        void OffSyncLeadsButtonClick() => data.SyncLeads(false);
+    }
+
+    partial class CurveTreePanel : ScrollableSection
+    {
+        PointF? dragStartPoint;
+        bool isDragging;
+        Panel mainPanel;
+        Panel optionsPanel;
+        TreeGridView treeGrid;
+        GridColumn nameColumn;
+        CheckBox firstCheck;
+        CheckBox secondCheck;
+        RadioButtonList firstChoiceList;
+        CheckBox thirdCheck;
+        RadioButtonList secondChoiceList;
+        CheckBox fourthCheck;
+        NumericMaskedTextBox<double> firstValueBox;
+        NumericMaskedTextBox<double> secondValueBox;
+        GroupBox firstGroup;
+        GroupBox secondGroup;
+        ProfileToolpathPanel curveModel;
+
+        internal static CurveTreePanel Instance { get; set; }
+        /// <summary>
+        /// Replaces the tree's DataStore with the model's current root node, so a root swapped for
+        /// a new object shows up. Does nothing while no panel is registered in Instance.
+        /// </summary>
+        internal static void RefreshTree()
+        {
+            if (!(Instance is null))
+                Instance.treeGrid.DataStore = Instance.curveModel.CurvesRootNode;
+        }
+        /// <summary>
+        /// Redraws the whole tree from the existing DataStore without replacing it; use RefreshTree
+        /// when the root node itself changes.
+        /// </summary>
+        internal static void ReloadTree()
+        {
+            if (!(Instance is null))
+                Instance.treeGrid.ReloadData();
+        }
+        /// <summary>
+        /// Refreshes a single node rather than the whole tree.
+        /// </summary>
+        internal static void ReloadChild(ITreeGridItem child)
+        {
+            if (!(Instance is null))
+                Instance.treeGrid.ReloadItem(child);
+        }
+    }
+}

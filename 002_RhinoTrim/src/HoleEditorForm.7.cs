@@ -1,0 +1,192 @@
+using System;
+using Eto.Drawing;
+using Eto.Forms;
+using RhinoTrim.Models;
+
+internal partial class HoleEditorForm : Form
+{
+    internal partial class CurveOptionsPanel : EditorDialogBase
+    {
+        internal CurveOptionsPanel(ToolpathHoleForm v) : base("7253656d-4c76-4cd4-8da2-c0dc7cea4530", "Drill/Tap")
+        {
+            optionsModel = v;
+            DataContext = optionsModel;
+            // The whole panel follows the lock state one way: when IsLocked is true every child
+            // control is disabled, regardless of the per-section enablement bound below.
+            this.BindDataContext(s => s.Enabled, Binding.Property((ToolpathForm m) => m.IsLocked).Convert<bool>(OperationRules.Default.Negate), DualBindingMode.OneWay);
+            Size = new Size(365, -1);
+            modeComboBox = WidgetFactory.CreateComboBox(true);
+            modeComboBox.Items.AddRange(new IListItem[] { WidgetFactory.CreateListItem("Drill", "Drill"), WidgetFactory.CreateListItem("Counter Sink", "Counter Sink"), WidgetFactory.CreateListItem("Peck Drill", "Peck Drill"), WidgetFactory.CreateListItem("Ream", "Ream"), WidgetFactory.CreateListItem("Tap", "Tap") });
+            // Subscribed before the initial SelectedKey is assigned, so OnOperationChanged also
+            // runs once during construction for the starting operation.
+            modeComboBox.SelectedValueChanged += OnOperationChanged;
+
+            // Sets the initial key before the binding is attached; an operation value outside
+            // these five cases leaves the combo with no selection until the binding supplies one.
+            switch(optionsModel.OperationType)
+            {
+                case DrillTapOperation.Drill: modeComboBox.SelectedKey="Drill";break;
+                case DrillTapOperation.CounterSink: modeComboBox.SelectedKey = "Counter Sink"; break;
+                case DrillTapOperation.PeckDrill: modeComboBox.SelectedKey = "Peck Drill"; break;
+                case DrillTapOperation.Ream: modeComboBox.SelectedKey = "Ream"; break;
+                case DrillTapOperation.Tap: modeComboBox.SelectedKey = "Tap"; break;
+            }
+            // Two-way binding between the combo key and OperationType; GetOperationLabel and
+            // ParseOperation must map the same five keys added to the combo, or a selection will
+            // not round-trip to the model.
+            modeComboBox.BindDataContext(c => c.SelectedKey, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<string>(OperationRules.Default.GetOperationLabel, OperationRules.Default.ParseOperation));
+            enableCheckBox = WidgetFactory.CreateCheckBox();
+            enableCheckBox.BindDataContext<CheckBox, ToolpathHoleForm, bool?>(c => c.Checked, m => m.OutputCycle);
+            // Output Cycle can be toggled only while the model reports IsOutputCycleEnabled; the
+            // binding is one way, so the control never writes this flag back.
+            enableCheckBox.BindDataContext((CheckBox c) => c.Enabled, (ToolpathHoleForm m) => m.IsOutputCycleEnabled, DualBindingMode.OneWay);
+            lockCheckBox = WidgetFactory.CreateCheckBox();
+            lockCheckBox.BindDataContext<CheckBox, ToolpathHoleForm, bool?>(c => c.Checked, m => m.DiameterFilter);
+            lockCheckBox.ToolTip = "When true, tools with a diameter outside the nominal rate will not be considered.";
+            // The diameter filter is editable only for operations
+            // OperationRules.Default.IsDrillOrPeck accepts.
+            lockCheckBox.BindDataContext(c => c.Enabled, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<bool>(OperationRules.Default.IsDrillOrPeck), DualBindingMode.OneWay);
+            startYBox = WidgetFactory.CreateDecimalInput(true, false);
+            startYBox.BindDataContext(c=>c.Value, (ToolpathHoleForm m)=>m.Clearance);
+            startYBox.ToolTip = "Distance above the hole where to perform rapid move engage";
+            endXBox = WidgetFactory.CreateDecimalInput(true, false);
+            endXBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.Start);
+            endXBox.ToolTip = "When engaging for a cutting operation, distance above where to transition from rapid move to feed rate move";
+            startXBox = WidgetFactory.CreateDecimalInput(true, false);
+            startXBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.Dwell);
+
+
+            flagCheckBox = WidgetFactory.CreateCheckBox();
+            flagCheckBox.BindDataContext<CheckBox, ToolpathHoleForm, bool?>(c => c.Checked, m => m.RelativeToHoleDepth);
+
+
+            endYBox = WidgetFactory.CreateDecimalInput(true, true);
+            endYBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.Depth);
+            // Depth is disabled for counter sink, where the counter-sink diameter below drives the
+            // cut instead.
+            endYBox.BindDataContext(c => c.Enabled, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<bool>(OperationRules.Default.IsNotCounterSink), DualBindingMode.OneWay);
+
+			hintLabel = new Label();
+			// The label beside the depth box is produced from RelativeToHoleDepth, so its text
+			// follows the checkbox in the last row of the output options.
+			hintLabel.BindDataContext(c=>c.Text, Binding.Property((ToolpathHoleForm m) => m.RelativeToHoleDepth).Convert<string>(OperationRules.Default.GetFlagLabel));
+            widthBox = WidgetFactory.CreateDecimalInput(true, false);
+            widthBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.Peck);
+            heightBox = WidgetFactory.CreateDecimalInput(true, false);
+            heightBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.PeckReductionFactor);
+            heightBox.ToolTip = "The peck reduction factor to a multiplier based on the Fanuc convention, e.g 0 means no reduction (peck depths are static) and .11 leads to an increase in speed each peck";
+            depthBox = WidgetFactory.CreateDecimalInput(true, false);
+            depthBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.MinimumPeck);
+            offsetBox = WidgetFactory.CreateDecimalInput(true, false);
+            offsetBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.PeckRetractDistance);
+            offsetBox.ToolTip = "After each peck, the tool will retract by this length into the hole to create a path for cutter evacuation";
+            radiusBox = WidgetFactory.CreateDecimalInput(true, false);
+            radiusBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.PeckApproachDistance);
+            radiusBox.ToolTip = "After each retraction, the tool will rapid move this distance towards the hole before transitioning to feed rate move";
+            countBox = WidgetFactory.CreateIntegerInput(false, false);
+            countBox.BindDataContext(c=>c.Value, (ToolpathHoleForm m)=>m.J );
+            countBox.ToolTip = "J is the 'depth of first peck / reduced peck depth' parameter for G83 Peck Drilling. J fires once at the very first drill-down move after the rapid approach — it is a special 'first peck memory' value, not a per-peck override. If 0, the control defaults to using Q (incremental shallow peck) while descending. ";
+            // All peck parameters sit in one group so a single binding can enable them together
+            // for peck drilling only.
+            leftGroup = new GroupBox()
+            {
+                Text = "Drill, Tap, Peck and Ream settings",
+                Padding = 5,
+                Content = new TableLayout()
+                {
+                     Spacing =new Size(2,2),
+
+                    Rows =
+                    {
+                        new TableRow("Peck Distance (mm)", widthBox),
+                        new TableRow("Min Peck (mm)", depthBox),
+                        new TableRow("Reduction Factor (mm)", heightBox),
+                        new TableRow("Retract Distance (mm)", offsetBox),
+                        new TableRow("Appraoch Distance (mm)", radiusBox),
+                        new TableRow("J (see tooltip)", countBox)
+                    }
+                }
+            };
+            // Enabled only when OperationRules.Default.IsPeckDrill holds; values typed earlier
+            // stay in the model while the group is disabled.
+            leftGroup.BindDataContext(s => s.Enabled, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<bool>(OperationRules.Default.IsPeckDrill), DualBindingMode.OneWay);
+
+            scaleBox = WidgetFactory.CreateDecimalInput(true, false);
+            scaleBox.BindDataContext(c => c.Value, (ToolpathHoleForm m) => m.CounterSinkDiameter);
+			// The counter-sink group is enabled only when OperationRules.Default.IsCounterSink
+			// holds for the operation; the depth box above uses the opposite test, so exactly one
+			// of the two is editable at a time.
+			rightGroup = new GroupBox()
+			{
+				Text = "Counter Sink",
+				Padding = 5,
+				Content = new TableLayout()
+				{   Spacing =new Size(2,2),
+					Rows =
+					{
+						new TableRow("Counter Sink Diameter (mm)", scaleBox),
+					}
+				}
+			};
+			rightGroup.BindDataContext(s => s.Enabled, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<bool>(OperationRules.Default.IsCounterSink), DualBindingMode.OneWay);
+
+			previewCheckBox = WidgetFactory.CreateCheckBox();
+			previewCheckBox.BindDataContext<CheckBox, ToolpathHoleForm, bool?>(s=>s.Checked, m=>m.RigidTapping);
+
+			marginBox = WidgetFactory.CreateDecimalInput(true, false);
+			// The displayed orientation passes through ClampAngle; because only a forward
+			// converter is given, what gets written back to SpindleOrientation depends on that
+			// converter's reverse behavior.
+			marginBox.BindDataContext(s => s.Value, Binding.Property((ToolpathHoleForm m) => m.SpindleOrientation).Convert<double>(OperationRules.Default.ClampAngle));
+			marginBox.ToolTip = "Orientation in degrees from +X to the drill tip - positive can be right or left hand depending on your tap";
+			optionsGroup = new GroupBox()
+			{
+				Text = "Tap/Thread settings",
+				Padding = 5,
+				Content = new TableLayout()
+				{
+					Spacing =new Size(2,2),
+					Rows =
+					{
+						new TableRow("Use Rigid Thread Tapping (rigid tap)", previewCheckBox),
+						new TableRow("Spindle Orientation (degrees)", marginBox)
+					}
+				}
+			};
+			// The tap settings are enabled only for operations OperationRules.Default.IsTap
+			// accepts.
+			optionsGroup.BindDataContext(s => s.Enabled, Binding.Property((ToolpathHoleForm m) => m.OperationType).Convert<bool>(OperationRules.Default.IsTap), DualBindingMode.OneWay);
+
+			// Each group is auto-sized and the trailing null row absorbs spare height, so the
+			// groups stay packed at the top when the panel grows.
+			Content = new TableLayout()
+			{
+				Padding = 5,
+				Spacing = new Size(5,5),
+				Rows={ TableLayout.AutoSized(new GroupBox()
+					{
+						Text = "Output Options",
+						Padding = 5,
+						Content = new TableLayout()
+						{
+							Spacing = new Size(2,2),
+							Rows =
+							{
+								new TableRow("Operation", TableLayout.AutoSized(modeComboBox)),
+								new TableRow("Output Cycle", TableLayout.AutoSized(enableCheckBox)),
+								new TableRow("Diameter Filter", TableLayout.AutoSized(lockCheckBox)),
+								new TableRow("Dwell time (ms)", TableLayout.AutoSized(startXBox)),
+								new TableRow("Clearance Distance (mm)", TableLayout.AutoSized(startYBox)),
+								new TableRow("Start Distance (mm)", TableLayout.AutoSized(endXBox)),
+								new TableRow(hintLabel, TableLayout.AutoSized(endYBox)),
+								new TableRow("Relative to hole depth", flagCheckBox)
+							}
+						}
+					}),
+					TableLayout.AutoSized(leftGroup),
+					TableLayout.AutoSized(rightGroup),TableLayout.AutoSized(optionsGroup),
+					null
+				} };
+		}
+	}
+}

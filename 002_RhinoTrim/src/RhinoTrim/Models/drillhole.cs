@@ -1,0 +1,197 @@
+using Newtonsoft.Json;
+using Rhino.Display;
+using Rhino.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace RhinoTrim.Models
+{
+    /// <summary>
+    /// Drill move whose Points run from the start through each peck or plunge to the final retract;
+    /// FeedRates[k] governs the segment from Points[k] to Points[k+1], so FeedRates normally has
+    /// one entry fewer than Points.
+    /// </summary>
+    [Serializable]
+    class DrillHole : Move
+    {
+        internal double Depth;
+        internal DrillFeedRate[] FeedRates;
+        /// <summary>
+        /// Holds the feed rates read from a stream until OnDeserialized copies them into FeedRates.
+        /// </summary>
+        protected DrillFeedRate[] SerializedFeedRates;
+        internal double Dwell;
+        internal Point3d StartPoint;
+
+        internal override Move Duplicate()
+        {
+            return new DrillHole(this);
+        }
+
+        internal DrillHole Copy()
+        {
+            return new DrillHole(this);
+        }
+
+        internal DrillHole()
+        {
+        }
+
+        internal DrillHole(DrillHole source) 
+            : base(source)
+        {
+            Depth = source.Depth;
+            // Copies the array so edits to the duplicate's feed rates leave the source unchanged.
+            FeedRates = source.FeedRates.ToArray();
+            Dwell = source.Dwell;
+            StartPoint = source.StartPoint;
+        }
+
+        internal DrillHole(SerializationInfo info, StreamingContext context) 
+            : base(info, context)
+        {
+            Dwell = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21878));
+            StartPoint = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, StringTable.gyy(21772));
+            SerializedFeedRates = DocumentResourceFiles.GetValueOrDefault<DrillFeedRate[]>(info, StringTable.gyy(21767));
+            // When the stored flag is true, the feed rates and stop point come from the stored
+            // fields and the rebuild below is skipped.
+            if (DocumentResourceFiles.GetValueOrDefault<bool>(info, StringTable.gyy(21782)))
+            {
+                return;
+            }
+            // Without the flag, the feed rates are rebuilt as alternating Cutting and Rapid
+            // segments, one fewer than Count - 1, starting with Cutting. This needs Count of at
+            // least 2 or the array size is negative.
+            Depth = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21806));
+            SerializedFeedRates = null;
+            FeedRates = new DrillFeedRate[Count - 2];
+            for (int num = 0; num < FeedRates.Length; num++)
+            {
+                FeedRates[num] = (num % 2 == 0) ? DrillFeedRate.Cutting : DrillFeedRate.Rapid;
+            }
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            // Moves the stored feed rates into FeedRates after the whole object graph has been
+            // read, then drops the holding copy.
+            if (SerializedFeedRates != null)
+            {
+                this.FeedRates = new DrillFeedRate[SerializedFeedRates.Length];
+                for (int i = 0; i < SerializedFeedRates.Length; i++)
+                {
+                    this.FeedRates[i] = SerializedFeedRates[i];
+                }
+                SerializedFeedRates = null;
+            }
+            // A stored StartPoint of Unset falls back to the first point; any exception from
+            // FirstPoint is swallowed and StartPoint stays Unset.
+            if (StartPoint == Point3d.Unset)
+            {
+                try
+                {
+                    StartPoint = FirstPoint;
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(StringTable.gyy(21803), Depth);
+            // Written as true so that reading this data back takes the stored feed rates instead
+            // of rebuilding them.
+            info.AddValue(StringTable.gyy(21792), true);
+            info.AddValue(StringTable.gyy(21816), FeedRates);
+            info.AddValue(StringTable.gyy(21967), Dwell);
+            info.AddValue(StringTable.gyy(21957), StartPoint);
+        }
+
+        internal Vector3d ToolAxis
+        {
+            get
+            {
+                return Points?[0].ToolAxis ?? Vector3d.Unset;
+            }
+        }
+
+        internal Vector3d OrientationAxis
+        {
+            get
+            {
+                return ((Points?[0]?.Solution as FiveAxisMachineSolution) == null) ? Vector3d.Unset : (Points[0].Solution as FiveAxisMachineSolution).Orientation;
+            }
+        }
+
+        /// <summary>
+        /// The point before the last one, which is where the tool stops before the final retract;
+        /// Unset when there are fewer than two points.
+        /// </summary>
+        internal Point3d DrillStop
+        {
+            get
+            {
+                if (Count <= 1)
+                {
+                    return Point3d.Unset;
+                }
+                return Points[Count - 2].Point;
+            }
+        }
+
+        internal override ColoredCurve[] GetSegments()
+        {
+            return new ColoredCurve[1]
+            {
+                new ColoredCurve
+                {
+                    color = RhinoTrimDocument.Instance.DrillColor,
+                    curve = new LineCurve(FirstPoint, Points[Count - 2].Point)
+                }
+            };
+        }
+
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int upTo, double size, bool showTool, bool showAxes)
+        {
+            Point3d point3d = FirstPoint;
+            // Segment num runs from Points[num - 1] to Points[num] and uses FeedRates[num - 1];
+            // upTo must stay below Count.
+            int num = 1;
+            while (num <= upTo)
+            {
+                Point3d point3d2 = Points[num].Point;
+                DrillFeedRate drillFeedRate = FeedRates[num - 1];
+                switch (drillFeedRate)
+                {
+                    case DrillFeedRate.ReverseCutting:
+                        pipeline.DrawLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.DrillColor);
+                        break;
+                    case DrillFeedRate.Cutting:
+                        pipeline.DrawLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.DrillColor);
+                        pipeline.DrawPoint(point3d2, RhinoTrimDocument.Instance.DrillPointColor);
+                        break;
+                    // Dwell segments start and end at the same point, so no case draws them.
+                    case DrillFeedRate.Rapid:
+                        pipeline.DrawDottedLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.TransferColor);
+                        break;
+                }
+                point3d = point3d2;
+                num++;
+            }
+            base.DrawAxesUpTo(pipeline, upTo, size, showTool, showAxes);
+        }
+
+        internal override void TranslatePoints(Vector3d offset)
+        {
+            base.TranslatePoints(offset);
+            // StartPoint is stored apart from Points, so it has to be moved as well.
+            StartPoint += offset;
+        }
+    }
+}
