@@ -13,6 +13,8 @@ namespace RhinoTrimPlugIn
     /// </summary>
     public class RhinoTrimPlugIn : Rhino.PlugIns.PlugIn
     {
+      public static RhinoTrimPlugIn Instance { get; private set; }
+
       public RhinoTrimPlugIn()
       {
         // Instance is set here because Rhino, not the plug-in, creates this object.

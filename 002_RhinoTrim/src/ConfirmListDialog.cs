@@ -4,6 +4,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using RhinoTrim.Models;
 using RhinoTrim.UI.Panels;
+using Tool = RhinoTrim.Models.Tool;
 
 internal class ConfirmListDialog : Dialog<bool>
 {

@@ -18,14 +18,14 @@ internal class CurveOffsetPage : HoleEditorForm
     /// </summary>
     protected override void FillPanel()
     {
-        sections.AddSection(new RFrameDialog(ViewModel));
-        sections.AddSection(new StatusSection(ViewModel));
-        sections.AddSection(new ToolSelectorPanel(ViewModel));
-        sections.AddSection(new DimensionPanel(ViewModel));
-        sections.AddSection(new SafetyGeometryPanel(ViewModel));
-        sections.AddSection(new LeadSettingsPanel(ViewModel));
-        sections.AddSection(new CurveOffsetPanel(ViewModel));
-        sections.AddSection(new CurveTreePanel(ViewModel));
+        sections.AddItem(new RFrameDialog(ViewModel));
+        sections.AddItem(new StatusSection(ViewModel));
+        sections.AddItem(new ToolSelectorPanel(ViewModel));
+        sections.AddItem(new DimensionPanel(ViewModel));
+        sections.AddItem(new SafetyGeometryPanel(ViewModel));
+        sections.AddItem(new LeadSettingsPanel(ViewModel));
+        sections.AddItem(new CurveOffsetPanel(ViewModel));
+        sections.AddItem(new CurveTreePanel(ViewModel));
     }
 
     /// <summary>
@@ -267,7 +267,7 @@ internal class CurveOffsetPage : HoleEditorForm
             btnReverseAll.BindDataContext(c => c.Enabled, (ProfileToolpathPanel b) => b.IsReverseAllCurvesEnabled, DualBindingMode.OneWay, false, false);
             btnToggleAllSides = new WidgetFactory.IconButton(StringTable.Get(7630), StringTable.Get(7617), StringTable.Get(7661),
                 () => currentViewModel.ToggleAllCurveSides(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
-            btnToggleAllSides.BindDataContext(c => c.Enabled, (ProfileToolpathPanel b) => b.IsClearAllCurveOrientationsEnabled, DualBindingMode.OneWay, false, false);
+            btnToggleAllSides.BindDataContext(c => c.Enabled, (ProfileToolpathPanel b) => b.IsToggleAllCurvesEnabled, DualBindingMode.OneWay, false, false);
             btnClearAllOrientations = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.Get(7648),
                 () => currentViewModel.ClearAllCurveOrientations(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
             btnClearAllOrientations.BindDataContext(c => c.Enabled, (ProfileToolpathPanel b) => b.IsClearAllCurveOrientationsEnabled, DualBindingMode.OneWay, false, false);

@@ -21,14 +21,14 @@ class CurveOffsetPage2 : HoleEditorForm
   protected override void FillPanel()
   {
     // Sections are added in display order; the curve tree comes last so it sits below the options.
-    sections.Add(new RFrameDialog(ViewModel));
-    sections.Add(new StatusSection(ViewModel));
-    sections.Add(new ToolSelectorPanel(ViewModel));
-    sections.Add(new DimensionPanel(ViewModel));
-    sections.Add(new SafetyGeometryPanel(ViewModel));
-    sections.Add(new LeadSettingsPanel(ViewModel));
-    sections.Add(new OffsetOptionsPanel(ViewModel));
-    sections.Add(new CurveTreePanel(ViewModel));
+    sections.AddItem(new RFrameDialog(ViewModel));
+    sections.AddItem(new StatusSection(ViewModel));
+    sections.AddItem(new ToolSelectorPanel(ViewModel));
+    sections.AddItem(new DimensionPanel(ViewModel));
+    sections.AddItem(new SafetyGeometryPanel(ViewModel));
+    sections.AddItem(new LeadSettingsPanel(ViewModel));
+    sections.AddItem(new OffsetOptionsPanel(ViewModel));
+    sections.AddItem(new CurveTreePanel(ViewModel));
   }
 
   internal CurveOffsetPage2(CurveOffsetViewModel2 viewmodel) : base(viewmodel)

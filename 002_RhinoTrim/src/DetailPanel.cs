@@ -15,14 +15,14 @@ internal class DetailPanel : HoleEditorForm {
 	/// before the five shared ones.
 	/// </summary>
 	protected override void FillPanel() {
-		sections.btf(new RFrameDialog(ViewModel));
-		sections.btf(new StatusSection(ViewModel));
+		sections.AddItem(new RFrameDialog(ViewModel));
+		sections.AddItem(new StatusSection(ViewModel));
 
-		sections.btf(new ToolSelectorPanel(ViewModel));
-		sections.btf(new DimensionPanel(ViewModel));
-		sections.btf(new SafetyGeometryPanel(ViewModel));
-		sections.btf(new CurveOptionsPanel(ViewModel));
-		sections.btf(new HoleSettingsView(ViewModel));
+		sections.AddItem(new ToolSelectorPanel(ViewModel));
+		sections.AddItem(new DimensionPanel(ViewModel));
+		sections.AddItem(new SafetyGeometryPanel(ViewModel));
+		sections.AddItem(new CurveOptionsPanel(ViewModel));
+		sections.AddItem(new HoleSettingsView(ViewModel));
 	}
 
 	/// <summary>

@@ -1,6 +1,7 @@
 using Eto.Drawing;
 using Eto.Forms;
 using RhinoTrim.Models;
+using Tool = RhinoTrim.Models.Tool;
 using System;
 
 internal class DrillTool : ToolEditor

@@ -1,6 +1,7 @@
 using Eto.Drawing;
 using Eto.Forms;
 using RhinoTrim.Models;
+using Tool = RhinoTrim.Models.Tool;
 
 /// <summary>
 /// Editor for a flat end mill: its diameter and length, drawn as one rectangle.

@@ -51,7 +51,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
     internal FiveAxisProfileViewModel(ToolpathCell toolpath) : base(toolpath)
     {
         CurvesRootNode = new ToolpathRootNode(this.toolpath, this);
-        HoleEditorForm.CurveTreePanel.ReloadTree();
+        HoleEditorForm.CurveTreePanel.RefreshTree();
         OnPropertyChanged(StringTable.Get(52836));
     }
     /// <summary>
@@ -77,7 +77,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
         // The tree is rebuilt from the toolpath rather than refreshed, because the curves may have
         // changed while the panel was locked.
         CurvesRootNode = new ToolpathRootNode(toolpath, this);
-        HoleEditorForm.CurveTreePanel.ReloadTree();
+        HoleEditorForm.CurveTreePanel.RefreshTree();
         RhinoDoc.ActiveDoc?.Views.Redraw();
     }
     internal double CurveSampleRatio
@@ -146,10 +146,10 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             // shows no item toolbar.
             switch (curveSelectionType)
             {
-                case CurveSelectionKind.FiveAxisCurve: return ToolpathOptionsDialog.CurveEditToolbar.GetOrCreate(this);
-                case CurveSelectionKind.FiveAxisCurves: return ToolpathOptionsDialog.MultiCurveToolbar.GetOrCreate(this);
-                case CurveSelectionKind.ToolAxis: return ToolpathOptionsDialog.AxisToolbar.GetOrCreate(this);
-                case CurveSelectionKind.ToolAxes: return ToolpathOptionsDialog.RemoveAxesToolbar.GetOrCreate(this);
+                case CurveSelectionKind.FiveAxisSingle: return ToolpathOptionsDialog.CurveEditToolbar.GetOrCreate(this);
+                case CurveSelectionKind.FiveAxisMultiple: return ToolpathOptionsDialog.MultiCurveToolbar.GetOrCreate(this);
+                case CurveSelectionKind.ToolAxisSingle: return ToolpathOptionsDialog.AxisToolbar.GetOrCreate(this);
+                case CurveSelectionKind.ToolAxisMultiple: return ToolpathOptionsDialog.RemoveAxesToolbar.GetOrCreate(this);
                 default: return null;
             }
         }
@@ -162,10 +162,10 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             // The context menu follows the same selection-kind mapping as the item toolbar.
             switch (curveSelectionType)
             {
-                case CurveSelectionKind.FiveAxisCurve: return ToolpathOptionsDialog.CurveContextMenu.GetOrCreate(this);
-                case CurveSelectionKind.FiveAxisCurves: return ToolpathOptionsDialog.MultiCurveContextMenu.GetOrCreate(this);
-                case CurveSelectionKind.ToolAxis: return ToolpathOptionsDialog.AxisContextMenu.GetOrCreate(this);
-                case CurveSelectionKind.ToolAxes: return ToolpathOptionsDialog.RemoveAxesContextMenu.GetOrCreate(this);
+                case CurveSelectionKind.FiveAxisSingle: return ToolpathOptionsDialog.CurveContextMenu.GetOrCreate(this);
+                case CurveSelectionKind.FiveAxisMultiple: return ToolpathOptionsDialog.MultiCurveContextMenu.GetOrCreate(this);
+                case CurveSelectionKind.ToolAxisSingle: return ToolpathOptionsDialog.AxisContextMenu.GetOrCreate(this);
+                case CurveSelectionKind.ToolAxisMultiple: return ToolpathOptionsDialog.RemoveAxesContextMenu.GetOrCreate(this);
                 default: return null;
             }
         }
@@ -254,7 +254,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             MarkDirty();
             // Selection is cleared because the removed node no longer exists in the tree.
             SelectedCurveNodes = null;
-            HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+            HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             RhinoDoc.ActiveDoc?.Views.Redraw();
         }
     }
@@ -306,7 +306,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
                 MarkDirty();
                 // The replacement node is selected, so follow-up commands act on the moved axis.
                 SelectedCurveNodes = new CurveTreeItem[] { newNodeItem };
-                HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+                HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             }
             CurvePreviewConduit.Enabled = true;
             RhinoDoc.ActiveDoc?.Views.Redraw();
@@ -352,7 +352,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             {
                 MarkDirty();
                 SelectedCurveNodes = new CurveTreeItem[] { newNodeItem };
-                HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+                HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             }
             CurvePreviewConduit.Enabled = true;
             RhinoDoc.ActiveDoc?.Views.Redraw();
@@ -504,7 +504,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             {
                 MarkDirty();
                 SelectedCurveNodes = new CurveTreeItem[] { newToolAxisNode };
-                HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+                HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             }
             CurvePreviewConduit.Enabled = true;
             RhinoDoc.ActiveDoc?.Views.Redraw();
@@ -559,7 +559,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             {
                 MarkDirty();
                 SelectedCurveNodes = new CurveTreeItem[] { newNodeItem };
-                HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+                HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             }
             CurvePreviewConduit.Enabled = true;
             RhinoDoc.ActiveDoc?.Views.Redraw();
@@ -590,7 +590,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
                     profileCrv.Reverse();
                 profileCrv.ClosestPoint(toolAxis.Point, out var t);
                 var correctiveOffsetVector = CurveGeometryHelpers.CrossOnSide(profileCrv.TangentAt(t), toolAxis.Axis, profileCurve.Side,
-                    Tool.GetRadius() + Thickness);
+                    Tool.ToolRadius() + Thickness);
                 axintoolpoint += correctiveOffsetVector;
             }
 
@@ -598,7 +598,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             // example, an offset of 2 and a length of 50 move it 52.
             axintoolpoint += AxialOffset * toolAxis.Axis;
             if (Tool != null)
-                axintoolpoint += Tool.GetAxialLength() * toolAxis.Axis;
+                axintoolpoint += Tool.GetTotalLength() * toolAxis.Axis;
 
             var solutions = machine3plus2.GetSolutions(new ToolAxis
             { Point = axintoolpoint, Axis = toolAxis.Axis, Orientation = Vector3d.Unset });
@@ -723,7 +723,7 @@ internal class FiveAxisProfileViewModel : ProfileToolpathPanel
             {
                 MarkDirty();
                 SelectedCurveNodes = new CurveTreeItem[] { newNodeItem };
-                HoleEditorForm.CurveTreePanel.RefreshNode(parent);
+                HoleEditorForm.CurveTreePanel.ReloadChild(parent);
             }
             CurvePreviewConduit.Enabled = true;
             RhinoDoc.ActiveDoc?.Views.Redraw();

@@ -40,9 +40,9 @@ internal partial class HoleEditorForm : Form
                 {
                     CreateCell = (CellEventArgs args) =>
                     {
-                        // Each row is drawn by CurveCell, so the column shows whatever that method
-                        // builds for the item.
-                        return CurveCell(args);
+                        // Each row is drawn by its item's CreateCellControl, so the column shows
+                        // whatever that method builds for the item.
+                        return (args.Item as ProfileToolpathPanel.CurveTreeItem)?.CreateCellControl(args);
                     }
                 },
                 Width = -1
@@ -79,96 +79,96 @@ internal partial class HoleEditorForm : Form
             treeGrid.DragOver += OnTreeDragOver;
             treeGrid.DragDrop += OnTreeDragDrop;
 
-            // objectOptions uses ColumnWidthOffset as its height and treeOptions as its width: one
+            // mainPanel uses ColumnWidthOffset as its height and optionsPanel as its width: one
             // bar sits above the tree, the other beside it.
-            objectOptions = new Panel
+            mainPanel = new Panel
             {
                 Padding = 2,
                 Height = ColumnWidthOffset
             };
-            objectOptions.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.ItemButtonBarContent, DualBindingMode.OneWay, null, null);
+            mainPanel.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.ItemButtonBarContent, DualBindingMode.OneWay, null, null);
 
-            treeOptions = new Panel
+            optionsPanel = new Panel
             {
                 Padding = 2,
                 Width = ColumnWidthOffset
             };
-            treeOptions.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.TreeButtonBarContent, DualBindingMode.OneWay, null, null);
+            optionsPanel.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.TreeButtonBarContent, DualBindingMode.OneWay, null, null);
 
-            driveCenterOfTool = WidgetFactory.CreateCheckBox();
-            driveCenterOfTool.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.DriveCenterOfTool, DualBindingMode.TwoWay);
-            specifyCurveSide = WidgetFactory.CreateCheckBox(dm.SpecifyTrimCurveSideText);
-            specifyCurveSide.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyCurveSide, DualBindingMode.TwoWay);
+            firstCheck = WidgetFactory.CreateCheckBox();
+            firstCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.DriveCenterOfTool, DualBindingMode.TwoWay);
+            secondCheck = WidgetFactory.CreateCheckBox(dm.SpecifyTrimCurveSideText);
+            secondCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyCurveSide, DualBindingMode.TwoWay);
             // When IsSpecifySideEnabled is false, or no context is set, the checkbox is disabled.
-            specifyCurveSide.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifySideEnabled, DualBindingMode.TwoWay, false, false);
+            secondCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifySideEnabled, DualBindingMode.TwoWay, false, false);
 
-            cCurveSide = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
-            cCurveSide.Items.Add(WidgetFactory.CreateListItem(dm.SideLeftText, dm.SideLeftText));
-            cCurveSide.Items.Add(WidgetFactory.CreateListItem(dm.SideRightText, dm.SideRightText));
+            firstChoiceList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
+            firstChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.SideLeftText, dm.SideLeftText));
+            firstChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.SideRightText, dm.SideRightText));
             // Side maps to the radio index by its enum value, so item order must match: Left is 0,
             // Right is 1. An unset context falls back to index 0.
-            cCurveSide.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.Side).Convert((CurveSide side) => (int)side, (int id) => (CurveSide)id), DualBindingMode.TwoWay, 0, 0);
-            cCurveSide.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSideListEnabled, DualBindingMode.TwoWay, false, false);
+            firstChoiceList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.Side).Convert((CurveSide side) => (int)side, (int id) => (CurveSide)id), DualBindingMode.TwoWay, 0, 0);
+            firstChoiceList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSideListEnabled, DualBindingMode.TwoWay, false, false);
 
-            specifyClosedCurveSide = WidgetFactory.CreateCheckBox(dm.SpecifyClosedCurveSideText);
-            specifyClosedCurveSide.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyClosedCurveSide, DualBindingMode.TwoWay);
-            specifyClosedCurveSide.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifyClosedSideEnabled, DualBindingMode.TwoWay, false, false);
+            thirdCheck = WidgetFactory.CreateCheckBox(dm.SpecifyClosedCurveSideText);
+            thirdCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyClosedCurveSide, DualBindingMode.TwoWay);
+            thirdCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifyClosedSideEnabled, DualBindingMode.TwoWay, false, false);
 
-            cClosedCurveSide = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
-            cClosedCurveSide.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideOutSideText, dm.ClosedSideOutSideText));
-            cClosedCurveSide.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideInSideText, dm.ClosedSideInSideText));
+            secondChoiceList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
+            secondChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideOutSideText, dm.ClosedSideOutSideText));
+            secondChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideInSideText, dm.ClosedSideInSideText));
             // The same index mapping applies here: outside is 0 and inside is 1, matching the
             // order the items were added.
-            cClosedCurveSide.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.ClosedSide).Convert((ClosedCurveSide side) => (int)side, (int id) => (ClosedCurveSide)id), DualBindingMode.TwoWay, 0, 0);
-            cClosedCurveSide.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsClosedSideListEnabled, DualBindingMode.TwoWay, false, false);
+            secondChoiceList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.ClosedSide).Convert((ClosedCurveSide side) => (int)side, (int id) => (ClosedCurveSide)id), DualBindingMode.TwoWay, 0, 0);
+            secondChoiceList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsClosedSideListEnabled, DualBindingMode.TwoWay, false, false);
 
-            cBestPointAsStart = WidgetFactory.CreateCheckBox(dm.StartAtBestPointText);
+            fourthCheck = WidgetFactory.CreateCheckBox(dm.StartAtBestPointText);
             // This checkbox, labelled for the start point, is bound to
             // EnforceCutDirectionEveryPass.
-            cBestPointAsStart.CheckedBinding.BindDataContext((ProfileToolpathPanel d) => (bool?)d.EnforceCutDirectionEveryPass, DualBindingMode.TwoWay);
+            fourthCheck.CheckedBinding.BindDataContext((ProfileToolpathPanel d) => (bool?)d.EnforceCutDirectionEveryPass, DualBindingMode.TwoWay);
             // Uses an exact type match, so a subclass of FiveAxisProfileViewModel keeps the
             // checkbox enabled. The value is set once and not re-evaluated.
-            cBestPointAsStart.Enabled = (cModel.GetType() != typeof(FiveAxisProfileViewModel));
+            fourthCheck.Enabled = (cModel.GetType() != typeof(FiveAxisProfileViewModel));
 
-            tabWidth = WidgetFactory.CreateDecimalInput(true, false);
-            tabWidth.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabLength, DualBindingMode.TwoWay);
-            tabHeight = WidgetFactory.CreateDecimalInput(true, false);
-            tabHeight.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabHeight, DualBindingMode.TwoWay);
+            firstValueBox = WidgetFactory.CreateDecimalInput(true, false);
+            firstValueBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabLength, DualBindingMode.TwoWay);
+            secondValueBox = WidgetFactory.CreateDecimalInput(true, false);
+            secondValueBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabHeight, DualBindingMode.TwoWay);
 
-            objectsPanel = new GroupBox {
+            firstGroup = new GroupBox {
                 Text = dm.Object2DSectionText
             };
             // Side options are disabled while DriveCenterOfTool is checked, since the tool centre
             // follows the curve and no side applies.
-            objectsPanel.BindDataContext(ctl => ctl.Enabled, Binding.Property((ProfileToolpathPanel d) => d.DriveCenterOfTool).Convert((bool b) => !b), DualBindingMode.OneWay, false, false);
+            firstGroup.BindDataContext(ctl => ctl.Enabled, Binding.Property((ProfileToolpathPanel d) => d.DriveCenterOfTool).Convert((bool b) => !b), DualBindingMode.OneWay, false, false);
 
-            specifyClosedCurveSidePanel = new GroupBox
+            secondGroup = new GroupBox
             {
                 Text = dm.SpecifyCurveSideText,
             };
             // The tab size group is enabled only when AreTabsEnabled is true.
-            specifyClosedCurveSidePanel.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.AreTabsEnabled, DualBindingMode.OneWay, false, false);
+            secondGroup.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.AreTabsEnabled, DualBindingMode.OneWay, false, false);
 
-            objectsPanel.Content = new TableLayout()
+            firstGroup.Content = new TableLayout()
             {
                 Spacing = new Size(2, 2),
                 Padding = 5,
                 Rows = {
-                    specifyCurveSide,
-                    cCurveSide,
-                    specifyClosedCurveSide,
-                    cClosedCurveSide,
-                    cBestPointAsStart
+                    secondCheck,
+                    firstChoiceList,
+                    thirdCheck,
+                    secondChoiceList,
+                    fourthCheck
                 }
             };
 
-            specifyClosedCurveSidePanel.Content = new TableLayout
+            secondGroup.Content = new TableLayout
             {
                 Spacing = new Size(2, 2),
                 Padding = 5,
                 Rows = {
-                    new TableRow(dm.DimensionHeightText, tabHeight),
-                    new TableRow(dm.DimensionWidthText, tabWidth)
+                    new TableRow(dm.DimensionHeightText, secondValueBox),
+                    new TableRow(dm.DimensionWidthText, firstValueBox)
                 }
             };
             Content = new TableLayout
@@ -177,30 +177,49 @@ internal partial class HoleEditorForm : Form
                 Spacing = new Size(5, 5),
                 Rows = {
                     {
-                        objectOptions
+                        mainPanel
                     },
                     {
                         new TableRow {
                         // Only the tree row scales vertically, so extra dialog height goes to the
                         // tree and not to the option groups.
                         ScaleHeight = true, Cells = { new StackLayout { Orientation = Orientation.Horizontal, VerticalContentAlignment = VerticalAlignment.Stretch, Spacing = 5,
-                                    Items = { treeOptions, treeGrid } } }
+                                    Items = { optionsPanel, treeGrid } } }
                         }
                     },
                     new StackLayout { Orientation = Orientation.Horizontal, VerticalContentAlignment = VerticalAlignment.Center, Spacing = 5,
-                Items = { dm.ObjectsText, driveCenterOfTool, null } },
+                Items = { dm.ObjectsText, firstCheck, null } },
                     { 
                         new TableLayout {
                             // Both groups are auto-sized, so they sit side by side at their
                             // natural widths.
                             Spacing = new Size(5, 5),
                                 Rows = {
-                                   { new TableRow((TableCell)TableLayout.AutoSized(objectsPanel), (TableCell)TableLayout.AutoSized(specifyClosedCurveSidePanel)) }
+                                   { new TableRow((TableCell)TableLayout.AutoSized(firstGroup), (TableCell)TableLayout.AutoSized(secondGroup)) }
                                 }
                             }
                         }
                 }
             };
+        }
+
+        /// <summary>
+        /// Labels of this section. Like the other resource holders, each reads as its own name.
+        /// </summary>
+        static class dm
+        {
+            internal static string SpecifyTrimCurveSideText => nameof(SpecifyTrimCurveSideText);
+            internal static string SideLeftText => nameof(SideLeftText);
+            internal static string SideRightText => nameof(SideRightText);
+            internal static string SpecifyClosedCurveSideText => nameof(SpecifyClosedCurveSideText);
+            internal static string ClosedSideOutSideText => nameof(ClosedSideOutSideText);
+            internal static string ClosedSideInSideText => nameof(ClosedSideInSideText);
+            internal static string StartAtBestPointText => nameof(StartAtBestPointText);
+            internal static string Object2DSectionText => nameof(Object2DSectionText);
+            internal static string SpecifyCurveSideText => nameof(SpecifyCurveSideText);
+            internal static string DimensionHeightText => nameof(DimensionHeightText);
+            internal static string DimensionWidthText => nameof(DimensionWidthText);
+            internal static string ObjectsText => nameof(ObjectsText);
         }
     }
 }

@@ -17,7 +17,7 @@ internal class FrameCell : EditableTreeItem
     private TextBox nameTextBox;
     private ImageView visibilityImage;
 
-    internal FrameCell(RFrame frame) : base(rzType.RFrame, false, RhinoTrimDocument.RFrames)
+    internal FrameCell(RFrame frame) : base(2, false, RhinoTrimDocument.RFrames)
     {
         Frame = frame;
     }

@@ -262,7 +262,7 @@ internal partial class FrameEditor : PropertyNotifier
 		_conduit.Enabled = false;
 		_force_close = false;
 		RhinoTrimDocument.Instance.RFrameFormLocation = new WindowLocation(_form.Location);
-		RhinoTrimDocument.RFrames.Refresh();
+		RhinoTrimDocument.RFrames.ExitEditMode();
 		RhinoDoc.ActiveDoc?.Views.Redraw();
 		_form?.Unbind();
 	}
@@ -296,12 +296,12 @@ internal partial class FrameEditor : PropertyNotifier
 
 		if (frame.Origin != _origin || frame.XDirection != _x_axis || frame.YDirection != _y_axis || frame.ZDirection != _z_axis)
 		{
-			if (!RhinoTrimDocument.Toolpaths.InvalidateFrame(frame, false))
+			if (!RhinoTrimDocument.Toolpaths.ClearRFrameReferences(frame, false))
 				return;
 		}
 
 		Source.Frame = updated_frame;
-		RhinoTrimDocument.Toolpaths.Refresh();
+		RhinoTrimDocument.Toolpaths.RefreshRFrames();
 		_is_modified = false;
 		OnPropertyChanged(StringTable.GetStringFromResource(39687));
 	}

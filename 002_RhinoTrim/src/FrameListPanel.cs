@@ -234,7 +234,7 @@ internal class FrameListPanel : ChildItemStore
         List<FrameCell> removable = new List<FrameCell>();
         foreach (FrameCell cell in items.Cast<FrameCell>())
         {
-            if (!RhinoTrimDocument.Toolpaths.CanRemoveFrame(cell.Frame, true))
+            if (!RhinoTrimDocument.Toolpaths.ClearRFrameReferences(cell.Frame, true))
             {
                 continue;
             }
@@ -311,7 +311,7 @@ internal class FrameListPanel : ChildItemStore
         FrameCell value = new FrameCell(frame);
         items.Add(value);
         this.OnPropertyChanged(StringTable.Get(45763));
-        RhinoTrimDocument.Toolpaths.Refresh();
+        RhinoTrimDocument.Toolpaths.RefreshRFrames();
         Expanded = true;
         RhinoTrimPanel.Instance?.RefreshItem(this);
     }
@@ -348,13 +348,13 @@ internal class FrameListPanel : ChildItemStore
         }
         foreach (FrameCell cell in cells)
         {
-            if (RhinoTrimDocument.Toolpaths.CanRemoveFrame(cell.Frame, true))
+            if (RhinoTrimDocument.Toolpaths.ClearRFrameReferences(cell.Frame, true))
             {
                 items.Remove(cell);
             }
         }
         this.OnPropertyChanged(StringTable.Get(45949));
-        RhinoTrimDocument.Toolpaths.Refresh();
+        RhinoTrimDocument.Toolpaths.RefreshRFrames();
         RhinoTrimPanel.Instance?.RefreshItem(this);
     }
 
@@ -372,7 +372,7 @@ internal class FrameListPanel : ChildItemStore
         {
             items.Add(new FrameCell(cell.Frame.Duplicate()));
         }
-        RhinoTrimDocument.Toolpaths.Refresh();
+        RhinoTrimDocument.Toolpaths.RefreshRFrames();
         RhinoTrimPanel.Instance?.RefreshItem(this);
     }
 

@@ -143,8 +143,8 @@ class HeadMachineEditor : MachineEditor
         previewConduit.Enabled = true;
 
         // Raises change notices once at startup so the form picks up the initial preview state.
-        OnPropertyChanged(nameof(Form.ShowPrimaryAxisModels));
-        OnPropertyChanged(nameof(Form.ShowSecondaryAxisModels));
+        OnPropertyChanged(nameof(PreviewPrimaryAxisModels));
+        OnPropertyChanged(nameof(PreviewSecondaryAxisModels));
     }
 
     /// <summary>
@@ -179,7 +179,7 @@ class HeadMachineEditor : MachineEditor
 
         if (PrimaryAxisModelCount != startCount)
         {
-            OnPropertyChanged(nameof(Form.PrimaryAxisModelCount));
+            OnPropertyChanged(nameof(PrimaryAxisModelCount));
             MarkUnsaved();
             Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
         }
@@ -213,7 +213,7 @@ class HeadMachineEditor : MachineEditor
 
         if (SecondaryAxisModelCount != startCount)
         {
-            OnPropertyChanged(nameof(Form.SecondaryAxisModelCount));
+            OnPropertyChanged(nameof(SecondaryAxisModelCount));
             MarkUnsaved();
             Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
         }
@@ -227,7 +227,7 @@ class HeadMachineEditor : MachineEditor
     internal void ClearPrimaryAxisModels()
     {
         primaryAxisModels.Clear();
-        OnPropertyChanged(nameof(Form.ModelCount));
+        OnPropertyChanged(nameof(PrimaryAxisModelCount));
         MarkUnsaved();
         Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
     }
@@ -235,7 +235,7 @@ class HeadMachineEditor : MachineEditor
     internal void ClearSecondaryAxisModels()
     {
         secondaryAxisModels.Clear();
-        OnPropertyChanged(nameof(Form.SecondaryAxisModelCount));
+        OnPropertyChanged(nameof(SecondaryAxisModelCount));
         MarkUnsaved();
         Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
     }
@@ -305,7 +305,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.PrimaryAxisLabel != value)
             {
                 machine.PrimaryAxisLabel = value;
-                OnPropertyChanged(nameof(Form.PrimaryAxisLabel));
+                OnPropertyChanged(nameof(PrimaryAxisLabel));
                 MarkUnsaved();
             }
         } }
@@ -318,10 +318,10 @@ class HeadMachineEditor : MachineEditor
             if (machine.PivotPoint != value)
             {
                 machine.PivotPoint = value;
-                OnPropertyChanged(nameof(Form.PrimaryAxisOrigin));
-                OnPropertyChanged(nameof(Form.PrimaryAxisOriginX));
-                OnPropertyChanged(nameof(Form.PrimaryAxisOriginY));
-                OnPropertyChanged(nameof(Form.PrimaryAxisOriginZ));
+                OnPropertyChanged(nameof(PrimaryAxisOrigin));
+                OnPropertyChanged(nameof(PrimaryAxisOriginX));
+                OnPropertyChanged(nameof(PrimaryAxisOriginY));
+                OnPropertyChanged(nameof(PrimaryAxisOriginZ));
                 MarkUnsaved();
             } } }
 
@@ -337,7 +337,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.LeadAngle != value)
             {
                 machine.LeadAngle = value;
-                OnPropertyChanged(nameof(Form.PrimaryAxisModelAngle));
+                OnPropertyChanged(nameof(PrimaryAxisModelAngle));
                 MarkUnsaved();
             }
         } }
@@ -346,7 +346,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.MinAngle != value)
             {
                 machine.MinAngle = value;
-                OnPropertyChanged(nameof(Form.PrimaryAxisMinAngle));
+                OnPropertyChanged(nameof(PrimaryAxisMinAngle));
                 MarkUnsaved();
             }
         } }
@@ -355,7 +355,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.MaxAngle != value)
             {
                 machine.MaxAngle = value;
-                OnPropertyChanged(nameof(Form.PrimaryAxisMaxAngle));
+                OnPropertyChanged(nameof(PrimaryAxisMaxAngle));
                 MarkUnsaved();
             }
         } }
@@ -368,7 +368,7 @@ class HeadMachineEditor : MachineEditor
             if (previewPrimaryAxisModels != value)
             {
                 previewPrimaryAxisModels = value;
-                OnPropertyChanged(nameof(Form.PreviewPrimaryAxisModels));
+                OnPropertyChanged(nameof(PreviewPrimaryAxisModels));
                 Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
             }
         } }
@@ -386,7 +386,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.SecondaryAxisLabel != value)
             {
                 machine.SecondaryAxisLabel = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxisLabel));
+                OnPropertyChanged(nameof(SecondaryAxisLabel));
                 MarkUnsaved();
             }
         }
@@ -400,10 +400,10 @@ class HeadMachineEditor : MachineEditor
             if (machine.ReferencePoint != value)
             {
                 machine.ReferencePoint = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxisOrigin));
-                OnPropertyChanged(nameof(Form.SecondaryAxisOriginX));
-                OnPropertyChanged(nameof(Form.SecondaryAxisOriginY));
-                OnPropertyChanged(nameof(Form.SecondaryAxisOriginZ));
+                OnPropertyChanged(nameof(SecondaryAxisOrigin));
+                OnPropertyChanged(nameof(SecondaryAxisOriginX));
+                OnPropertyChanged(nameof(SecondaryAxisOriginY));
+                OnPropertyChanged(nameof(SecondaryAxisOriginZ));
                 MarkUnsaved();
             }
         }
@@ -425,10 +425,10 @@ class HeadMachineEditor : MachineEditor
             if (machine.ToolDirection != value)
             {
                 machine.ToolDirection = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxis));
-                OnPropertyChanged(nameof(Form.SecondaryAxisX));
-                OnPropertyChanged(nameof(Form.SecondaryAxisY));
-                OnPropertyChanged(nameof(Form.SecondaryAxisZ));
+                OnPropertyChanged(nameof(SecondaryAxis));
+                OnPropertyChanged(nameof(SecondaryAxisX));
+                OnPropertyChanged(nameof(SecondaryAxisY));
+                OnPropertyChanged(nameof(SecondaryAxisZ));
                 MarkUnsaved();
             }
         }
@@ -446,7 +446,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.HeadLength != value)
             {
                 machine.HeadLength = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxisModelAngle));
+                OnPropertyChanged(nameof(SecondaryAxisModelAngle));
                 MarkUnsaved();
             }
         }
@@ -460,7 +460,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.HeadRadius != value)
             {
                 machine.HeadRadius = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxisMinAngle));
+                OnPropertyChanged(nameof(SecondaryAxisMinAngle));
                 MarkUnsaved();
             }
         }
@@ -474,7 +474,7 @@ class HeadMachineEditor : MachineEditor
             if (machine.ToolOffset != value)
             {
                 machine.ToolOffset = value;
-                OnPropertyChanged(nameof(Form.SecondaryAxisMaxAngle));
+                OnPropertyChanged(nameof(SecondaryAxisMaxAngle));
                 MarkUnsaved();
             }
         }
@@ -484,7 +484,7 @@ class HeadMachineEditor : MachineEditor
             if (previewSecondaryAxisModels != value)
             {
                 previewSecondaryAxisModels = value;
-                OnPropertyChanged(nameof(Form.PreviewSecondaryAxisModels));
+                OnPropertyChanged(nameof(PreviewSecondaryAxisModels));
                 Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
             }
         } }

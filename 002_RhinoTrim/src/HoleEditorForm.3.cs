@@ -35,7 +35,7 @@ internal partial class HoleEditorForm : Form
             // Controls
             RFrameComboBox = WidgetFactory.CreateComboBox(true);
             RFrameComboBox.Width = 150;
-            RFrameComboBox.DataStore = RhinoTrimDocument.RFrames.GetAll();
+            RFrameComboBox.DataStore = RhinoTrimDocument.RFrames.GetFrames();
 
             // This binding is OneWay, so a change to RFrameId updates the combo box, but picking
             // an item does not write RFrameId back through it. The second converter lambda only
@@ -45,15 +45,15 @@ internal partial class HoleEditorForm : Form
                 Binding.Property<ToolpathForm, Guid>(x => x.RFrameId)
                 .Convert<object>
                 (
-                    value => RhinoTrimDocument.RFrames.Find(value),
+                    value => RhinoTrimDocument.RFrames.FindFrame(value),
                     value => value != null ? (value as RhinoTrim.Models.RFrame).Id : Guid.Empty
                 ),
                 DualBindingMode.OneWay
             );
             // The initial selection and text are set by hand before the SelectedValueChanged
-            // handler is attached. If Find returns null for an unknown or empty id, the box shows
+            // handler is attached. If FindFrame returns null for an unknown or empty id, the box shows
             // an empty string.
-            RFrameComboBox.SelectedValue = RhinoTrimDocument.RFrames.Find(frame.RFrameId);
+            RFrameComboBox.SelectedValue = RhinoTrimDocument.RFrames.FindFrame(frame.RFrameId);
             RFrameComboBox.Text = RFrameComboBox.SelectedValue?.ToString() ?? "";
 
             // This keeps the editable text in step with the selected item's ToString(), and clears
@@ -243,7 +243,7 @@ internal partial class HoleEditorForm : Form
         {
             if (Instance != null)
             {
-                Instance.machineSelector.DataStore = RhinoTrimDocument.Machines.GetAll();
+                Instance.machineSelector.DataStore = RhinoTrimDocument.Machines.GetMachines();
             }
         }
 
@@ -273,7 +273,7 @@ internal partial class HoleEditorForm : Form
             // Controls
             machineSelector = WidgetFactory.CreateComboBox(true);
             machineSelector.Width = 150;
-            machineSelector.DataStore = RhinoTrimDocument.Machines.GetAll();
+            machineSelector.DataStore = RhinoTrimDocument.Machines.GetMachines();
 
             // Like the frame combo box, this binding is OneWay. MachineId drives the selection,
             // and choosing a machine does not write MachineId back through this binding.
@@ -282,14 +282,14 @@ internal partial class HoleEditorForm : Form
                 Binding.Property<ToolpathForm, Guid>(x => x.MachineId)
                 .Convert<object>
                 (
-                    value => RhinoTrimDocument.Machines.Find(value),
+                    value => RhinoTrimDocument.Machines.FindMachine(value),
                     value => value != null ? (value as RhinoTrim.Models.Machine).Id : Guid.Empty
                 ),
                 DualBindingMode.OneWay
             );
             // The initial selection is set before the change handler is attached. If MachineId is
             // not found, the box starts empty.
-            machineSelector.SelectedValue = RhinoTrimDocument.Machines.Find(machine.MachineId);
+            machineSelector.SelectedValue = RhinoTrimDocument.Machines.FindMachine(machine.MachineId);
             machineSelector.Text = machineSelector.SelectedValue?.ToString() ?? "";
 
             machineSelector.SelectedValueChanged += OnMachineSelectionChanged;

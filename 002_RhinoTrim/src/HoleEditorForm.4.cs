@@ -80,14 +80,14 @@ internal partial class HoleEditorForm : Eto.Forms.Form
 
             // imageView2 and imageView1 are both gated by IsClearLeadsBtnEnabled. Renaming or
             // splitting that property affects both buttons.
-            this.imageView2 = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(4711), new Action(this.dvb), 24);
+            this.imageView2 = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(4711), new Action(this.ClearLeadsButtonClick), 24);
             Eto.Forms.BindableExtensions.BindDataContext<Eto.Forms.ImageView, ProfileToolpathPanel, bool>(this.imageView2, (Eto.Forms.ImageView m) => m.Enabled, (ProfileToolpathPanel m) => m.IsClearLeadsBtnEnabled, DualBindingMode.OneWay, false, false);
-            this.imageView1 = new WidgetFactory.IconButton(StringTable.gyy(4731), StringTable.gyy(4723), StringTable.gyy(4636), new Action(this.dvc), 24);
+            this.imageView1 = new WidgetFactory.IconButton(StringTable.gyy(4731), StringTable.gyy(4723), StringTable.gyy(4636), new Action(this.SwapLeadInOutButtonClick), 24);
             Eto.Forms.BindableExtensions.BindDataContext<Eto.Forms.ImageView, ProfileToolpathPanel, bool>(this.imageView1, (Eto.Forms.ImageView m) => m.Enabled, (ProfileToolpathPanel m) => m.IsClearLeadsBtnEnabled, DualBindingMode.OneWay, false, false);
             // imageView3 and imageView4 have no Enabled binding of their own, so they are disabled
             // only when the whole panel is disabled.
-            this.imageView3 = new WidgetFactory.IconButton(StringTable.gyy(4631), StringTable.gyy(4655), StringTable.gyy(4664), new Action(this.dvd), 24);
-            this.imageView4 = new WidgetFactory.IconButton(StringTable.gyy(4803), StringTable.gyy(4824), StringTable.gyy(4846), new Action(this.dve), 24);
+            this.imageView3 = new WidgetFactory.IconButton(StringTable.gyy(4631), StringTable.gyy(4655), StringTable.gyy(4664), new Action(this.OnSyncLeadsButtonClick), 24);
+            this.imageView4 = new WidgetFactory.IconButton(StringTable.gyy(4803), StringTable.gyy(4824), StringTable.gyy(4846), new Action(this.OffSyncLeadsButtonClick), 24);
             Eto.Forms.TableLayout tableLayout = new Eto.Forms.TableLayout();
             tableLayout.Padding = 5;
             tableLayout.Spacing = new Size(5, 5);
@@ -225,45 +225,5 @@ internal partial class HoleEditorForm : Eto.Forms.Form
             tableLayout.Rows.Add(null);
             base.Content = tableLayout;
         }
-
-        internal ProfileToolpathPanel data;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox1;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox2;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox3;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox4;
-
-        internal Eto.Forms.CheckBox checkBox1;
-
-        internal Eto.Forms.NumericMaskedTextBox<double> numberBox5;
-
-        internal Eto.Forms.NumericMaskedTextBox<double> numberBox6;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox7;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox8;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox9;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox10;
-
-        internal Eto.Forms.CheckBox checkBox2;
-
-        internal Eto.Forms.NumericMaskedTextBox<double> numberBox11;
-
-        internal Eto.Forms.NumericMaskedTextBox<double> numberBox12;
-
-        internal Eto.Forms.MaskedTextBox<double> numberBox13;
-
-        internal Eto.Forms.ImageView imageView2;
-
-        internal Eto.Forms.ImageView imageView1;
-
-        internal Eto.Forms.ImageView imageView3;
-
-        internal Eto.Forms.ImageView imageView4;
     }
 }

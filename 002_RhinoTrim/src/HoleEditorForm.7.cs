@@ -5,7 +5,7 @@ using RhinoTrim.Models;
 
 internal partial class HoleEditorForm : Form
 {
-    internal partial class CurveOptionsPanel : EditorDialogBase
+    internal partial class CurveOptionsPanel : ScrollableSection
     {
         internal CurveOptionsPanel(ToolpathHoleForm v) : base("7253656d-4c76-4cd4-8da2-c0dc7cea4530", "Drill/Tap")
         {

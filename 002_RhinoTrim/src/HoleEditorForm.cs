@@ -2,6 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using RhinoTrim.Models;
 using System;
+using Tool = RhinoTrim.Models.Tool;
 
 internal partial class HoleEditorForm : Form
 {
@@ -14,6 +15,8 @@ internal partial class HoleEditorForm : Form
   private Button closeButton;
 
   protected ItemListPanel sections;
+  // Each page adds its sections here; the constructor calls it once the section list exists.
+  protected virtual void FillPanel() { }
   internal void SelectSection(int index)
   {
     // Negative indices, such as -1 for "no selection", leave the selection unchanged.
@@ -126,7 +129,7 @@ internal partial class HoleEditorForm : Form
       // not used by this binding.
       toolComboBox.SelectedValueBinding.BindDataContext(
         Binding.Property((ToolpathForm vm) => vm.ToolId).Convert<object>(
-          id => RhinoTrimDocument.Tools.GetTool(id),
+          id => RhinoTrimDocument.Tools.FindTool(id),
           value => value != null ? (value as Tool).Id : Guid.Empty),
         DualBindingMode.OneWay);
       toolComboBox.SelectedValue = toolModel.Tool;

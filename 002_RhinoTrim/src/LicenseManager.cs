@@ -313,7 +313,7 @@ internal static class LicenseManager
             return;
         if (!RhinoTrim.RhinoTrim.ReleaseLicenseOnShutdown && RhinoTrim.RhinoTrim.LastUsedLicenseKey != null)
             return;
-        plugIn.Settings.DeleteItem("LicenseKey");
+        plugIn.Settings.DeleteItem("SupportPlanKey");
         plugIn.SaveSettings();
         dynamic response = JsonConvert.DeserializeObject(WebRequests.FetchTextAsync(DeactivationUrl(RhinoTrimDocument.License.LicenseKey)).Result);
         if (response == null || (bool)(response.ReleaseLicense ?? false))

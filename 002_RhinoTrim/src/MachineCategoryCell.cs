@@ -23,7 +23,7 @@ internal class MachineCategoryCell : ChildItemStore
     private MachineEditor MachineBeingEdited;
     private List<MachineCell> MySelectedMachines;
 
-    internal MachineCategoryCell() : base(rzlType.Machine, RhinoTrimDocument.Instance)
+    internal MachineCategoryCell() : base(1, RhinoTrimDocument.Instance)
     {
     }
 
@@ -155,7 +155,7 @@ internal class MachineCategoryCell : ChildItemStore
         foreach (MachineCell machineCell in items.Cast<MachineCell>())
         {
             // Only machines that the toolpaths report as unused are removed.
-            if (!RhinoTrimDocument.Toolpaths.IsUnused(machineCell.machine, true))
+            if (!RhinoTrimDocument.Toolpaths.ClearMachineReferences(machineCell.machine, true))
             {
                 continue;
             }
@@ -190,7 +190,7 @@ internal class MachineCategoryCell : ChildItemStore
             OnPropertyChanged(text.G3b);
             OnPropertyChanged(text.G3d);
 
-            RhinoTrimDocument.Toolpaths.RefreshGrids();
+            RhinoTrimDocument.Toolpaths.RefreshMachines();
             Expanded = true;
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
@@ -238,7 +238,7 @@ internal class MachineCategoryCell : ChildItemStore
         items.Add(frameRoutineItem);
         OnPropertyChanged(text.G3c);
 
-        RhinoTrimDocument.Toolpaths.RefreshGrids();
+        RhinoTrimDocument.Toolpaths.RefreshMachines();
         Expanded = true;
         RhinoTrimPanel.Instance?.RefreshItem(this);
     }
@@ -308,14 +308,14 @@ internal class MachineCategoryCell : ChildItemStore
             {
                 // Selected machines that are still used by toolpaths are skipped without any
                 // message.
-                if (RhinoTrimDocument.Toolpaths.IsUnused(machineCell.machine, true))
+                if (RhinoTrimDocument.Toolpaths.ClearMachineReferences(machineCell.machine, true))
                 {
                     items.Remove(machineCell);
                 }
             }
             OnPropertyChanged(text.G4B);
 
-            RhinoTrimDocument.Toolpaths.RefreshGrids();
+            RhinoTrimDocument.Toolpaths.RefreshMachines();
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
     }
@@ -329,10 +329,10 @@ internal class MachineCategoryCell : ChildItemStore
             {
                 // Each copy is a clone, so editing a duplicate leaves the source machine
                 // unchanged.
-                items.Add(new MachineCell(machineCell.machine.Clone()));
+                items.Add(new MachineCell(machineCell.machine.Duplicate()));
             }
 
-            RhinoTrimDocument.Toolpaths.RefreshGrids();
+            RhinoTrimDocument.Toolpaths.RefreshMachines();
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
     }

@@ -65,7 +65,7 @@ internal class MachineEditor : PropertyNotifier {
         Session = machineRecord; // this will be updated if we click save
         // Edits go to a clone, so the session's machine stays untouched until Save assigns the
         // clone back; cancelling simply drops the clone.
-        EditedMachine = Session.machine.Clone(); // this is the one we will change
+        EditedMachine = Session.machine.Duplicate(); // this is the one we will change
         // The clone's Id is set from the original so that the edited copy replaces the same
         // machine when saved.
         EditedMachine.Id = Session.machine.Id;
@@ -158,7 +158,7 @@ internal class MachineEditor : PropertyNotifier {
         ForceClose = false;
         // The window position is stored so the next editor opens in the same place.
         RhinoTrimDocument.Instance.MachineFormLocation = new WindowLocation(Form.Location);
-        RhinoTrimDocument.Machines.CheckAssignedMachines();
+        RhinoTrimDocument.Machines.LogStatus();
         // Form is already used without a null check on the line above, so this conditional access
         // gives no protection when Form is null.
         Form?.Unbind();
@@ -187,7 +187,7 @@ internal class MachineEditor : PropertyNotifier {
         if (editsInvalidateToolpaths(Session.machine)) {
             // The session's current machine is passed, not the edited one; if regeneration returns
             // false the save is abandoned and the edits stay unsaved.
-            if (!RhinoTrimDocument.Toolpaths.RegenerateToolpaths(Session.machine, false)) return;
+            if (!RhinoTrimDocument.Toolpaths.ClearMachineReferences(Session.machine, false)) return;
         }
 
         var newMachine = EditedMachine;
@@ -202,7 +202,7 @@ internal class MachineEditor : PropertyNotifier {
         // After this the session holds the edited instance itself, so later edits in this editor
         // act on the saved machine object.
         Session.machine = EditedMachine;
-        RhinoTrimDocument.Toolpaths.Save();
+        RhinoTrimDocument.Toolpaths.RefreshMachines();
 
         HasUnsavedChanges = false;
         OnPropertyChanged(nameof(IsSaveButtonEnabled));

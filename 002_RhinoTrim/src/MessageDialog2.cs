@@ -87,9 +87,8 @@ internal class MessageDialog2 : Dialog
                 GeometryBase[] traceForDraw = exception.GeometryItems;
                 foreach (GeometryBase geometryBase in traceForDraw)
                 {
-                    // makeNaNBox is false, so geometry with no valid box adds an empty box rather
-                    // than a NaN one.
-                    cbbea.IncludeBoundingBox(geometryBase.GetBoundingBox(makeNaNBox: false));
+                    // A quick box is enough for the view extents.
+                    cbbea.IncludeBoundingBox(geometryBase.GetBoundingBox(accurate: false));
                 }
             }
         }

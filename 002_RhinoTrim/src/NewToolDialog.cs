@@ -2,6 +2,7 @@ using System;
 using Eto.Drawing;
 using Eto.Forms;
 using RhinoTrim.Models;
+using Tool = RhinoTrim.Models.Tool;
 using Rhino.UI;
 
 /// <summary>

@@ -20,12 +20,12 @@ internal class OffsetCurvePage : HoleEditorForm {
     /// moves the sections.
     /// </summary>
     protected override void FillPanel() {
-        sections.Add(new ToolSelectorPanel(ViewModel));
-        sections.Add(new DimensionPanel(ViewModel));
-        sections.Add(new SafetyGeometryPanel(ViewModel));
-        sections.Add(new LeadSettingsPanel(ViewModel));
-        sections.Add(new OffsetSettingsPanel(ViewModel));
-        sections.Add(new CurveTreePanel(ViewModel));
+        sections.AddItem(new ToolSelectorPanel(ViewModel));
+        sections.AddItem(new DimensionPanel(ViewModel));
+        sections.AddItem(new SafetyGeometryPanel(ViewModel));
+        sections.AddItem(new LeadSettingsPanel(ViewModel));
+        sections.AddItem(new OffsetSettingsPanel(ViewModel));
+        sections.AddItem(new CurveTreePanel(ViewModel));
     }
 
     /// <summary>
@@ -228,7 +228,7 @@ internal class OffsetCurvePage : HoleEditorForm {
         /// Forwards the help icon click to the view model.
         /// </summary>
         private void Help() {
-            viewModel.ShowHelp();
+            viewModel.ShowOffset();
         }
     }
 

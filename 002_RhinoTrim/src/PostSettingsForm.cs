@@ -175,8 +175,8 @@ internal class PostSettingsForm : PropertyNotifier
 
     /// <summary>
     /// This stores the window position in the document so the next form opens in the same place,
-    /// then lets Programs refresh its view of the form's state. It also clears _isClosing, so a
-    /// later close that was not started through CloseForm prompts again.
+    /// then tells Programs the form is gone, which enables New and Edit post-processor again. It
+    /// also clears _isClosing, so a later close that was not started through CloseForm prompts again.
     /// </summary>
     internal void SaveWindowLocation()
     {
@@ -186,7 +186,7 @@ internal class PostSettingsForm : PropertyNotifier
         // to the form being closed.
         RhinoTrimDocument.Instance.PostSettingsFormLocation = new WindowLocation(_window.Location);
 
-        RhinoTrimDocument.Programs.UpdatePostSettingsFormState();
+        RhinoTrimDocument.Programs.ClearPostProcessor();
     }
 
     /// <summary>
@@ -1586,17 +1586,13 @@ internal class PostSettingsForm : PropertyNotifier
             }
     }
 
-    /// <summary>
-    /// This is the same pattern as the other properties, but here the property and the settings
-    /// member share one name.
-    /// </summary>
     internal string PeckDrillCycleBlock { 
-           get => Settings.PeckDrillCycleBlock; 
+           get => Settings.CustomCodeFour; 
            set
             {
-                if (Settings.PeckDrillCycleBlock != value)
+                if (Settings.CustomCodeFour != value)
                 {
-                    Settings.PeckDrillCycleBlock = value;
+                    Settings.CustomCodeFour = value;
                     OnPropertyChanged();
                     SetDirty();
                 }

@@ -13,7 +13,7 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using RhinoTrim.Models;
 
-internal class ProfileToolpathPanel : ToolpathForm
+internal abstract class ProfileToolpathPanel : ToolpathForm
 {
     private SelectionPreviewConduit previewConduit;
     private CurveTreeStore curvesRootNode;
@@ -21,6 +21,10 @@ internal class ProfileToolpathPanel : ToolpathForm
     protected CurveTreeItem selectedCurveNode;
     protected CurveTreeItem[] selectedCurveNodes;
     private int curvesTreeRowHeight = 22;
+    // Title and icon name of the curves section (HoleEditorForm.CurveTreePanel); like the resource
+    // holders, each reads as its own name.
+    internal static string ToolTitle => nameof(ToolTitle);
+    internal static string DialogInstructions => nameof(DialogInstructions);
 
     protected ProfileToolpath toolpath { get => CurrentToolpath as ProfileToolpath; set => CurrentToolpath = value; }
     internal SelectionPreviewConduit CurvePreviewConduit { get => previewConduit; set => previewConduit = value; }
@@ -852,6 +856,24 @@ internal class ProfileToolpathPanel : ToolpathForm
             }
         }
     }
+
+    /// <summary>
+    /// The bar above the curve tree, the bar beside it and the tree's context menu. Each profile
+    /// kind returns the bars and menus of its own page for the current selection kind.
+    /// </summary>
+    internal abstract Panel ItemButtonBarContent { get; }
+    internal abstract Panel TreeButtonBarContent { get; }
+    internal abstract ContextMenu ContextMenu { get; }
+
+    /// <summary>
+    /// The curve tree's selection handler. The item bar and the context menu follow the selection
+    /// kind, so their bindings read them again.
+    /// </summary>
+    internal void OnCurvesSelectionChanged(object sender, EventArgs e)
+    {
+        OnPropertyChanged(nameof(ItemButtonBarContent));
+        OnPropertyChanged(nameof(ContextMenu));
+    }
     #endregion
 
     #region Model
@@ -945,6 +967,15 @@ internal class ProfileToolpathPanel : ToolpathForm
             }
             return false;
         }
+    }
+    /// <summary>
+    /// Only three-axis and disc curves hold an orientation; Vector3d.Unset means none is set.
+    /// </summary>
+    internal bool IsClearAllCurveOrientationsEnabled
+    {
+        get => CurvesRootNode != null && CurvesRootNode.nodes.Any(X =>
+            (X.ProfileCurve is ThreeAxisProfileCurve h && h.Orientation != Vector3d.Unset) ||
+            (X.ProfileCurve is DiscProfileCurve H && H.Orientation != Vector3d.Unset));
     }
 
     internal bool IsRemoveCurvesEnabled { get => selectedCurveNodes != null && selectedCurveNodes.Length > 0; }
@@ -1056,7 +1087,7 @@ internal class ProfileToolpathPanel : ToolpathForm
         if (SelectedCurveNode is CurveNode node)
         {
             node.Reverse(SpecifyCurveSide, SpecifyClosedCurveSide);
-            HoleEditorForm.CurveTreePanel.RefreshNode(node);
+            HoleEditorForm.CurveTreePanel.ReloadChild(node);
             MarkDirty();
             RhinoDoc.ActiveDoc?.Views.Redraw();
         }
@@ -1173,6 +1204,40 @@ internal class ProfileToolpathPanel : ToolpathForm
         }
     }
 
+    /// <summary>
+    /// Shows every curve moved by AxialOffset along the frame Z axis, with an arrow along that
+    /// axis at the first curve's start, until the prompt is answered with Enter or Esc.
+    /// </summary>
+    internal void ShowOffset()
+    {
+        var frame = RFrame;
+        var axis = frame.ZDirection;
+        var preview = new OrientationPreviewConduit();
+        preview.geometry = toolpath.Curves.Select(X =>
+        {
+            var curve = X.Curve.DuplicateCurve();
+            curve.Translate(AxialOffset * axis);
+            return (GeometryBase)curve;
+        }).ToArray();
+        preview.origin = toolpath.Curves.Count > 0 ? toolpath.Curves[0].StartPoint : frame.Origin;
+        preview.direction = axis;
+
+        SuspendForm();
+        CurvePreviewConduit.Enabled = false;
+        preview.Enabled = true;
+        RhinoDoc.ActiveDoc?.Views.Redraw();
+
+        var getOption = new GetOption();
+        getOption.SetCommandPrompt("Axial offset preview, press Enter to return");
+        getOption.AcceptNothing(true);
+        getOption.Get();
+
+        preview.Enabled = false;
+        CurvePreviewConduit.Enabled = true;
+        ResumeForm();
+        RhinoDoc.ActiveDoc?.Views.Redraw();
+    }
+
     internal void PickToolOrientation()
     {
         // This only runs for a single selected curve node. It assumes Machine is a
@@ -1184,7 +1249,7 @@ internal class ProfileToolpathPanel : ToolpathForm
         var profileCurve = node.ProfileCurve;
 
         var curveStart = profileCurve.StartPoint;
-        var axis = RFrame.ZAxis;
+        var axis = RFrame.ZDirection;
         var origin = curveStart;
 
         // The probe point is offset sideways from the curve start by tool offset radius plus
@@ -1196,7 +1261,7 @@ internal class ProfileToolpathPanel : ToolpathForm
             var curve = profileCurve.Curve.DuplicateCurve();
             if (!profileCurve.Direction) curve.Reverse();
             curve.ClosestPoint(curveStart, out var curveT);
-            var toolOffset = CurveGeometryHelpers.CrossOnSide(curve.TangentAt(curveT), axis, profileCurve.Side, Tool.GetOffsetRadius() + Thickness);
+            var toolOffset = CurveGeometryHelpers.CrossOnSide(curve.TangentAt(curveT), axis, profileCurve.Side, Tool.ToolRadius() + Thickness);
             origin += toolOffset;
         }
         // Axial offset and tool tip offset both shift the probe point along the frame Z axis. The
@@ -1205,7 +1270,7 @@ internal class ProfileToolpathPanel : ToolpathForm
 
         if (Tool != null)
         {
-            origin += Tool.GetTipOffset() * axis;
+            origin += Tool.GetTotalLength() * axis;
         }
 
         var solutions = machine.GetSolutions(new ToolAxis { Point = origin, Axis = axis, Orientation = Vector3d.Unset });
@@ -1351,6 +1416,21 @@ internal class ProfileToolpathPanel : ToolpathForm
     }
 
     /// <summary>
+    /// Writes Vector3d.Unset, the same value as the ZAxisOnly option, onto every curve.
+    /// </summary>
+    internal void ClearAllCurveOrientations()
+    {
+        foreach (var node in CurvesRootNode.nodes)
+        {
+            node.SetOrientation(Vector3d.Unset);
+        }
+        MarkDirty();
+        OnPropertyChanged(nameof(IsClearAllCurveOrientationsEnabled));
+        HoleEditorForm.CurveTreePanel.RefreshTree();
+        RhinoDoc.ActiveDoc?.Views.Redraw();
+    }
+
+    /// <summary>
     /// This assumes a non-null selection, which callers gate through IsRemoveCurvesEnabled.
     /// </summary>
     internal void RemoveSelectedCurves()
@@ -1450,7 +1530,7 @@ internal class ProfileToolpathPanel : ToolpathForm
         /// </summary>
         internal void SetClosedSideOfAll(ClosedCurveSide side)
         {
-            var axis = ownerPanel.RFrame.ZAxis;
+            var axis = ownerPanel.RFrame.ZDirection;
             foreach (var h in nodes.Where(X => X.IsClosed))
             {
                 h.SetClosedSide(side, axis);
@@ -1769,7 +1849,7 @@ internal class ProfileToolpathPanel : ToolpathForm
         #region Methods
         internal void SetSide(CurveSide side)
         {
-            ProfileCurve.UpdateSide(side);
+            ProfileCurve.SetDirectionTo(side);
         }
 
         internal void SetClosedSide(ClosedCurveSide side, Vector3d axis)
@@ -2015,7 +2095,7 @@ internal class ProfileToolpathPanel : ToolpathForm
             {
                 if (item is CurveNode node)
                 {
-                    node.ProfileCurve.Draw(e.Display, owner.DriveCenterOfTool, owner.RFrame.ZAxis);
+                    node.ProfileCurve.Draw(e.Display, owner.DriveCenterOfTool, owner.RFrame.ZDirection);
                 }
                 else if (item is FiveAxisProfileViewModel.ToolAxisNode axisNode)
                 {

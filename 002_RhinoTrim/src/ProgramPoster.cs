@@ -153,11 +153,11 @@ internal static class ProgramPoster
                 // This is the first toolset, activate it immediately
                 fingle.Append(post.MachineEnable());
             }
-            else if (activeProgram.Toolpaths[i - 1].CuttingTool.ToolNumber != toolpath.CuttingTool.ToolNumber)
+            else if (activeProgram.Toolpaths[i - 1].CuttingTool.Number != toolpath.CuttingTool.Number)
             {
                 // This toolpath specifies a different tool from the previous one,
                 // so change the tool
-                fingle.Append(post.MachineTool(toolpath.CuttingTool.ToolNumber));
+                fingle.Append(post.MachineTool(toolpath.CuttingTool.Number));
             }
 
             // This will switch tool offsets, if necessary
@@ -803,7 +803,7 @@ internal static class ProgramPoster
                 {
                     foreach (var wayPoint in move.Points)
                     {
-                        var mPoint = machine.MachineSolution(wayPoint.Point);
+                        var mPoint = machine.TransformFromSolution(wayPoint.Point);
                         // Points the machine cannot resolve come back Unset and are skipped, so
                         // they never raise a range error.
                         if (mPoint == Point3d.Unset)
@@ -824,7 +824,7 @@ internal static class ProgramPoster
                 {
                     foreach (var mPoint in from q in move.Points select q.Solution)
                     {
-                        var pp = machine.MachineSolution(mPoint);
+                        var pp = machine.TransformFromSolution(mPoint);
                         if (pp == Point3d.Unset)
                             continue;
 

@@ -44,9 +44,10 @@ internal class ProgramWindowPresenter : PropertyNotifier
     internal void CloseForm() => editor?.Close();
     internal void SaveFormLocation()
     {
-        // Only the window position is kept, and it is saved right away with the programs.
+        // Only the window position is kept; then the program list ends its edit session, which
+        // enables the program buttons again.
         RhinoTrimDocument.Instance.ProgramFormLocation = new RhinoTrim.Models.WindowLocation(editor.Location);
-        RhinoTrimDocument.Programs.Save();
+        RhinoTrimDocument.Programs.ClearEditSession();
     }
     internal void ExportProgram()
     {
@@ -56,11 +57,11 @@ internal class ProgramWindowPresenter : PropertyNotifier
         string extension = RhinoTrim.RhinoTrim.DefaultProgramExtension;
         try
         {
-            // Pro licenses only see the generated code in a viewer; every other license type goes
-            // through the save dialog and writes a file.
+            // Evaluation licenses only see the generated code in a viewer; every other license
+            // type goes through the save dialog and writes a file.
             switch (RhinoTrimDocument.License.LicenseType)
             {
-                case LicenseManager.LicenseType.pro:
+                case LicenseManager.LicenseType.Evaluation:
                     new TextViewerDialog(ProgramPoster.GenerateProgram(Cell.ProgramModel)).Show();
                     break;
                 default:
@@ -139,7 +140,7 @@ internal class ProgramWindowPresenter : PropertyNotifier
 
         // The origin changes only on a successful pick; on cancel or failure it keeps its old
         // value, and the form is shown again either way.
-        if (Rhino.Input.RhinoGet.GetPoint(StringTable.Get(38354), allowUndo: true, out Rhino.Geometry.Point3d origin) == Rhino.Commands.Result.Success)
+        if (Rhino.Input.RhinoGet.GetPoint(StringTable.Get(38354), acceptNothing: true, out Rhino.Geometry.Point3d origin) == Rhino.Commands.Result.Success)
             PostOrigin = origin;
 
         ShowForm();

@@ -293,14 +293,14 @@ internal partial class HoleEditorForm : Form
         internal static RFrameDialog Instance24;
 
         /// <summary>
-        /// A new list from RFrames.akw() replaces the combo's data store. It is rebuilt in full,
+        /// A new list from RFrames.GetFrames() replaces the combo's data store. It is rebuilt in full,
         /// not updated item by item.
         /// </summary>
         internal static void RefreshRFrames()
         {
             if (Instance24 != null)
             {
-                Instance24.RFrameComboBox.DataStore = RhinoTrimDocument.RFrames.akw();
+                Instance24.RFrameComboBox.DataStore = RhinoTrimDocument.RFrames.GetFrames();
             }
         }
 

@@ -10,7 +10,7 @@ partial class SettingsForm: Form
 		/// Page for PostSettingsForm's line-number options. Every control binds to the object
 		/// passed in, and the page edits it in place.
 		/// </summary>
-		internal GridPage(PostSettingsForm @as): base("Line Numbers")
+		internal GridPage(PostSettingsForm @as): base("Line Numbers", null)
 		{
 			// All BindDataContext calls below resolve against this object, so they read and write
 			// the PostSettingsForm passed to the constructor.
@@ -99,7 +99,7 @@ partial class SettingsForm: Form
 		/// In Eto a single &amp; marks a mnemonic, so "&amp;&amp;" is needed to show one "&amp;" in
 		/// the page title.
 		/// </summary>
-		internal ProgramTextPage(PostSettingsForm @as): base("Start && End GCode")
+		internal ProgramTextPage(PostSettingsForm @as): base("Start && End GCode", null)
 		{
 			this.DataContext = @as;
 			// Spell checking is off because the contents are G-code, not prose. Width and height
@@ -144,7 +144,7 @@ partial class SettingsForm: Form
 	#region form to edit tool load gcode
 	class ToolListPage: ScrollableSection
 	{
-		internal ToolListPage(PostSettingsForm @as): base("Tools")
+		internal ToolListPage(PostSettingsForm @as): base("Tools", null)
 		{
 			loadFirstToolArea = new TextArea
 			      {

@@ -46,8 +46,8 @@ internal partial class SettingsForm : Form
 
       // This check box drives SpindleOrientationTrailingZeroes, in the same way firstEnableCheck
       // drives SpindleTrailingZeroes.
-      dev = WidgetFactory.CreateCheckBox();
-      dev.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.SpindleOrientationTrailingZeroes);
+      orientSpindleTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
+      orientSpindleTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.SpindleOrientationTrailingZeroes);
 
       feedRateBlockBox = WidgetFactory.CreateWideTextBox();
       feedRateBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.FeedRateBlock);
@@ -97,7 +97,7 @@ internal partial class SettingsForm : Form
                         new TableRow(StringTable.gyy(65466), firstEnableCheck),
                         new TableRow(StringTable.gyy(64605), orientSpindleCodeBox),
                         new TableRow(StringTable.gyy(64619), orientSpindleDecimalPlacesBox),
-                        new TableRow(StringTable.gyy(64520), dev)
+                        new TableRow(StringTable.gyy(64520), orientSpindleTrailingZeroesCheck)
                       }
                     }
                   }),

@@ -134,7 +134,7 @@ internal class SimulationController : PropertyNotifier
 
     IsPanelEnabled = false;
     
-    RhinoTrimDocument.Toolpaths.CleanupUnusedUuids();
+    RhinoTrimDocument.Toolpaths.ClearPreview();
     
     RhinoDoc.ActiveDoc?.Views.Redraw();
   }
@@ -559,7 +559,7 @@ internal class SimulationController : PropertyNotifier
 
       var solution = SimulationPoint.MachineSolution;
 
-      return Machine?.Kinematics(solution) ?? Point3d.Unset;
+      return Machine?.TransformFromSolution(solution) ?? Point3d.Unset;
     }
   }
 
@@ -795,7 +795,7 @@ internal class SimulationController : PropertyNotifier
   }
 
   /// <summary>
-  /// Expects events ordered by CutIndex and then CutOffset. Moves to the first event after the
+  /// Expects events ordered by StartSegment and then StartParameter. Moves to the first event after the
   /// current point, comparing offsets within the same index. It wraps to the first event when none
   /// is ahead.
   /// </summary>
@@ -809,11 +809,11 @@ internal class SimulationController : PropertyNotifier
 
     foreach (var @event in relevantCollisionEvents)
     {
-      if (@event.CutIndex > CurrentIndex || (@event.CutIndex == CurrentIndex && @event.CutOffset > SimulationPoint.PointParam))
+      if (@event.StartSegment > CurrentIndex || (@event.StartSegment == CurrentIndex && @event.StartParameter > SimulationPoint.PointParam))
       {
-        seekIndex = @event.CutIndex;
-        seekPoint = @event.CutPoint;
-        seekOffset = @event.CutOffset;
+        seekIndex = @event.StartSegment;
+        seekPoint = @event.StartPoint;
+        seekOffset = @event.StartParameter;
 
         break;
       }
@@ -824,9 +824,9 @@ internal class SimulationController : PropertyNotifier
       // Throws if no visible event exists. Callers depend on IsSeekCollisionEnabled.
       var @event = relevantCollisionEvents[0];
 
-      seekIndex = @event.CutIndex;
-      seekPoint = @event.CutPoint;
-      seekOffset = @event.CutOffset;
+      seekIndex = @event.StartSegment;
+      seekPoint = @event.StartPoint;
+      seekOffset = @event.StartParameter;
     }
 
     _player.SeekWithPoint(seekIndex, seekPoint, seekOffset);
@@ -853,11 +853,11 @@ internal class SimulationController : PropertyNotifier
     {
       var @event = relevantCollisionEvents[i];
 
-      if (@event.CutIndex < CurrentIndex || (@event.CutIndex == CurrentIndex && @event.CutOffset < SimulationPoint.PointParam))
+      if (@event.StartSegment < CurrentIndex || (@event.StartSegment == CurrentIndex && @event.StartParameter < SimulationPoint.PointParam))
       {
-        seekIndex = @event.CutIndex;
-        seekPoint = @event.CutPoint;
-        seekOffset = @event.CutOffset;
+        seekIndex = @event.StartSegment;
+        seekPoint = @event.StartPoint;
+        seekOffset = @event.StartParameter;
 
         break;
       }
@@ -867,9 +867,9 @@ internal class SimulationController : PropertyNotifier
     {
       var @event = relevantCollisionEvents[relevantCollisionEvents.Count - 1];
 
-      seekIndex = @event.CutIndex;
-      seekPoint = @event.CutPoint;
-      seekOffset = @event.CutOffset;
+      seekIndex = @event.StartSegment;
+      seekPoint = @event.StartPoint;
+      seekOffset = @event.StartParameter;
     }
 
     _player.SeekWithPoint(seekIndex, seekPoint, seekOffset);

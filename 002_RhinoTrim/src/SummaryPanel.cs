@@ -16,11 +16,11 @@ internal class SummaryPanel : HoleEditorForm {
 	}
 
 	protected override void FillPanel() {
-		sections.btf(new ToolSelectorPanel(ViewModel));
-		sections.btf(new DimensionPanel(ViewModel));
-		sections.btf(new SafetyGeometryPanel(ViewModel));
-		sections.btf(new CurveOptionsPanel(ViewModel));
-		sections.btf(new HoleSettingsView(ViewModel));
+		sections.AddItem(new ToolSelectorPanel(ViewModel));
+		sections.AddItem(new DimensionPanel(ViewModel));
+		sections.AddItem(new SafetyGeometryPanel(ViewModel));
+		sections.AddItem(new CurveOptionsPanel(ViewModel));
+		sections.AddItem(new HoleSettingsView(ViewModel));
 	}
 
 	internal SummaryPanel(ToolpathHoleForm ViewModel) : base(ViewModel) {

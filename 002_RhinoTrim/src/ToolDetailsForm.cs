@@ -80,6 +80,52 @@ class ToolTreePanel : ScrollableSection
     TreeGridView RadialGrid;
     ToolEditor editor;
     private static int RowHeight = 24; // altura en píxeles para el dibujo de cada fila
+
+    /// <summary>
+    /// Lists the shank parts of the edited tool. Adding, removing, clearing and editing (double
+    /// click) go through the editor; a new selection is drawn highlighted in the preview.
+    /// </summary>
+    internal ToolTreePanel(ToolEditor toolEditor, Drawable preview) : base("Shank", null)
+    {
+        editor = toolEditor;
+        DataContext = editor;
+
+        addButton = WidgetFactory.IconButton.CreateIconButtonOne("Add shank part", editor.AddShankComponent, 24);
+        removeButton = WidgetFactory.IconButton.CreateIconButtonTwo("Remove shank part", editor.RemoveSelectedShank, 24);
+        clearButton = WidgetFactory.IconButton.CreateIconButtonTwo("Remove all shank parts", editor.ClearShank, 24);
+        clearButton.Enabled = editor.IsClearShankButtonEnabled;
+
+        RadialGrid = new TreeGridView
+        {
+            ShowHeader = false,
+            RowHeight = RowHeight,
+            Size = new Size(250, 300),
+            DataStore = editor.Shank
+        };
+        RadialGrid.Columns.Add(new GridColumn
+        {
+            AutoSize = true,
+            DataCell = new CustomCell { CreateCell = args => (args.Item as ToolEditor.ComponentNode)?.CreateCell(args) }
+        });
+        RadialGrid.SelectedItemChanged += (s, e) =>
+        {
+            editor.SelectedShankComponent = RadialGrid.SelectedItem;
+            preview.Invalidate();
+        };
+        RadialGrid.CellDoubleClick += (s, e) => editor.EditSelectedShank();
+
+        Content = new TableLayout
+        {
+            Padding = 5,
+            Spacing = new Size(5, 5),
+            Rows =
+            {
+                new StackLayout { Orientation = Orientation.Horizontal, Spacing = 5, Items = { addButton, removeButton, clearButton } },
+                new TableRow(RadialGrid) { ScaleHeight = true }
+            }
+        };
+    }
+
     /// <summary>
     /// On hide the selection is cleared before the reload, so a hidden panel keeps no selected row.
     /// </summary>
@@ -93,5 +139,7 @@ class ToolTreePanel : ScrollableSection
     {
         // Safe to call before the grid exists, since the null check skips the reload.
         RadialGrid?.ReloadData();
+        if (clearButton != null)
+            clearButton.Enabled = editor.IsClearShankButtonEnabled;
     }
 }

@@ -12,6 +12,7 @@ using Rhino.Input;
 using Rhino.UI;
 using RhinoTrim.Models;
 using RhinoTrim.UI.Panels;
+using Tool = RhinoTrim.Models.Tool;
 
 /// <summary>
 /// Base class for every tool editor.
@@ -172,7 +173,7 @@ internal abstract class ToolEditor : PropertyNotifier
             if(invalidateToolpaths)
             {
                 // ask about updating the toolpaths
-                bool update = RhinoTrimDocument.Toolpaths.ShowUpdateToolpathsFromToolChange(changes, false);
+                bool update = RhinoTrimDocument.Toolpaths.ClearToolReferences(changes, false);
 
                 // Declining leaves the record untouched, and SaveEnabled stays set so the edits
                 // can still be saved.
@@ -187,7 +188,7 @@ internal abstract class ToolEditor : PropertyNotifier
             // From here on the record holds this same object, so further edits in this editor act
             // on it directly.
             ToolRecord.Tool = Tool;
-            RhinoTrimDocument.Toolpaths.RefreshToolpathList();
+            RhinoTrimDocument.Toolpaths.RefreshTools();
         }
         else
         {
@@ -221,7 +222,7 @@ internal abstract class ToolEditor : PropertyNotifier
         // Reset so that the next close of the form goes through the prompts again.
         CloseConfirmed = false;
 
-        RhinoTrimDocument.Tools.ToolsPanelOpens();
+        RhinoTrimDocument.Tools.RemoveEditedTool();
 
         // The position is read before Unbind, while the window is still available.
         RhinoTrimDocument.Instance.ToolFormWindowLocation = new WindowLocation(Window.Location);
@@ -277,7 +278,7 @@ internal abstract class ToolEditor : PropertyNotifier
         double holderLength = Tool.GetTotalLength();
         // Starts from the cutting diameter (twice the radius), so the view is at least as wide as
         // the cutter even with no shank or holder parts.
-        double shankRadius  = 2 * Tool.Radius();
+        double shankRadius  = 2 * Tool.ToolRadius();
         foreach(var sna in Shank.Nodes)
         {
             double partLength = sna.Component.GetMaxZ();

@@ -145,7 +145,7 @@ internal class ToolGroup : ChildItemStore
         var unused = new List<ToolItem>();
         foreach (ToolItem item in this.items.Cast<ToolItem>())
         {
-            if (!RhinoTrimDocument.Toolpaths.aew(item.Tool, true))
+            if (!RhinoTrimDocument.Toolpaths.ClearToolReferences(item.Tool, true))
                 continue;
 
             unused.Add(item);
@@ -181,7 +181,7 @@ internal class ToolGroup : ChildItemStore
             OnPropertyChanged(StringTable.gyy(44759));
             OnPropertyChanged(StringTable.gyy(44771));
 
-            RhinoTrimDocument.Toolpaths.aet();
+            RhinoTrimDocument.Toolpaths.RefreshTools();
             Expanded = true;
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
@@ -224,7 +224,7 @@ internal class ToolGroup : ChildItemStore
         this.items.Add(toolItem);
         OnPropertyChanged(StringTable.gyy(44884));
 
-        RhinoTrimDocument.Toolpaths.aet();
+        RhinoTrimDocument.Toolpaths.RefreshTools();
 
         Expanded = true;
         RhinoTrimPanel.Instance?.RefreshItem(this);
@@ -271,14 +271,14 @@ internal class ToolGroup : ChildItemStore
             {
                 // A tool is removed only when this check passes for it; any other selected tools
                 // stay in the list.
-                if (RhinoTrimDocument.Toolpaths.aew(item.Tool, true))
+                if (RhinoTrimDocument.Toolpaths.ClearToolReferences(item.Tool, true))
                 {
                     this.items.Remove(item);
                 }
             }
 
             OnPropertyChanged(StringTable.gyy(45024));
-            RhinoTrimDocument.Toolpaths.aet();
+            RhinoTrimDocument.Toolpaths.RefreshTools();
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
     }
@@ -294,7 +294,7 @@ internal class ToolGroup : ChildItemStore
                 this.items.Add(new ToolItem(item.Tool.Clone()));
             }
 
-            RhinoTrimDocument.Toolpaths.aet();
+            RhinoTrimDocument.Toolpaths.RefreshTools();
             RhinoTrimPanel.Instance?.RefreshItem(this);
         }
     }

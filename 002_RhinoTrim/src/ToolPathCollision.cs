@@ -45,7 +45,7 @@ internal static class ToolPathCollision
                 tyc = player.GetPointAt(a);
                 Curve model_axis;
                 double subdiv;
-                if (txu.MovePoint.IsArc)
+                if (txu.MovePoint.IsArcMove)
                 {
                     model_axis = new ArcCurve(txu.MovePoint.Arc);
                     subdiv = arcStep;
@@ -131,7 +131,7 @@ internal static class ToolPathCollision
                 // only needs the start point of the curve.
                 b = player.GetPointAt(s + 1);
                 Curve c;
-                if (a.MovePoint.IsArc)
+                if (a.MovePoint.IsArcMove)
                 {
                     c = new ArcCurve(a.MovePoint.Arc);
                 }
@@ -531,7 +531,7 @@ internal static class ToolPathCollision
             ToolPathPoint position = currentPlayer.GetPointAt(section + 1);
             RunningToolAxisNormal = trimAxisPosition.ToolAxis;
             Curve curve;
-            if (trimAxisPosition.MovePoint.IsArc)
+            if (trimAxisPosition.MovePoint.IsArcMove)
             {
                 curve = new ArcCurve(trimAxisPosition.MovePoint.Arc);
             }
@@ -579,16 +579,16 @@ internal static class ToolPathCollision
         if (shankMeshes != null)
         {
             if (partMeshes != null && shankMeshes.HasClash(worker, partMeshes))
-                list.Add(ClashKind.ShankPart);
+                list.Add(ClashKind.ShankVsWorkpiece);
             if (machineMeshes != null && shankMeshes.HasClash(worker, machineMeshes))
-                list.Add(ClashKind.ShankMachine);
+                list.Add(ClashKind.ShankVsClamping);
         }
         if (cutterMeshes != null)
         {
             if (partMeshes != null && cutterMeshes.HasClash(worker, partMeshes))
-                list.Add(ClashKind.CutterPart);
+                list.Add(ClashKind.HolderVsWorkpiece);
             if (machineMeshes != null && cutterMeshes.HasClash(worker, machineMeshes))
-                list.Add(ClashKind.CutterMachine);
+                list.Add(ClashKind.HolderVsClamping);
         }
         // Head meshes only count when both head sets exist. Otherwise the three-axis meshes are
         // used, if present.
@@ -597,17 +597,17 @@ internal static class ToolPathCollision
             if (machineMeshes != null)
             {
                 if (headCollisionMeshes.HasClash(worker, machineMeshes) || headObstacleMeshes.HasClash(worker, machineMeshes))
-                    list.Add(ClashKind.HeadMachine);
+                    list.Add(ClashKind.MachineVsClamping);
             }
             if (partMeshes != null && (headCollisionMeshes.HasClash(worker, partMeshes) || headObstacleMeshes.HasClash(worker, partMeshes)))
-                list.Add(ClashKind.HeadPart);
+                list.Add(ClashKind.MachineVsWorkpiece);
         }
         else if (axisMeshes != null)
         {
             if (machineMeshes != null && axisMeshes.HasClash(worker, machineMeshes))
-                list.Add(ClashKind.HeadMachine);
+                list.Add(ClashKind.MachineVsClamping);
             if (partMeshes != null && axisMeshes.HasClash(worker, partMeshes))
-                list.Add(ClashKind.HeadPart);
+                list.Add(ClashKind.MachineVsWorkpiece);
 
         }
 

@@ -47,9 +47,9 @@ internal static class ToolpathBuilder
     {
         // Falls back to a frame built from the toolpath's start point and axis when no stored
         // frame matches.
-        RFrame rFrame = RhinoTrimDocument.RFrames.Find(drillingToolpath.EndId) ?? new RFrame(drillingToolpath.StartPoint, drillingToolpath.Axis);
-        Tool toolpathTool = RhinoTrimDocument.Tools.Find(drillingToolpath.StartId);
-        Machine toolpathMachine = RhinoTrimDocument.Machines.Find(drillingToolpath.ToolId);
+        RFrame rFrame = RhinoTrimDocument.RFrames.FindFrame(drillingToolpath.EndId) ?? new RFrame(drillingToolpath.StartPoint, drillingToolpath.Axis);
+        Tool toolpathTool = RhinoTrimDocument.Tools.FindTool(drillingToolpath.StartId);
+        Machine toolpathMachine = RhinoTrimDocument.Machines.FindMachine(drillingToolpath.ToolId);
         Initialize(drillingToolpath, rFrame, toolpathTool, toolpathMachine);
         // An empty list would make the holes[0] access and the final retract below fail.
         if (holes.Count == 0)
@@ -177,7 +177,7 @@ internal static class ToolpathBuilder
     {
         tool = toolpathTool.Clone();
         frame = rFrame.Duplicate();
-        machine = toolpathMachine?.Clone();
+        machine = toolpathMachine?.Duplicate();
         safety = drillingToolpath.SafetySettings;
         holeParameters = drillingToolpath.HoleSettings;
         drillTapParameters = drillingToolpath.DrillTapSettings;
@@ -191,7 +191,7 @@ internal static class ToolpathBuilder
             Hole hole = ApplyHoleSettings(drillingToolpath.Holes[i]);
             // When the diameter filter is on, holes narrower than the tool are dropped. For
             // example, a 6 mm tool (radius 3) skips a 5 mm hole (radius 2.5).
-            if (drillTapParameters.DiameterFilter && tool.GetRadius() > hole.diameter / 2.0)
+            if (drillTapParameters.DiameterFilter && tool.ToolRadius() > hole.diameter / 2.0)
             {
                 continue;
             }

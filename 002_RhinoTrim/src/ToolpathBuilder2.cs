@@ -32,7 +32,7 @@ internal static class ToolpathBuilder2 {
 	/// <summary>
 	/// Offset curves are split into pieces no longer than half the effective radius.
 	/// </summary>
-	private static double maxOffsetSegmentLength => tool.GetEffectiveRadius() / 2.0;
+	private static double maxOffsetSegmentLength => tool.ToolRadius() / 2.0;
 	/// <summary>
 	/// Angle in radians passed to SimplifyPath on cut moves.
 	/// </summary>
@@ -48,11 +48,11 @@ internal static class ToolpathBuilder2 {
 	/// result for the machine. Returns null only if no moves were made.
 	/// </summary>
 	internal static Move[] BuildToolpath(ProfileToolpath toolpath, out InputException[] fiveAxisErrors) {
-		var rframe = RhinoTrimDocument.RFrames.GetRFrame(toolpath.EndId);
+		var rframe = RhinoTrimDocument.RFrames.FindFrame(toolpath.EndId);
 		if (rframe == null) rframe = new RFrame(toolpath.StartPoint, toolpath.Axis);
 
-		var tool = RhinoTrimDocument.Tools.GetTool(toolpath.StartId);
-		var machine = RhinoTrimDocument.Machines.GetMachine(toolpath.ToolId);
+		var tool = RhinoTrimDocument.Tools.FindTool(toolpath.StartId);
+		var machine = RhinoTrimDocument.Machines.FindMachine(toolpath.ToolId);
 
 		SetRead(toolpath, rframe, tool, machine);
 
@@ -263,7 +263,7 @@ internal static class ToolpathBuilder2 {
 		int cutCount = multipleCutParameters.StepOverIncrement > 0 ? multipleCutParameters.StepOverCount + 1 : 1;
 		if (multipleCutParameters.StepOverFinish > 0) cutCount++;
 
-		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0.0 : tool.GetEffectiveRadius() + profileCut.Thickness;
+		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0.0 : tool.ToolRadius() + profileCut.Thickness;
 
 		PolyCurve[] initialCurves;
 
@@ -614,7 +614,7 @@ internal static class ToolpathBuilder2 {
 		int cutCount = multipleCutParameters.StepOverIncrement > 0 ? multipleCutParameters.StepOverCount + 1 : 1;
 		if (multipleCutParameters.StepOverFinish > 0) cutCount++;
 
-		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0.0 : tool.GetEffectiveRadius() + profileCut.Thickness;
+		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0.0 : tool.ToolRadius() + profileCut.Thickness;
 
 		PolyCurve[] initialCurves;
 
@@ -1134,7 +1134,7 @@ internal static class ToolpathBuilder2 {
 
 		crv = CurveGeometryHelpers.ToPolyCurve(crv);
 
-		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0 : tool.GetEffectiveRadius() + profileCut.Thickness;
+		var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0 : tool.ToolRadius() + profileCut.Thickness;
 		PolyCurve initialCurve;
 
 		if (offset > 0.0) {
@@ -1361,8 +1361,8 @@ internal static class ToolpathBuilder2 {
 				double currDist = crv.GetLength(new Interval(crv.Domain[0], paramOnCrv));
 				// A tab is removed over its length plus a tool radius on each side. Example:
 				// radius 3, tab 10 spans 16 each side, 32 in all.
-				var tRemoveTabStart = currDist - tool.GetEffectiveRadius() - tabParameters.TabLength / 2.0;
-				var tRemoveTabEnd = currDist + tool.GetEffectiveRadius() + tabParameters.TabLength / 2.0;
+				var tRemoveTabStart = currDist - tool.ToolRadius() - tabParameters.TabLength / 2.0;
+				var tRemoveTabEnd = currDist + tool.ToolRadius() + tabParameters.TabLength / 2.0;
 
 				if (tRemoveTabStart > 0.0 && tRemoveTabEnd < length &&
 					crv.LengthParameter(tRemoveTabStart, out double tOutputStart) &&
@@ -1449,7 +1449,7 @@ internal static class ToolpathBuilder2 {
 		/// <summary>
 		/// Offset distance for the five-axis path: cutter radius plus the stock left on the wall.
 		/// </summary>
-		private static double effectiveRadius => tool.GetEffectiveRadius() + profileCut.Thickness;
+		private static double effectiveRadius => tool.ToolRadius() + profileCut.Thickness;
 
 		/// <summary>
 		/// Largest angle in degrees between any two tool axes from start to end, wrapping past the
@@ -1658,7 +1658,7 @@ internal static class ToolpathBuilder2 {
 					var data = CornerPathBuilder.BuildCornerPath(
 						curve,
 						profileCurve.ToolAxes,
-						tool.GetEffectiveRadius(),
+						tool.ToolRadius(),
 						profileCurve.Side,
 						profileCut.Tolerance,
 						profileCut.AxialOffset,
@@ -2114,7 +2114,7 @@ internal static class ToolpathBuilder2 {
 					normalizedCrv.ChangeClosedCurveSeam(seamT);
 				}
 
-				var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0 : tool.GetEffectiveRadius() + profileCut.Thickness;
+				var offset = ToolpathBuilder2.profileCurve.DriveCenterOfTool ? 0 : tool.ToolRadius() + profileCut.Thickness;
 
 				if (offset > 0.0) {
 					var plane = new Plane(Point3d.Origin, rFrameVec);
@@ -2178,7 +2178,7 @@ internal static class ToolpathBuilder2 {
 			if (profileCurve.Tabs.Length > 0 && tabParameters.TabLength > 0.0 && tabParameters.TabHeight > 0.0) {
 				var poly = new Polyline(holdUpV);
 				var indexesExcludingTabs = new List<int[]>();
-				var tabRadius = tool.GetEffectiveRadius() + tabParameters.TabLength / 2.0;
+				var tabRadius = tool.ToolRadius() + tabParameters.TabLength / 2.0;
 
 				foreach (Point3d tab in profileCurve.Tabs) {
 					var currentIndex = poly.ClosestIndex(tab);

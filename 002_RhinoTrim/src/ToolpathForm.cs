@@ -253,7 +253,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 		IsClosing = false;
 
 		RhinoTrimDocument.Instance.ToolpathFormLocation = new WindowLocation(Form.Location);
-		RhinoTrimDocument.Toolpaths.aeo();
+		RhinoTrimDocument.Toolpaths.ResetActiveSession();
 
 		var activeDoc = Rhino.RhinoDoc.ActiveDoc;
 
@@ -279,7 +279,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 		OnPropertyChanged(StringTable.gyy(47615));
 		OnPropertyChanged(StringTable.gyy(47600));
 
-		RhinoTrimDocument.Toolpaths.aer(Host);
+		RhinoTrimDocument.Toolpaths.ClearPreviewFor(Host);
 		Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
 	}
 
@@ -353,7 +353,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 			CurrentToolpath = Host.Toolpath;
 			OnPropertyChanged(StringTable.gyy(48647));
 			OnPropertyChanged(StringTable.gyy(48664));
-			RhinoTrimDocument.Toolpaths.aes(Host);
+			RhinoTrimDocument.Toolpaths.ShowCell(Host);
 		}
 		else
 		{
@@ -851,7 +851,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 			{
 				return new RhinoTrim.Models.RFrame(Origin, ZAxis);
 			}
-			return RhinoTrimDocument.RFrames.akv(RFrameId);
+			return RhinoTrimDocument.RFrames.FindFrame(RFrameId);
 		}
 	}
 
@@ -884,7 +884,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 	{
 		get
 		{
-			return RhinoTrimDocument.Machines.aml(MachineId);
+			return RhinoTrimDocument.Machines.FindMachine(MachineId);
 		}
 	}
 
@@ -919,7 +919,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 	{
 		get
 		{
-			return RhinoTrimDocument.Tools.ajg(ToolId);
+			return RhinoTrimDocument.Tools.FindTool(ToolId);
 		}
 	}
 

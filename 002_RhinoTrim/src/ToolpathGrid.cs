@@ -404,10 +404,10 @@ internal class ToolpathGrid : ChildItemStore
             case ToolpathType.ThreeAxisProfile:
             case ToolpathType.DiscProfile:
             case ToolpathType.ThreeAxisDrilling:
-                return RhinoTrimDocument.License.HasThreeAxisLicense();
+                return RhinoTrimDocument.License.AllowsStandardFeatures();
             case ToolpathType.FiveAxisProfile:
             case ToolpathType.MultiAxisDrilling:
-                return RhinoTrimDocument.License.HasFiveAxisLicense();
+                return RhinoTrimDocument.License.AllowsProfessionalFeatures();
             default:
                 return true;
         }
@@ -566,19 +566,19 @@ internal class ToolpathGrid : ChildItemStore
         // References to items missing from this document are reset to empty. Generated output is
         // cleared too, since it was made with those items. StartId and ToolId are reset even when
         // already empty. EndId is left alone when empty, because an empty frame is accepted.
-        if (RhinoTrimDocument.Tools.GetToolByGuid(toolpath.StartId) == null)
+        if (RhinoTrimDocument.Tools.FindTool(toolpath.StartId) == null)
         {
             if (toolpath.HasPreview)
                 toolpath.Clear();
             toolpath.StartId = Guid.Empty;
         }
-        if (RhinoTrimDocument.RFrames.GetRFrame(toolpath.EndId) == null && toolpath.EndId != Guid.Empty)
+        if (RhinoTrimDocument.RFrames.FindFrame(toolpath.EndId) == null && toolpath.EndId != Guid.Empty)
         {
             if (toolpath.HasPreview)
                 toolpath.Clear();
             toolpath.EndId = Guid.Empty;
         }
-        if (RhinoTrimDocument.Machines.GetMachine(toolpath.ToolId) == null)
+        if (RhinoTrimDocument.Machines.FindMachine(toolpath.ToolId) == null)
         {
             if (toolpath.HasPreview)
                 toolpath.Clear();
@@ -891,8 +891,8 @@ internal class ToolpathGrid : ChildItemStore
         }
         else
         {
-            RhinoTrim.Models.Program content = new RhinoTrim.Models.Program(col.Name, programToolpathArray, RhinoTrimDocument.Machines.GetMachine(guid));
-            RhinoTrimDocument.Programs.Add(content);
+            RhinoTrim.Models.Program content = new RhinoTrim.Models.Program(col.Name, programToolpathArray, RhinoTrimDocument.Machines.FindMachine(guid));
+            RhinoTrimDocument.Programs.AddProgram(content);
         }
     }
 
@@ -980,11 +980,12 @@ internal class ToolpathGrid : ChildItemStore
                     }
                 }
             }
-            // Every cell is inserted at the same position, so a cell inserted later sits above the
-            // ones inserted before it. Level and Parent are reset because the cell may have come
+            // Every cell is inserted at the same position, going backwards, so the moved cells
+            // keep their tree order. Level and Parent are reset because the cell may have come
             // from inside a folder.
-            foreach (ToolpathCell item in allTokenList)
+            for (int index = allTokenList.Count - 1; index > -1; index--)
             {
+                ToolpathCell item = allTokenList[index];
                 item.Level = 2;
                 item.Parent = this;
                 this.items.Insert(position, (GridTreeItem)item);
@@ -1017,10 +1018,10 @@ internal class ToolpathGrid : ChildItemStore
                     }
                 }
             }
-            // Each cell is inserted at the same index, so a cell inserted later ends up before the
-            // earlier ones.
-            foreach (ToolpathCell at in movedCells)
-                parent.InsertCell(at, position, false);
+            // Each cell is inserted at the same index, going backwards, so the moved cells keep
+            // their tree order.
+            for (int index = movedCells.Count - 1; index > -1; index--)
+                parent.InsertCell(movedCells[index], position, false);
             RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
         }
     }

@@ -640,12 +640,12 @@ internal class ToolpathHoleForm : ToolpathForm
   /// </summary>
   internal int J
   {
-    get { return toolpath.PeckDrillSettings.J; }
+    get { return toolpath.PeckDrillSettings.PeckCount; }
     set
     {
-      if (toolpath.PeckDrillSettings.J != value)
+      if (toolpath.PeckDrillSettings.PeckCount != value)
       {
-        toolpath.PeckDrillSettings.J = value;
+        toolpath.PeckDrillSettings.PeckCount = value;
         OnPropertyChanged(StringTable.gyy(54021));
         MarkDirty();
       }
@@ -1032,7 +1032,7 @@ internal class ToolpathHoleForm : ToolpathForm
       // circle or arc diameter. For points, the hole keeps 0.
       double tmpDepth = UseSingleHoleDepth ? HoleDepth : 0;
       double tmpDiameter = UseSingleHoleDiameter ? HoleDiameter : 0;
-      Vector3d tmpAxis = UseSingleHoleAxis ? HoleAxis : RFrame.ggt;
+      Vector3d tmpAxis = UseSingleHoleAxis ? HoleAxis : RFrame.ZDirection;
       Hole tmp = new Hole();
       switch (option)
       {
@@ -1051,9 +1051,9 @@ internal class ToolpathHoleForm : ToolpathForm
               if (curve.TryGetCircle(out Circle circle))
               {
                 Vector3d axis = circle.Normal;
-                // The normal is flipped into the same half-space as RFrame.ggt, so the axis
+                // The normal is flipped into the same half-space as RFrame.ZDirection, so the axis
                 // direction does not depend on how the curve was drawn.
-                if (axis * RFrame.ggt < 0)
+                if (axis * RFrame.ZDirection < 0)
                   axis.Reverse();
                 axis.Unitize();
 
@@ -1070,7 +1070,7 @@ internal class ToolpathHoleForm : ToolpathForm
               else if (curve.TryGetArc(out Arc arc))
               {
                 Vector3d axis = arc.Plane.Normal;
-                if (axis * RFrame.ggt < 0)
+                if (axis * RFrame.ZDirection < 0)
                   axis.Reverse();
                 axis.Unitize();
 
@@ -1652,10 +1652,10 @@ internal class ToolpathHoleForm : ToolpathForm
     Point3d origin = item.HoleData.center;
     Vector3d toolAxis = UseSingleHoleAxis ? HoleAxis : item.HoleData.axis;
     Point3d toolPoint = origin;
-    // The tool point is moved along the tool axis by the value Tool.gvv(). Without a tool, the
+    // The tool point is moved along the tool axis by the value Tool.GetTotalLength(). Without a tool, the
     // hole center is used.
     if (Tool != null)
-      toolPoint = toolPoint + Tool.gvv() * toolAxis;
+      toolPoint = toolPoint + Tool.GetTotalLength() * toolAxis;
 
     // Orientation Unset asks the machine for its solutions without any fixed spindle orientation.
     // A null result means the hole is not reachable.

@@ -11,14 +11,14 @@ class ToolpathOptionsDialog : HoleEditorForm {
     /// all edit one shared state.
     /// </summary>
     protected override void FillPanel() {
-        this.sections.Add(new RFrameDialog(ViewModel));
-        this.sections.Add(new StatusSection(ViewModel));
-        this.sections.Add(new ToolSelectorPanel(ViewModel));
-        this.sections.Add(new DimensionPanel(ViewModel));
-        this.sections.Add(new SafetyGeometryPanel(ViewModel));
-        this.sections.Add(new LeadSettingsPanel(ViewModel));
-        this.sections.Add(new ToleranceSettingsPanel(ViewModel));
-        this.sections.Add(new CurveTreePanel(ViewModel));
+        this.sections.AddItem(new RFrameDialog(ViewModel));
+        this.sections.AddItem(new StatusSection(ViewModel));
+        this.sections.AddItem(new ToolSelectorPanel(ViewModel));
+        this.sections.AddItem(new DimensionPanel(ViewModel));
+        this.sections.AddItem(new SafetyGeometryPanel(ViewModel));
+        this.sections.AddItem(new LeadSettingsPanel(ViewModel));
+        this.sections.AddItem(new ToleranceSettingsPanel(ViewModel));
+        this.sections.AddItem(new CurveTreePanel(ViewModel));
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using System.Text;
 using Rhino;
 using RhinoTrim;
 using RhinoTrim.Models;
+using RhinoTrim.References;
 
 /// <summary>
 /// Modal picker whose result is the toolpath to add: a fresh instance of the chosen type, a
@@ -197,9 +198,9 @@ class ToolpathPickerDialog : Dialog<Toolpath>
         // References that no longer resolve in this document are cleared to Guid.Empty so the copy
         // holds no dangling ids. Each id is checked against a different collection: EndId against
         // RFrames, ToolId against Machines, StartId against Tools.
-        if (RhinoTrimDocument.RFrames.Find(newToolpath.EndId) == null) newToolpath.EndId = Guid.Empty;
-        if (RhinoTrimDocument.Machines.Find(newToolpath.ToolId) == null) newToolpath.ToolId = Guid.Empty;
-        if (RhinoTrimDocument.Tools.Find(newToolpath.StartId) == null) newToolpath.StartId = Guid.Empty;
+        if (RhinoTrimDocument.RFrames.FindFrame(newToolpath.EndId) == null) newToolpath.EndId = Guid.Empty;
+        if (RhinoTrimDocument.Machines.FindMachine(newToolpath.ToolId) == null) newToolpath.ToolId = Guid.Empty;
+        if (RhinoTrimDocument.Tools.FindTool(newToolpath.StartId) == null) newToolpath.StartId = Guid.Empty;
         Close(newToolpath);
     }
     private void Comms_Delete(object sender, EventArgs e)
@@ -218,9 +219,9 @@ class ToolpathPickerDialog : Dialog<Toolpath>
         if (!(grid.SelectedItem is Toolpath selected)) return;
         var newToolpath = selected.Duplicate(true, false);
 
-        if (RhinoTrimDocument.RFrames.Find(newToolpath.EndId) == null) newToolpath.EndId = Guid.Empty;
-        if (RhinoTrimDocument.Machines.Find(newToolpath.ToolId) == null) newToolpath.ToolId = Guid.Empty;
-        if (RhinoTrimDocument.Tools.Find(newToolpath.StartId) == null) newToolpath.StartId = Guid.Empty;
+        if (RhinoTrimDocument.RFrames.FindFrame(newToolpath.EndId) == null) newToolpath.EndId = Guid.Empty;
+        if (RhinoTrimDocument.Machines.FindMachine(newToolpath.ToolId) == null) newToolpath.ToolId = Guid.Empty;
+        if (RhinoTrimDocument.Tools.FindTool(newToolpath.StartId) == null) newToolpath.StartId = Guid.Empty;
         Close(newToolpath);
     }
     private void Comms_SelectionChange(object sender, EventArgs e)

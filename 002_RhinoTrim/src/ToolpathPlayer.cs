@@ -48,7 +48,7 @@ class ToolpathPlayer
 
     public List<GeometryBase> Geometries = new List<GeometryBase>();
     /// <summary>
-    /// Kept sorted by MoveNo through DetectCollisions. The early break in MoveForward, Advance and
+    /// Kept sorted by StartSegment through DetectCollisions. The early break in MoveForward, Advance and
     /// CollisionsAt depends on that order.
     /// </summary>
     public List<ClashSpan> Collisions = new List<ClashSpan>();
@@ -61,8 +61,8 @@ class ToolpathPlayer
     {
         Moves = toolpath.Moves;
         speeds = toolpath.SpeedProfile;
-        Tool = RhinoTrimDocument.Tools.Find(toolpath.StartId);
-        Machine = RhinoTrimDocument.Machines.Find(toolpath.ToolId);
+        Tool = RhinoTrimDocument.Tools.FindTool(toolpath.StartId);
+        Machine = RhinoTrimDocument.Machines.FindMachine(toolpath.ToolId);
 
         DrawGeometry = new MachineVisual(Tool, Machine);
 
@@ -245,7 +245,7 @@ class ToolpathPlayer
         }
 
         RhinoTrim.Models.MovePoint movepoint = currentMove[moveStep];
-        RhinoTrim.Models.MachineSolution solution = movepoint.Solution?.Make();
+        RhinoTrim.Models.MachineSolution solution = movepoint.Solution?.Duplicate();
         if (solution != null)
         {
             solution.Shift(point - movepoint.Point);
@@ -316,18 +316,18 @@ class ToolpathPlayer
         {
             foreach (ClashSpan collision in Collisions)
             {
-                // The list is sorted by MoveNo, so no later entry can start at or before the new
+                // The list is sorted by StartSegment, so no later entry can start at or before the new
                 // index.
-                if ((collision.MoveNo > currentIndex)) { break; }
+                if ((collision.StartSegment > currentIndex)) { break; }
 
                 // Stops at a clash only if it starts after the point the tool was at, and at or
                 // before the start of the new step (parameter <= 0). Clashes already passed do not
                 // stop it again.
-                if (collision.MoveNo >= CurrentPoint.Index && (collision.MoveNo > CurrentPoint.Index || collision.StepParameter > CurrentPoint.PointParam) && ((collision.MoveNo < currentIndex || (collision.MoveNo == currentIndex && collision.StepParameter <= 0.0D))) && !IsCollisionHidden(collision.CollisionType))
+                if (collision.StartSegment >= CurrentPoint.Index && (collision.StartSegment > CurrentPoint.Index || collision.StartParameter > CurrentPoint.PointParam) && ((collision.StartSegment < currentIndex || (collision.StartSegment == currentIndex && collision.StartParameter <= 0.0D))) && !IsCollisionHidden(collision.Kind))
                 {
                     // Walks back to the step where the clash begins, using the same rules as
                     // MoveBackward, so that the step counters and currentIndex stay in line.
-                    while (currentIndex != collision.MoveNo)
+                    while (currentIndex != collision.StartSegment)
                     {
                         if (moveStep == 0)
                         {
@@ -341,7 +341,7 @@ class ToolpathPlayer
                         }
                         currentIndex--;
                     }
-                    SetCurrentPointInStep(collision.Point, collision.StepParameter);
+                    SetCurrentPointInStep(collision.StartPoint, collision.StartParameter);
                     return true;
                 }
             }
@@ -547,11 +547,11 @@ class ToolpathPlayer
         {
             foreach (ClashSpan collision in Collisions)
             {
-                if ((collision.MoveNo > currentIndex)) { break; }
+                if ((collision.StartSegment > currentIndex)) { break; }
 
-                if (collision.MoveNo >= CurrentPoint.Index && (collision.MoveNo > CurrentPoint.Index || collision.StepParameter > CurrentPoint.PointParam) && ((collision.MoveNo < currentIndex || (collision.MoveNo == currentIndex && collision.StepParameter <= newparam))) && !IsCollisionHidden(collision.CollisionType))
+                if (collision.StartSegment >= CurrentPoint.Index && (collision.StartSegment > CurrentPoint.Index || collision.StartParameter > CurrentPoint.PointParam) && ((collision.StartSegment < currentIndex || (collision.StartSegment == currentIndex && collision.StartParameter <= newparam))) && !IsCollisionHidden(collision.Kind))
                 {
-                    while (currentIndex != collision.MoveNo)
+                    while (currentIndex != collision.StartSegment)
                     {
                         if (moveStep == 0)
                         {
@@ -565,7 +565,7 @@ class ToolpathPlayer
                         }
                         currentIndex--;
                     }
-                    SetCurrentPointInStep(collision.Point, collision.StepParameter);
+                    SetCurrentPointInStep(collision.StartPoint, collision.StartParameter);
                     return true;
                 }
             }
@@ -814,13 +814,13 @@ class ToolpathPlayer
         Collisions.AddRange(ret);
         Collisions.Sort(delegate (ClashSpan x, ClashSpan y)
         {
-            return x.MoveNo.CompareTo(y.MoveNo);
+            return x.StartSegment.CompareTo(y.StartSegment);
         });
     }
 
     /// <summary>
-    /// Returns the clashes whose span covers the given step and parameter. A span from MoveNo to
-    /// MoveNoTo uses its start parameter only on the first step and its end parameter only on the
+    /// Returns the clashes whose span covers the given step and parameter. A span from StartSegment to
+    /// EndSegment uses its start parameter only on the first step and its end parameter only on the
     /// last step. Steps in between always match.
     /// </summary>
     public List<ClashSpan> CollisionsAt(int moveNo, double stepParameter)
@@ -828,28 +828,28 @@ class ToolpathPlayer
         var collisions = new List<ClashSpan>();
         foreach (var collision in Collisions)
         {
-            // The list is sorted by MoveNo, so nothing after this point can start at or before
+            // The list is sorted by StartSegment, so nothing after this point can start at or before
             // moveNo.
-            if (collision.MoveNo > moveNo) { break; }
-            if (collision.MoveNoTo < moveNo) { continue; }
+            if (collision.StartSegment > moveNo) { break; }
+            if (collision.EndSegment < moveNo) { continue; }
 
-            if (collision.MoveNo == collision.MoveNoTo)
+            if (collision.StartSegment == collision.EndSegment)
             {
-                if (collision.StepParameter <= stepParameter && stepParameter <= collision.StepParameterTo)
+                if (collision.StartParameter <= stepParameter && stepParameter <= collision.EndParameter)
                 {
                     collisions.Add(collision);
                 }
             }
-            else if (collision.MoveNo == moveNo)
+            else if (collision.StartSegment == moveNo)
             {
-                if (collision.StepParameter <= stepParameter)
+                if (collision.StartParameter <= stepParameter)
                 {
                     collisions.Add(collision);
                 }
             }
-            else if (collision.MoveNoTo == moveNo)
+            else if (collision.EndSegment == moveNo)
             {
-                if (collision.StepParameterTo >= stepParameter)
+                if (collision.EndParameter >= stepParameter)
                 {
                     collisions.Add(collision);
                 }
@@ -1124,7 +1124,7 @@ class ToolpathPlayer
                 {
                     foreach (var collisionType in collisionTypes)
                     {
-                        if (collisionType == collision.CollisionType)
+                        if (collisionType == collision.Kind)
                         {
                             InCollision = true;
                             return;

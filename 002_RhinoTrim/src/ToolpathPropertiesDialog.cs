@@ -5,7 +5,6 @@ using Eto.Forms;
 using Eto.Drawing;
 
 using Rhino.Geometry;
-using RhinoCommon.Extensions;
 
 using RhinoTrim;
 using RhinoTrim.Models;
@@ -48,18 +47,18 @@ class ToolpathPropertiesDialog : Dialog<DialogResult>
         this.BindDataContext(c => c.Enabled, (ToolEditor.ComponentNode m) => m.IsDialogEnabled, DualBindingMode.OneWay);
 
         _name = WidgetFactory.CreateWideTextBox();
-        // The bindings are one-way, so typing in these fields never writes back to the node;
-        // changes reach the component only through the node's own actions or a file load.
-        _name.TextBinding.BindDataContext<ToolEditor.ComponentNode>(m => m.Text, DualBindingMode.OneWay);
+        // The bindings are two-way, so typing in these fields writes the name and sizes back to the
+        // node, and a pick or a file load shows up here.
+        _name.TextBinding.BindDataContext<ToolEditor.ComponentNode>(m => m.Text, DualBindingMode.TwoWay);
 
         _lowerRadius = WidgetFactory.CreateDecimalInput(true, false);
-        _lowerRadius.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.LowerDiameter, DualBindingMode.OneWay);
+        _lowerRadius.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.LowerDiameter, DualBindingMode.TwoWay);
 
         _upperRadius = WidgetFactory.CreateDecimalInput(true, false);
-        _upperRadius.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.UpperDiameter, DualBindingMode.OneWay);
+        _upperRadius.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.UpperDiameter, DualBindingMode.TwoWay);
 
         _length = WidgetFactory.CreateDecimalInput(true, false);
-        _length.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.Length, DualBindingMode.OneWay);
+        _length.ValueBinding.BindDataContext<ToolEditor.ComponentNode>(c => c.Length, DualBindingMode.TwoWay);
 
         _generateButton = WidgetFactory.CreateWideButton(Localization.GetString(StringId.ToolDialog_GenerateButton1));
         _generateButton.Click += Comms_GenerateButton;
@@ -199,7 +198,7 @@ class ToolpathPropertiesDialog : Dialog<DialogResult>
 
         // The loaded values are copied into the existing component rather than replacing it, so
         // the node and its bindings keep pointing at the same object.
-        _comp.Component.CopyFrom(newComp);
+        _comp.Assign(newComp);
     }
     void SaveComponentToFile()
     {

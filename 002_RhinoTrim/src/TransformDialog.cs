@@ -29,7 +29,7 @@ class TransformDialog : Form
     {
         if(_form != null)
         {
-            _form._ddlRFrames.DataStore = RhinoTrimDocument.RFrames.GetDataStore();
+            _form._ddlRFrames.DataStore = RhinoTrimDocument.RFrames.GetFrames();
         }
     }
 
@@ -48,11 +48,11 @@ class TransformDialog : Form
 
         this.BindDataContext(c => c.Enabled, (TransformTool m) => m.IsFormEnabled, DualBindingMode.OneWay);
         _ddlRFrames = WidgetFactory.CreateComboBox(true);
-        _ddlRFrames.DataStore = RhinoTrimDocument.RFrames.GetDataStore();
+        _ddlRFrames.DataStore = RhinoTrimDocument.RFrames.GetFrames();
         // The combo box holds RFrame objects while the view model holds Guids; an unmatched id
-        // goes through GetModelById, and a null selection maps back to Guid.Empty.
+        // goes through FindFrame, and a null selection maps back to Guid.Empty.
         _ddlRFrames.SelectedValueBinding.BindDataContext(Binding.Property((TransformTool m) => m.RFrameId).Convert<object>(
-           id => RhinoTrimDocument.RFrames.GetModelById(id),
+           id => RhinoTrimDocument.RFrames.FindFrame(id),
            rf => rf != null ? (rf as RFrame).Id : Guid.Empty
         ), DualBindingMode.TwoWay);
         _btnAddRFrame = WidgetFactory.CreateButton("+",24,24);

@@ -352,14 +352,14 @@ internal class TransformTool : PropertyNotifier
 
     /// <summary>
     /// Turns off the preview before the cells are cleared and stores the window position for the
-    /// next opening. Toolpaths are saved here as well.
+    /// next opening. The grid is told to release the cells held by the transform.
     /// </summary>
     internal void ReleaseTool()
     {
         _transformPreview.Enabled = false;
         ToolpathCells = null;
         RhinoTrimDocument.Instance.TransformFormLocation = new WindowLocation(Window.Location);
-        RhinoTrimDocument.Toolpaths.SaveToolpaths();
+        RhinoTrimDocument.Toolpaths.ResetToolpathSet();
         RhinoDoc.ActiveDoc?.Views.Redraw();
         Window?.Unbind();
     }
@@ -384,8 +384,8 @@ internal class TransformTool : PropertyNotifier
     }
 
     /// <summary>
-    /// The work runs on duplicates, so the document toolpaths stay unchanged until ReplaceToolpaths
-    /// swaps the results in. The window closes once that is done.
+    /// The work runs on duplicates, so the document toolpaths stay unchanged; AddToolpaths adds the
+    /// results to the grid. The window closes once that is done.
     /// </summary>
     internal async void RunTransformAsync()
     {
@@ -487,7 +487,7 @@ internal class TransformTool : PropertyNotifier
 
         // This runs whether the work finished, was cancelled or threw. Whatever state the
         // duplicates reached is what gets stored.
-        RhinoTrimDocument.Toolpaths.ReplaceToolpaths(toolpaths);
+        RhinoTrimDocument.Toolpaths.AddToolpaths(toolpaths);
         IsFormEnabled = true;
         CloseWindow();
     }
@@ -555,7 +555,7 @@ internal class TransformTool : PropertyNotifier
     /// <summary>
     /// An id with no matching frame, including the default empty Guid, resolves to the world frame.
     /// </summary>
-    internal RFrame RFrame => RhinoTrimDocument.RFrames.GetRFrame(RhinoFrameId) ?? RFrame.World;
+    internal RFrame RFrame => RhinoTrimDocument.RFrames.FindFrame(RhinoFrameId) ?? RFrame.World;
 
     internal bool IncludeOriginal
     {

@@ -266,13 +266,24 @@ internal static class WidgetFactory
     internal static Eto.Drawing.Image LoadIcon(string iconName)
     {
         var assembly = System.Reflection.Assembly.GetExecutingAssembly();
-        return Eto.Drawing.Icon.FromResource($"{StringTable.gyy(55542)}{iconName}{StringTable.gyy(55427)}", assembly);
+        var resourceName = $"{StringTable.gyy(55542)}{iconName}{StringTable.gyy(55427)}";
+        // The art is not part of this build, so a missing icon is a blank 16 x 16 placeholder.
+        if (assembly.GetManifestResourceInfo(resourceName) == null)
+            return new Eto.Drawing.Bitmap(16, 16, Eto.Drawing.PixelFormat.Format32bppRgba);
+        return Eto.Drawing.Icon.FromResource(resourceName, assembly);
     }
     /// <summary>
     /// This overload passes a null assembly instead of the executing one and then scales the icon
     /// to the given size. The prefix and suffix strings differ from the overload above.
     /// </summary>
-    internal static Eto.Drawing.Image LoadIcon(string iconName, Eto.Drawing.Size size) => Eto.Drawing.Icon.FromResource($"{StringTable.gyy(55448)}{iconName}{StringTable.gyy(55461)}", (System.Reflection.Assembly)null).WithSize(size);
+    internal static Eto.Drawing.Image LoadIcon(string iconName, Eto.Drawing.Size size)
+    {
+        var resourceName = $"{StringTable.gyy(55448)}{iconName}{StringTable.gyy(55461)}";
+        // A missing icon is a blank placeholder of the asked size, as in the overload above.
+        if (System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceInfo(resourceName) == null)
+            return new Eto.Drawing.Bitmap(size.Width, size.Height, Eto.Drawing.PixelFormat.Format32bppRgba);
+        return Eto.Drawing.Icon.FromResource(resourceName, (System.Reflection.Assembly)null).WithSize(size);
+    }
     /// <summary>
     /// The icon is loaded again each time a menu item is built; nothing is cached.
     /// </summary>

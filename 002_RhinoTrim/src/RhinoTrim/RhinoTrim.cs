@@ -13,6 +13,7 @@ using Eto.Forms;
 using RhinoTrim.Models;
 using RhinoTrim.UI;
 using RhinoTrim.UI.Panels;
+using Tool = RhinoTrim.Models.Tool;
 
 namespace RhinoTrim
 {
@@ -54,7 +55,10 @@ namespace RhinoTrim
 
       // Without a licence the plugin fails to load before any resources or panels are set up.
       if (!LicenseManager.TryLoadLicense(PlugIn, out LicenseManager.LicenseInfo license))
+      {
+        errorMessage = "RhinoTrim was not loaded: no valid licence was found.";
         return false;
+      }
 
       // A missing or unreadable file gives an empty list, so CustomToolpaths is never null after a
       // successful load.
@@ -102,11 +106,11 @@ namespace RhinoTrim
         { "UISettings", DocumentResourceFiles.Serialize(RhinoTrimDocument.Instance.UISettings) },
         { "DisplaySettings", DocumentResourceFiles.Serialize(RhinoTrimDocument.Instance.DisplaySettings) },
         { "ToolpathSettings", DocumentResourceFiles.Serialize(RhinoTrimDocument.Instance.ToolpathSettings) },
-        { "Programs", DocumentResourceFiles.Serialize(RhinoTrimDocument.Programs.ToArray()) },
-        { "Toolpaths", DocumentResourceFiles.Serialize<object[]>(RhinoTrimDocument.Toolpaths.ToArray()) },
-        { "Tools", DocumentResourceFiles.Serialize(RhinoTrimDocument.Tools.ToArray()) },
-        { "RFrames", DocumentResourceFiles.Serialize(RhinoTrimDocument.RFrames.ToArray()) },
-        { "Machines", DocumentResourceFiles.Serialize(RhinoTrimDocument.Machines.ToArray()) },
+        { "Programs", DocumentResourceFiles.Serialize(RhinoTrimDocument.Programs.GetPrograms()) },
+        { "Toolpaths", DocumentResourceFiles.Serialize<object[]>(RhinoTrimDocument.Toolpaths.GetToolpathObjects()) },
+        { "Tools", DocumentResourceFiles.Serialize(RhinoTrimDocument.Tools.GetTools()) },
+        { "RFrames", DocumentResourceFiles.Serialize(RhinoTrimDocument.RFrames.GetFrames()) },
+        { "Machines", DocumentResourceFiles.Serialize(RhinoTrimDocument.Machines.GetMachines()) },
       })
         data.Add(item.Key, item.Value);
 
@@ -188,29 +192,29 @@ namespace RhinoTrim
               break;
 
             case "Programs":
-              var programs = RhinoTrimDocument.Programs.LoadRangeFrom(DocumentResourceFiles.Deserialize<Program[]>(value));
+              var programs = RhinoTrimDocument.Programs.AddPrograms(DocumentResourceFiles.Deserialize<Program[]>(value));
               foreach (var p in programs)
                 try { p.RestoreToolpathMoves(); }
                 catch (Exception) { failedPrograms.AddRange(programs); break; }
               break;
 
             case "Toolpaths":
-              var toolpaths = RhinoTrimDocument.Toolpaths.LoadRangeFrom(DocumentResourceFiles.Deserialize<object[]>(value));
+              var toolpaths = RhinoTrimDocument.Toolpaths.GetOrAddToolpaths(DocumentResourceFiles.Deserialize<object[]>(value));
               foreach (var tp in toolpaths)
                 try { tp.ApplyPendingMoves(); }
                 catch (Exception) { failedToolpaths.AddRange(toolpaths); break; }
               break;
 
             case "Tools":
-              RhinoTrimDocument.Tools.LoadRangeFrom(DocumentResourceFiles.Deserialize<Tool[]>(value));
+              RhinoTrimDocument.Tools.SetTools(DocumentResourceFiles.Deserialize<Tool[]>(value));
               break;
 
             case "RFrames":
-              RhinoTrimDocument.RFrames.LoadRangeFrom(DocumentResourceFiles.Deserialize<RFrame[]>(value));
+              RhinoTrimDocument.RFrames.ImportFrames(DocumentResourceFiles.Deserialize<RFrame[]>(value));
               break;
 
             case "Machines":
-              RhinoTrimDocument.Machines.LoadRangeFrom(DocumentResourceFiles.Deserialize<Machine[]>(value));
+              RhinoTrimDocument.Machines.SetMachines(DocumentResourceFiles.Deserialize<Machine[]>(value));
               break;
 
             case "ActiveProperties":
@@ -333,8 +337,8 @@ namespace RhinoTrim
     internal static string LastUsedLicenseKey
     {
       // Null means no key has been stored yet.
-      get => Settings.TryGetString("lastLicenseKey", out string key) ? key : null;
-      set { Settings.SetString("lastLicenseKey", value); PlugIn.SaveSettings(); }
+      get => Settings.TryGetString("SupportPlanKey", out string key) ? key : null;
+      set { Settings.SetString("SupportPlanKey", value); PlugIn.SaveSettings(); }
     }
     #endregion
 

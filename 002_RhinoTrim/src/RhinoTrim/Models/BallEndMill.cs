@@ -21,7 +21,7 @@ namespace RhinoTrim.Models
             : base()
         {
             Kind = ToolType.BallEndMill;
-            Name = T._(ls.em_113);
+            Name = StringTable.Get(113);
         }
 
         internal BallEndMill(BallEndMill mill)
@@ -103,7 +103,7 @@ namespace RhinoTrim.Models
             double sumLength = Height;
             foreach (ToolComponent tc in ShankComponents)
                 sumLength += tc.Length;
-            string result = String.Format(T._(ls.em_112), order, Diameter, sumLength);
+            string result = String.Format(StringTable.Get(112), order, Diameter, sumLength);
             return result;
         }
 

@@ -28,7 +28,7 @@ namespace RhinoTrim.Models
             : base()
         {
             Kind = ToolType.Disc;
-            Name = T._(ls.em_115);
+            Name = StringTable.Get(115);
         }
 
         internal Disc(Disc disc)
@@ -154,7 +154,7 @@ namespace RhinoTrim.Models
             double sumLength = Thickness;
             foreach (ToolComponent tc in ShankComponents)
                 sumLength += tc.Length;
-            string result = String.Format(T._(ls.em_150), new object[] { order, Diameter, Thickness, sumLength});
+            string result = String.Format(StringTable.Get(150), new object[] { order, Diameter, Thickness, sumLength});
             return result;
         }
 

@@ -74,7 +74,7 @@ namespace RhinoTrim.Models
         /// Changing side reverses the travel direction. Re-selecting the current side leaves
         /// Direction alone.
         /// </summary>
-        internal override void SwitchSide(CurveSide curveSide)
+        internal override void SetDirectionTo(CurveSide curveSide)
         {
             if (Side != curveSide)
             {

@@ -81,7 +81,7 @@ namespace RhinoTrim.Models
             TipAngle = o.TipAngle;
         }
 
-        internal override double GetWidth()
+        internal override double ToolRadius()
         {
             // Returns the radius, not the diameter: a 10 mm drill reports 5.
             return Diameter / 2;

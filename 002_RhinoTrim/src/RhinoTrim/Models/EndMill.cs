@@ -20,7 +20,7 @@ namespace RhinoTrim.Models
             : base()
         {
             Kind = ToolType.EndMill;
-            Name = T._(ls.em_15);
+            Name = StringTable.Get(15);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace RhinoTrim.Models
             double sumLength = Height;
             foreach (ToolComponent tc in ShankComponents)
                 sumLength += tc.Length;
-            string result = String.Format(T._(ls.em_112), order, Diameter, sumLength);
+            string result = String.Format(StringTable.Get(112), order, Diameter, sumLength);
             return result;
         }
 

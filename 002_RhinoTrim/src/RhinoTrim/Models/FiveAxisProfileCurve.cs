@@ -93,7 +93,7 @@ namespace RhinoTrim.Models
         /// <summary>
         /// Changing side reverses travel. Re-selecting the current side leaves Direction unchanged.
         /// </summary>
-        internal override void SwitchSide(CurveSide curveSide)
+        internal override void SetDirectionTo(CurveSide curveSide)
         {
             if (Side != curveSide)
             {

@@ -174,7 +174,7 @@ namespace RhinoTrim.Models
             return;
         }
 
-        internal override Machine CloneMachine()
+        internal override Machine Duplicate()
         {
             return new HeadHeadMachine(this);
         }
@@ -1386,7 +1386,7 @@ namespace RhinoTrim.Models
             return true;
         }
 
-        internal override Point3d GetToolPosition(MachineSolution solution)
+        internal override Point3d TransformFromSolution(MachineSolution solution)
         {
             if (solution.IsUnset())
             {

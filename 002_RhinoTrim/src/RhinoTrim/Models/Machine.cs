@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using Rhino.Geometry;
-using projekt.Properties;
 
 namespace RhinoTrim.Models
 {
@@ -113,6 +112,19 @@ namespace RhinoTrim.Models
         /// 0) gives (110, 20, 50).
         /// </summary>
         internal virtual Point3d TransformFromSolution(Point3d solution) => new Point3d(HomeX, HomeY, HomeZ) + solution;
+
+        /// <summary>
+        /// The machine position of a solution: home plus the solution offset, or Point3d.Unset for
+        /// an unset solution.
+        /// </summary>
+        internal virtual Point3d TransformFromSolution(MachineSolution solution) => solution.IsUnset() ? Point3d.Unset : new Point3d(HomeX, HomeY, HomeZ) + solution.Offset;
+
+        /// <summary>
+        /// A plain machine moves the tool along fixed linear axes only.
+        /// </summary>
+        internal virtual bool IsFiveAxis() => false;
+
+        internal virtual bool IsMultiAxis() => false;
 
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {

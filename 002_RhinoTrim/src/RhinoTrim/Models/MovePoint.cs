@@ -35,7 +35,7 @@ namespace RhinoTrim.Models
             IsArcMove = template.IsArcMove;
             ToolAxis = template.ToolAxis;
 
-            Solution = template.Solution?.Clone();
+            Solution = template.Solution?.Duplicate();
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace RhinoTrim.Models
                     profileCurve = new TwoAxisProfileCurve( curve );
 
                     if( this.CurveParameters.SpecifyCurveSide )
-                        profileCurve.UpdateSide( this.CurveParameters.Side );
+                        profileCurve.SetDirectionTo( this.CurveParameters.Side );
 
                     if( profileCurve.IsClosed && this.CurveParameters.SpecifyClosedCurveSide )
                         profileCurve.UpdateDirection( this.CurveParameters.ClosedSide, Vector3d.ZAxis );
@@ -122,7 +122,7 @@ namespace RhinoTrim.Models
                     profileCurve = new ThreeAxisProfileCurve( curve );
 
                     if( this.CurveParameters.SpecifyCurveSide )
-                        profileCurve.UpdateSide( this.CurveParameters.Side );
+                        profileCurve.SetDirectionTo( this.CurveParameters.Side );
 
                     if( profileCurve.IsClosed && this.CurveParameters.SpecifyClosedCurveSide )
                         profileCurve.UpdateDirection( this.CurveParameters.ClosedSide, frame == null ? Vector3d.ZAxis : frame.ZDirection );
@@ -134,7 +134,7 @@ namespace RhinoTrim.Models
                     profileCurve = new DiscProfileCurve( curve );
 
                     if( this.CurveParameters.SpecifyCurveSide )
-                        profileCurve.UpdateSide( this.CurveParameters.Side );
+                        profileCurve.SetDirectionTo( this.CurveParameters.Side );
 
                     if( profileCurve.IsClosed && this.CurveParameters.SpecifyClosedCurveSide )
                         profileCurve.UpdateDirection( this.CurveParameters.ClosedSide, frame == null ? Vector3d.ZAxis : frame.ZDirection );
@@ -146,7 +146,7 @@ namespace RhinoTrim.Models
                     profileCurve = new FiveAxisProfileCurve( curve );
 
                     if( this.CurveParameters.SpecifyCurveSide )
-                        profileCurve.UpdateSide( this.CurveParameters.Side );
+                        profileCurve.SetDirectionTo( this.CurveParameters.Side );
 
                     if( profileCurve.IsClosed )
                     {
@@ -286,7 +286,7 @@ namespace RhinoTrim.Models
         {
             // The frame comes from EndId when it resolves, otherwise it is rebuilt from StartPoint
             // and Axis.
-            RFrame frame = RhinoTrimDocument.RFrames.GetById( this.EndId ) ?? new RFrame( this.StartPoint, this.Axis );
+            RFrame frame = RhinoTrimDocument.RFrames.FindFrame( this.EndId ) ?? new RFrame( this.StartPoint, this.Axis );
 
             var rframe = frame.Duplicate();
 
@@ -323,7 +323,7 @@ namespace RhinoTrim.Models
                 var curve = newCurves[i].Transform2( transformation );
 
                 if( this.CurveParameters.SpecifyCurveSide )
-                    curve.UpdateSide( this.CurveParameters.Side );
+                    curve.SetDirectionTo( this.CurveParameters.Side );
 
                 if( curve.IsClosed && this.CurveParameters.SpecifyClosedCurveSide )
                     curve.UpdateDirection( this.CurveParameters.ClosedSide, rframe.ZDirection );

@@ -38,7 +38,7 @@ namespace RhinoTrim.Models
         internal ProgramToolpath(Toolpath from)
         {
             Name = String.IsNullOrEmpty(from.Name) ? "" : String.Copy(from.Name);
-            CuttingTool = RhinoTrimDocument.Tools.FindId(from.StartId).Clone();
+            CuttingTool = RhinoTrimDocument.Tools.FindTool(from.StartId).Clone();
             Kind = from.Type;
             SpeedSettings = from.SpeedProfile;
             Id = Guid.NewGuid();

@@ -1,5 +1,4 @@
 using Rhino;
-using RhinoTrim.Operations;
 
 using System;
 using System.Collections.Generic;

@@ -209,7 +209,7 @@ namespace RhinoTrim.Models
             double garden_height = 0;
             foreach (var obj in objs)
             {
-                BoundingBox bb = obj.Geometry.GetBoundingBox(tight: true);
+                BoundingBox bb = obj.Geometry.GetBoundingBox(accurate: true);
                 double max_height = 0.0;
                 var corners = bb.GetCorners();
                 var bln_start_max = true;

@@ -75,7 +75,7 @@ namespace RhinoTrim.Models
         /// Changing side reverses travel. The guard matters: toggling Direction when the side is
         /// unchanged would invert a correct direction.
         /// </summary>
-        internal override void SwitchSide(CurveSide curveSide)
+        internal override void SetDirectionTo(CurveSide curveSide)
         {
             if (Side != curveSide)
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Rhino.Geometry;
 
 namespace RhinoTrim.Models
 {
@@ -7,7 +9,7 @@ namespace RhinoTrim.Models
     /// Machine with two positioning axes, each identified by a label.
     /// </summary>
     [Serializable]
-    internal class ThreePlusTwoAxisMachine : Machine
+    internal abstract class ThreePlusTwoAxisMachine : Machine
     {
         private string _primaryAxisLabel;
         private string _secondaryAxisLabel;
@@ -50,6 +52,19 @@ namespace RhinoTrim.Models
         internal override bool IsFiveAxis() => false;
 
         internal override bool IsMultiAxis() => true;
+
+        /// <summary>
+        /// The head positions that put the tool on the axis point, or null when it is out of reach.
+        /// </summary>
+        internal abstract FiveAxisMachineSolution[] GetSolutions(ToolAxis toolAxis);
+
+        internal abstract FiveAxisMachineSolution CreateSolution();
+
+        /// <summary>
+        /// Gives every point of the moves its machine solution, lifted by translateAmount along
+        /// translateAxis.
+        /// </summary>
+        internal abstract List<Move> GenerateMoves(List<MoveHolder> moveList, Vector3d translateAxis, double translateAmount);
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {

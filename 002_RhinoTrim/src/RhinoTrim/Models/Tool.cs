@@ -90,11 +90,11 @@ namespace RhinoTrim.Models
         internal virtual string Describe()
         {
             // Number and Name fill the localized format's placeholders in that order.
-            return String.Format(T._(ls.em_127), Number, Name);
+            return String.Format(StringTable.Get(127), Number, Name);
         }
         internal virtual string Describe(int num)
         {
-            return String.Format(T._(ls.em_32), num, Name);
+            return String.Format(StringTable.Get(32), num, Name);
         }
 
         internal virtual Tool Clone()
@@ -137,6 +137,22 @@ namespace RhinoTrim.Models
         internal virtual double ToolRadius()
         {
             return 0;
+        }
+
+        /// <summary>
+        /// Height at which the shank starts, on top of the body; a base tool has no body.
+        /// </summary>
+        internal virtual double GetShankLength()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// The revolved cutting body about world Z; a base tool has no shape of its own.
+        /// </summary>
+        internal virtual GeometryBase BuildToolBody()
+        {
+            return null;
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace RhinoTrim.Models
       // Parameter fields are structs, so members can be set without creating them first.
       HoleSettings.HoleAxis = Vector3d.ZAxis;
       DrillTapSettings.OperationType = DrillTapOperation.Drill;
-      PeckDrillSettings = PeckDrillParameters.GetDefault();
+      PeckDrillSettings = PeckDrillParameters.Default;
     }
 
     internal DrillingToolpath(DrillingToolpath copyThis, bool deepCopy, bool undo)
@@ -101,7 +101,7 @@ namespace RhinoTrim.Models
         DrillTapSettings.Start = DrillingSettings.Start;
         // Starts from defaults so only the peck value comes from the older settings; a plain drill
         // keeps the default peck.
-        PeckDrillSettings = PeckDrillParameters.GetDefault();
+        PeckDrillSettings = PeckDrillParameters.Default;
         if (DrillTapSettings.OperationType == DrillTapOperation.PeckDrill)
         {
           PeckDrillSettings.Peck = DrillingSettings.Peck;
@@ -245,7 +245,7 @@ namespace RhinoTrim.Models
     {
       // The mirrored frame is only used when mirrorFrame is set; the lookup falls back to a frame
       // built from StartPoint and Axis.
-      var frame = RhinoTrimDocument.RFrames.Find(EndId);
+      var frame = RhinoTrimDocument.RFrames.FindFrame(EndId);
       if (frame == null)
       {
         frame = new RFrame(StartPoint, Axis);

@@ -2,6 +2,7 @@ using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 namespace RhinoTrim.Models
 {
     /// <summary>
@@ -144,6 +145,41 @@ namespace RhinoTrim.Models
         {
             this.Moves = null;
             this.HasPreview = false;
+        }
+
+        /// <summary>
+        /// Builds the moves from the toolpath's input and returns the input errors. The base
+        /// toolpath holds no input to build from, so its stored moves stay as they are.
+        /// </summary>
+        internal virtual InputException[] Generate(CancellationToken token)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The transforms change the toolpath's input and then generate again: a linear grid along
+        /// the frame X and Y, a polar array about the frame Z, and a mirror in a plane.
+        /// </summary>
+        internal virtual void Cut(CancellationToken token, RFrame source, int count, int lineCount, double spacing, double lineSpacing, bool keepOriginals)
+        {
+            Generate(token);
+        }
+
+        internal virtual void Cut(CancellationToken token, RFrame source, int count, double angle, bool keepOriginals)
+        {
+            Generate(token);
+        }
+
+        internal virtual void Cut(CancellationToken token, Plane mirrorPlane, bool keepOriginals, bool reverse, bool mirrorFrame)
+        {
+            Generate(token);
+        }
+
+        /// <summary>
+        /// Drops the input the moves are built from; the base toolpath has none.
+        /// </summary>
+        internal virtual void ClearInputData()
+        {
         }
 
         internal virtual BoundingBox GetBoundingBox(bool accurate)

@@ -24,7 +24,7 @@ namespace RhinoTrim.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.Get(16003), typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new PlaceholderResourceManager(StringTable.Get(16003), typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -794,6 +794,140 @@ namespace RhinoTrim.Properties {
             get {
                 object obj = ResourceManager.GetObject(StringTable.Get(17075), resourceCulture);
                 return ((System.Drawing.Icon)(obj));
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Image_Delete.
+        /// </summary>
+        internal static string Image_Delete {
+            get {
+                return ResourceManager.GetString("Image_Delete", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Image_Duplicate.
+        /// </summary>
+        internal static string Image_Duplicate {
+            get {
+                return ResourceManager.GetString("Image_Duplicate", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Image_New.
+        /// </summary>
+        internal static string Image_New {
+            get {
+                return ResourceManager.GetString("Image_New", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Image_Setup.
+        /// </summary>
+        internal static string Image_Setup {
+            get {
+                return ResourceManager.GetString("Image_Setup", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_DeleteAllPrograms.
+        /// </summary>
+        internal static string MenuItemText_DeleteAllPrograms {
+            get {
+                return ResourceManager.GetString("MenuItemText_DeleteAllPrograms", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_DeletePrograms.
+        /// </summary>
+        internal static string MenuItemText_DeletePrograms {
+            get {
+                return ResourceManager.GetString("MenuItemText_DeletePrograms", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_DuplicatePrograms.
+        /// </summary>
+        internal static string MenuItemText_DuplicatePrograms {
+            get {
+                return ResourceManager.GetString("MenuItemText_DuplicatePrograms", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_EditPostProcessor.
+        /// </summary>
+        internal static string MenuItemText_EditPostProcessor {
+            get {
+                return ResourceManager.GetString("MenuItemText_EditPostProcessor", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_EditProgram.
+        /// </summary>
+        internal static string MenuItemText_EditProgram {
+            get {
+                return ResourceManager.GetString("MenuItemText_EditProgram", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to MenuItemText_NewPostProcessor.
+        /// </summary>
+        internal static string MenuItemText_NewPostProcessor {
+            get {
+                return ResourceManager.GetString("MenuItemText_NewPostProcessor", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   The project ships no .resx and no art, so this manager stands in for the compiled
+        ///   resources: every object it is asked for (all are icons) is a blank, transparent 32 x 32
+        ///   icon, and every string is its own resource name.
+        /// </summary>
+        private sealed class PlaceholderResourceManager : global::System.Resources.ResourceManager {
+            
+            private const int IconSize = 32;
+            
+            internal PlaceholderResourceManager(string baseName, global::System.Reflection.Assembly assembly)
+                : base(baseName, assembly) {
+            }
+            
+            public override object GetObject(string name, global::System.Globalization.CultureInfo culture) {
+                return BlankIcon();
+            }
+            
+            public override string GetString(string name, global::System.Globalization.CultureInfo culture) {
+                return name;
+            }
+            
+            /// <summary>
+            ///   A one-image .ico in memory: 32-bit pixels that are all transparent, and an AND mask
+            ///   of all ones.
+            /// </summary>
+            private static System.Drawing.Icon BlankIcon() {
+                int maskSize = (IconSize + 31) / 32 * 4 * IconSize;
+                int pixelSize = IconSize * IconSize * 4;
+                var stream = new global::System.IO.MemoryStream();
+                var writer = new global::System.IO.BinaryWriter(stream);
+                writer.Write((short)0); writer.Write((short)1); writer.Write((short)1);
+                writer.Write((byte)IconSize); writer.Write((byte)IconSize); writer.Write((byte)0); writer.Write((byte)0);
+                writer.Write((short)1); writer.Write((short)32); writer.Write(40 + pixelSize + maskSize); writer.Write(22);
+                writer.Write(40); writer.Write(IconSize); writer.Write(IconSize * 2); writer.Write((short)1); writer.Write((short)32);
+                writer.Write(0); writer.Write(pixelSize + maskSize); writer.Write(0); writer.Write(0); writer.Write(0); writer.Write(0);
+                writer.Write(new byte[pixelSize]);
+                for (int i = 0; i < maskSize; i++)
+                    writer.Write((byte)0xFF);
+                writer.Flush();
+                stream.Position = 0;
+                return new System.Drawing.Icon(stream);
             }
         }
     }

@@ -176,33 +176,33 @@ namespace RhinoTrim.UI.Panels
             {
                 DataContext = RhinoTrimDocument.Programs;
 
-                cfy = WidgetFactory.CreateMenuItemWithIconTwo(StringResources.MenuItemText_DeleteAllPrograms);
-                cfy.Click += (s, e) => RhinoTrimDocument.Programs.ClearChildren();
-                cfy.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsDeleteAllProgramsEnabled);
+                deleteAllItem = WidgetFactory.CreateMenuItemWithIconTwo(StringResources.MenuItemText_DeleteAllPrograms);
+                deleteAllItem.Click += (s, e) => RhinoTrimDocument.Programs.ClearChildren();
+                deleteAllItem.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsDeleteAllProgramsEnabled);
 
-                cfz = WidgetFactory.CreateMenuItemWithIconThree(StringResources.MenuItemText_NewPostProcessor);
-                cfz.Click += (s, e) => RhinoTrimDocument.Programs.CreatePostProcessor();
-                cfz.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsNewPostProcessorEnabled);
+                newPostProcessorItem = WidgetFactory.CreateMenuItemWithIconThree(StringResources.MenuItemText_NewPostProcessor);
+                newPostProcessorItem.Click += (s, e) => RhinoTrimDocument.Programs.CreatePostProcessor();
+                newPostProcessorItem.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsNewPostProcessorEnabled);
 
-                cga = WidgetFactory.CreateMenuItemWithIconFive(StringResources.MenuItemText_EditPostProcessor);
-                cga.Click += (s, e) => RhinoTrimDocument.Programs.OpenPostProcessor();
-                cga.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsEditPostProcessorEnabled);
+                editPostProcessorItem = WidgetFactory.CreateMenuItemWithIconFive(StringResources.MenuItemText_EditPostProcessor);
+                editPostProcessorItem.Click += (s, e) => RhinoTrimDocument.Programs.OpenPostProcessor();
+                editPostProcessorItem.BindDataContext((ButtonMenuItem r) => r.Enabled, (PostProcessorNode m) => m.IsEditPostProcessorEnabled);
 
                 // Entries appear as new, edit, then delete-all, regardless of the order they are
                 // built in above.
-                Items.Add(cfz);
-                Items.Add(cga);
-                Items.Add(cfy);
+                Items.Add(newPostProcessorItem);
+                Items.Add(editPostProcessorItem);
+                Items.Add(deleteAllItem);
             }
 
             internal static PanelContextMenu GetInstance()
             {
-                if (cfx is null)
+                if (instance is null)
                 {
-                    cfx = new PanelContextMenu();
+                    instance = new PanelContextMenu();
                 }
 
-                return cfx;
+                return instance;
             }
 
             /// <summary>
@@ -211,7 +211,7 @@ namespace RhinoTrim.UI.Panels
             /// </summary>
             internal static void ResetInstance()
             {
-                cfx = new PanelContextMenu();
+                instance = new PanelContextMenu();
             }
         }
 
@@ -270,10 +270,10 @@ namespace RhinoTrim.UI.Panels
 
         internal partial class EmptyContextMenu : ContextMenu
         {
-            private static EmptyContextMenu chx;
+            private static EmptyContextMenu instance;
 
-            private ButtonMenuItem chy;
-            private ButtonMenuItem chz;
+            private ButtonMenuItem deleteItem;
+            private ButtonMenuItem duplicateItem;
         }
     }
 }

@@ -326,18 +326,6 @@ namespace RhinoTrim.UI.Panels
                 return;
             }
         }
-
-        internal partial class MachineMenu : ContextMenu
-        {
-            /// <summary>
-            /// Singleton holder and item fields for this menu. They are only declared here.
-            /// </summary>
-            static MachineMenu cachedInstance;
-            ButtonMenuItem editItem;
-            ButtonMenuItem deleteItem;
-            ButtonMenuItem duplicateItem;
-            ButtonMenuItem exportItem;
-        }
         #endregion
     }
 }

@@ -361,13 +361,13 @@ namespace RhinoTrim.UI.Panels
                     {
                         // Toolpaths use both the insert index and the child index, so they can
                         // move into a folder. Setups below use only the insert index.
-                        RhinoTrimDocument.Toolpaths.ReorderToolpathItem(info.InsertIndex, info.ChildIndex, target, guids);
+                        RhinoTrimDocument.Toolpaths.MoveItems(info.InsertIndex, info.ChildIndex, target, guids);
                     }
                     break;
                 case "Setup":
                     if (target is ToolpathFolderCell || target is ToolpathCell)
                     {
-                        RhinoTrimDocument.Toolpaths.ReorderSetup(info.InsertIndex, guids);
+                        RhinoTrimDocument.Toolpaths.MoveToolpaths(info.InsertIndex, guids);
                     }
                     break;
                 default:
@@ -377,16 +377,16 @@ namespace RhinoTrim.UI.Panels
                         switch (itemKind)
                         {
                             case "Program":
-                                RhinoTrimDocument.Programs.ReorderProgram(info.InsertIndex, guids);
+                                RhinoTrimDocument.Programs.MovePrograms(info.InsertIndex, guids);
                                 break;
                             case "Tool":
-                                RhinoTrimDocument.Tools.ReorderTool(info.InsertIndex, guids);
+                                RhinoTrimDocument.Tools.MoveTools(info.InsertIndex, guids);
                                 break;
                             case "RFrame":
-                                RhinoTrimDocument.RFrames.ReorderRFrame(info.InsertIndex, guids);
+                                RhinoTrimDocument.RFrames.MoveFrames(info.InsertIndex, guids);
                                 break;
                             case "Kinematics":
-                                RhinoTrimDocument.Machines.ReorderMachine(info.InsertIndex, guids);
+                                RhinoTrimDocument.Machines.MoveMachines(info.InsertIndex, guids);
                                 break;
                         }
                     }
@@ -413,7 +413,7 @@ namespace RhinoTrim.UI.Panels
             }
             if (item is ToolpathCell)
             {
-                if (RhinoTrimDocument.Toolpaths.IsEditToolpathEnabled) { RhinoTrimDocument.Toolpaths.EditToolpath(); }
+                if (RhinoTrimDocument.Toolpaths.IsEditToolpathEnabled) { RhinoTrimDocument.Toolpaths.SimulateToolpath(); }
                 return;
             }
             if (item is ToolpathFolderCell folder)
@@ -426,12 +426,12 @@ namespace RhinoTrim.UI.Panels
             }
             if (item is ToolItem)
             {
-                if (RhinoTrimDocument.Tools.IsEditToolEnabled) { RhinoTrimDocument.Tools.EditTool(); }
+                if (RhinoTrimDocument.Tools.IsEditToolEnabled) { RhinoTrimDocument.Tools.BeginEditTool(); }
                 return;
             }
             if (item is FrameCell)
             {
-                if (RhinoTrimDocument.RFrames.IsEditRFrameEnabled) { RhinoTrimDocument.RFrames.EditRFrame(); }
+                if (RhinoTrimDocument.RFrames.IsEditRFrameEnabled) { RhinoTrimDocument.RFrames.EditFrame(); }
                 return;
             }
             if (item is MachineCell)
