@@ -37,8 +37,11 @@ namespace Rhino.UI
         /// <summary>The dock bar a panel opens in when no dock bar is named.</summary>
         static readonly Guid defaultDockBarId = new Guid("5D0B0D2E-8C1F-4A5E-9D7B-3E6F2A1C4B80");
         static readonly Dictionary<Guid, Type> panelTypes = new Dictionary<Guid, Type>();
-        static readonly Dictionary<Guid, object> panels = new Dictionary<Guid, object>();
-        static readonly Dictionary<Guid, Guid> dockBars = new Dictionary<Guid, Guid>();
+        // Panels are per document (PanelType.PerDoc): created and shown per document serial number.
+        static readonly Dictionary<(Guid, uint), object> panels = new Dictionary<(Guid, uint), object>();
+        static readonly Dictionary<(Guid, uint), Guid> dockBars = new Dictionary<(Guid, uint), Guid>();
+
+        static (Guid, uint) Key(Guid panelId, RhinoDoc doc = null) => (panelId, (doc ?? RhinoDoc.ActiveDoc)?.RuntimeSerialNumber ?? 0);
 
         /// <summary>Registers a panel class under the id of its GuidAttribute.</summary>
         public static void RegisterPanel(PlugIn plugin, Type type, string caption, System.Drawing.Icon icon, PanelType panelType)
@@ -48,7 +51,7 @@ namespace Rhino.UI
 
         public static void OpenPanel(Guid panelId)
         {
-            OpenPanel(dockBars.TryGetValue(panelId, out Guid dockBarId) ? dockBarId : defaultDockBarId, panelId, true);
+            OpenPanel(dockBars.TryGetValue(Key(panelId), out Guid dockBarId) ? dockBarId : defaultDockBarId, panelId, true);
         }
 
         public static Guid OpenPanel(Guid dockBarId, Guid panelId)
@@ -66,17 +69,17 @@ namespace Rhino.UI
             if (!panelTypes.TryGetValue(panelId, out Type type))
                 return Guid.Empty;
             var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
-            if (!panels.TryGetValue(panelId, out object panel))
+            if (!panels.TryGetValue(Key(panelId), out object panel))
             {
                 panel = type.GetConstructor(new[] { typeof(uint) }) != null
                     ? Activator.CreateInstance(type, serialNumber)
                     : Activator.CreateInstance(type);
-                panels[panelId] = panel;
+                panels[Key(panelId)] = panel;
             }
             if (dockBarId == Guid.Empty)
                 dockBarId = defaultDockBarId;
-            var wasVisible = dockBars.ContainsKey(panelId);
-            dockBars[panelId] = dockBarId;
+            var wasVisible = dockBars.ContainsKey(Key(panelId));
+            dockBars[Key(panelId)] = dockBarId;
             if (!wasVisible)
                 (panel as IPanel)?.PanelShown(serialNumber, ShowPanelReason.Show);
             return dockBarId;
@@ -84,19 +87,19 @@ namespace Rhino.UI
 
         public static bool IsPanelVisible(Guid panelId)
         {
-            return dockBars.ContainsKey(panelId);
+            return dockBars.ContainsKey(Key(panelId));
         }
 
         /// <summary>The dock bar that shows the panel; Guid.Empty when it is not shown.</summary>
         public static Guid PanelDockBar(Guid panelId)
         {
-            return dockBars.TryGetValue(panelId, out Guid dockBarId) ? dockBarId : Guid.Empty;
+            return dockBars.TryGetValue(Key(panelId), out Guid dockBarId) ? dockBarId : Guid.Empty;
         }
 
         /// <summary>The created panel of type T, or null when it has not been opened.</summary>
         public static T GetPanel<T>(RhinoDoc rhinoDoc) where T : class
         {
-            return panels.TryGetValue(typeof(T).GUID, out object panel) ? panel as T : null;
+            return panels.TryGetValue(Key(typeof(T).GUID, rhinoDoc), out object panel) ? panel as T : null;
         }
     }
 
