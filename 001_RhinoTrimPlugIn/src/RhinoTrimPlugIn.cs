@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Rhino.PlugIns;
 using Rhino.FileIO;
+using Rhino.UI;
 
 namespace RhinoTrimPlugIn
 {
@@ -61,6 +63,14 @@ namespace RhinoTrimPlugIn
       protected override void ReadDocument(Rhino.RhinoDoc doc, BinaryArchiveReader archive, FileReadOptions options)
       {
         RhinoTrim.RhinoTrim.ReadDocument(doc, archive, options);
+      }
+      protected override void OptionsDialogPages(List<OptionsDialogPage> pages)
+      {
+        pages.Add(new RhinoTrim.UI.OptionsPage());
+      }
+      protected override void DocumentPropertiesDialogPages(Rhino.RhinoDoc doc, List<OptionsDialogPage> pages)
+      {
+        pages.Add(new RhinoTrim.UI.DocumentPropertiesPage());
       }
     }
 }

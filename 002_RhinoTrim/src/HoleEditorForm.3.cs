@@ -37,9 +37,8 @@ internal partial class HoleEditorForm : Form
             RFrameComboBox.Width = 150;
             RFrameComboBox.DataStore = RhinoTrimDocument.RFrames.GetFrames();
 
-            // This binding is OneWay, so a change to RFrameId updates the combo box, but picking
-            // an item does not write RFrameId back through it. The second converter lambda only
-            // maps an item back to its Id (or Guid.Empty for null) and has no effect in this mode.
+            // A change to RFrameId updates the combo box, and picking an item writes its Id (or
+            // Guid.Empty for null) back to RFrameId.
             RFrameComboBox.SelectedValueBinding.BindDataContext
             (
                 Binding.Property<ToolpathForm, Guid>(x => x.RFrameId)
@@ -48,7 +47,7 @@ internal partial class HoleEditorForm : Form
                     value => RhinoTrimDocument.RFrames.FindFrame(value),
                     value => value != null ? (value as RhinoTrim.Models.RFrame).Id : Guid.Empty
                 ),
-                DualBindingMode.OneWay
+                DualBindingMode.TwoWay
             );
             // The initial selection and text are set by hand before the SelectedValueChanged
             // handler is attached. If FindFrame returns null for an unknown or empty id, the box shows
@@ -275,8 +274,8 @@ internal partial class HoleEditorForm : Form
             machineSelector.Width = 150;
             machineSelector.DataStore = RhinoTrimDocument.Machines.GetMachines();
 
-            // Like the frame combo box, this binding is OneWay. MachineId drives the selection,
-            // and choosing a machine does not write MachineId back through this binding.
+            // Like the frame combo box, MachineId drives the selection, and choosing a machine
+            // writes its MachineId back.
             machineSelector.SelectedValueBinding.BindDataContext
             (
                 Binding.Property<ToolpathForm, Guid>(x => x.MachineId)
@@ -285,7 +284,7 @@ internal partial class HoleEditorForm : Form
                     value => RhinoTrimDocument.Machines.FindMachine(value),
                     value => value != null ? (value as RhinoTrim.Models.Machine).Id : Guid.Empty
                 ),
-                DualBindingMode.OneWay
+                DualBindingMode.TwoWay
             );
             // The initial selection is set before the change handler is attached. If MachineId is
             // not found, the box starts empty.

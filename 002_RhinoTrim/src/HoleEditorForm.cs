@@ -125,13 +125,12 @@ internal partial class HoleEditorForm : Form
       toolComboBox = WidgetFactory.CreateComboBox(true);
       toolComboBox.Width = 150;
       toolComboBox.DataStore = RhinoTrimDocument.Tools.GetTools();
-      // Maps ToolId to a Tool object for display; with OneWay binding the reverse conversion is
-      // not used by this binding.
+      // Maps ToolId to a Tool object for display, and a chosen tool back to its ToolId.
       toolComboBox.SelectedValueBinding.BindDataContext(
         Binding.Property((ToolpathForm vm) => vm.ToolId).Convert<object>(
           id => RhinoTrimDocument.Tools.FindTool(id),
           value => value != null ? (value as Tool).Id : Guid.Empty),
-        DualBindingMode.OneWay);
+        DualBindingMode.TwoWay);
       toolComboBox.SelectedValue = toolModel.Tool;
       // Text is set by hand because an editable combo box does not always show the selected item's
       // text by itself.

@@ -199,9 +199,10 @@ internal class MachineEditor : PropertyNotifier {
             newMachine.Geometry[i] = StaticGeometry[i].Duplicate();
         }
 
-        // After this the session holds the edited instance itself, so later edits in this editor
-        // act on the saved machine object.
-        Session.machine = EditedMachine;
+        // The session gets a copy under the same Id, so later edits in this editor are compared
+        // with the saved machine on the next Save.
+        Session.machine = EditedMachine.Duplicate();
+        Session.machine.Id = EditedMachine.Id;
         RhinoTrimDocument.Toolpaths.RefreshMachines();
 
         HasUnsavedChanges = false;

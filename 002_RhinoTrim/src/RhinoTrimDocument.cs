@@ -948,10 +948,10 @@ internal class RhinoTrimDocument : ChildItemStore
             return;
         if (_selectedItems != null && _selectedItems.Contains(item))
             return;
-        // SelectedItems is assigned before SelectedItem. The selection kind is computed during the
-        // first assignment, so it reads whatever _selectedItem holds at that moment.
-        SelectedItems = new[] { item };
+        // SelectedItem is assigned first: the selection kind, computed when SelectedItems is
+        // assigned, reads _selectedItem.
         SelectedItem = item;
+        SelectedItems = new[] { item };
     }
 
     /// <summary>

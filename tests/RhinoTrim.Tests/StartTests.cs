@@ -1,5 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Rhino.PlugIns;
 using Rhino.UI.Headless;
+using RhinoTrim.Models;
 using Xunit;
 
 namespace RhinoTrim.Tests
@@ -24,6 +29,42 @@ namespace RhinoTrim.Tests
 			var panel = TestHost.OpenPanel();
 			Assert.NotNull(panel);
 			Assert.Same(document, RhinoTrimDocument.Instance);
+		}
+	
+		[Fact]
+		public void StoredKeyIsOfferedAgainAndStillCheckedByTheServer()
+		{
+			HeadlessPlatform.EnsureInitialized();
+			Rhino.RhinoDoc.Create(null);
+			var plugIn = new RhinoTrimPlugIn.RhinoTrimPlugIn();
+			plugIn.Settings.SetBool("askToLoadPlugin", false);
+			plugIn.Settings.SetString("SupportPlanKey", PasswordEncryption.Encrypt("KEY-1", "ENCRYPTION_KEY_PLACEHOLDER"));
+			var shown = new List<Type>();
+			HeadlessPlatform.ModalAnswers.Enqueue(w => shown.Add(w.GetType()));
+
+			Assert.Equal(LoadReturnCode.ErrorNoDialog, PlugIn.LoadPlugIn(plugIn, out _));
+			// No key dialog: the stored key went to the licence server, which refused it.
+			Assert.Equal(new[] { typeof(ConfirmDialog) }, shown);
+			Assert.Equal("KEY-1", PasswordEncryption.Decrypt(global::RhinoTrim.RhinoTrim.LastUsedLicenseKey, "ENCRYPTION_KEY_PLACEHOLDER"));
+		}
+
+		[Fact]
+		public void GatingAllowsTwoAxisAlwaysAndOtherKindsByLevel()
+		{
+			var check = typeof(ToolpathGrid).GetMethod("CheckCompatibility", BindingFlags.NonPublic | BindingFlags.Instance);
+			var kinds = Enum.GetValues(typeof(ToolpathType)).Cast<ToolpathType>().ToArray();
+			ToolpathType[] Allowed(int level, int type)
+			{
+				TestHost.Start(TestHost.License(level, type));
+				return kinds.Where(k => (bool)check.Invoke(RhinoTrimDocument.Toolpaths, new object[] { new TwoAxisProfileToolpath { Type = k } })).ToArray();
+			}
+			var twoAxis = new[] { ToolpathType.TwoAxisProfile, ToolpathType.TwoAxisDrilling };
+			var threeAxis = twoAxis.Concat(new[] { ToolpathType.ThreeAxisProfile, ToolpathType.DiscProfile, ToolpathType.ThreeAxisDrilling });
+
+			Assert.Equal(twoAxis.OrderBy(k => k).ToArray(), Allowed(100, 1));
+			Assert.Equal(threeAxis.OrderBy(k => k).ToArray(), Allowed(200, 1));
+			Assert.Equal(kinds, Allowed(300, 1));
+			Assert.Equal(kinds, Allowed(100, 0));
 		}
 	}
 }

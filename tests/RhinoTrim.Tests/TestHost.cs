@@ -36,6 +36,9 @@ namespace RhinoTrim.Tests
 		internal static RhinoTrimDocument Start(LicenseManager.LicenseInfo license = null)
 		{
 			HeadlessPlatform.EnsureInitialized();
+			// Answers a test queued and its dialogs did not take don't reach the next test.
+			while (HeadlessPlatform.ModalAnswers.TryDequeue(out _)) { }
+			while (HeadlessPlatform.DialogAnswers.TryDequeue(out _)) { }
 			Doc = RhinoDoc.Create(null);
 			if (PlugIn == null)
 			{

@@ -73,7 +73,7 @@ namespace RhinoTrim.Models
             Kind = (MachineType)DocumentResourceFiles.GetValueOrDefault<int>(info, "MachineType");
             Name = DocumentResourceFiles.GetValueOrDefault<string>(info, nameof(Name));
             Id = DocumentResourceFiles.GetValueOrDefault<Guid>(info, nameof(Id));
-            _models = DocumentResourceFiles.GetValueOrDefault<GeometryBase[]>(info, nameof(_models));
+            _models = DocumentResourceFiles.GetValueOrDefault<GeometryBase[]>(info, "Models");
             Travel = DocumentResourceFiles.GetValueOrDefault<double>(info, "FeedLimit");
             FeedRate = DocumentResourceFiles.GetValueOrDefault<double>(info, "RapidFeedLimit");
             SpindleSpeed = DocumentResourceFiles.GetValueOrDefault<double>(info, "ProbeFeedLimit");

@@ -45,11 +45,11 @@ namespace RhinoTrim.Models
         }
 
         /// <summary>
-        /// Reads the key named _hookMovePoints, while GetObjectData writes _movePoints.
+        /// Reads the key "_movePoints" that GetObjectData writes.
         /// </summary>
         internal Move(SerializationInfo info, StreamingContext context)
         {
-            _hookMovePoints = DocumentResourceFiles.GetValueOrDefault<MovePoint[]>(info, nameof(_hookMovePoints));
+            _hookMovePoints = DocumentResourceFiles.GetValueOrDefault<MovePoint[]>(info, "_movePoints");
         }
         [OnDeserialized]
         void OnDeSerializationCallback(StreamingContext context)

@@ -52,19 +52,19 @@ namespace RhinoTrim.Models
         internal DrillHole(SerializationInfo info, StreamingContext context) 
             : base(info, context)
         {
-            Dwell = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21878));
-            StartPoint = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, StringTable.gyy(21772));
-            SerializedFeedRates = DocumentResourceFiles.GetValueOrDefault<DrillFeedRate[]>(info, StringTable.gyy(21767));
+            Dwell = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21967));
+            StartPoint = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, StringTable.gyy(21957));
+            SerializedFeedRates = DocumentResourceFiles.GetValueOrDefault<DrillFeedRate[]>(info, StringTable.gyy(21816));
             // When the stored flag is true, the feed rates and stop point come from the stored
             // fields and the rebuild below is skipped.
-            if (DocumentResourceFiles.GetValueOrDefault<bool>(info, StringTable.gyy(21782)))
+            if (DocumentResourceFiles.GetValueOrDefault<bool>(info, StringTable.gyy(21792)))
             {
                 return;
             }
             // Without the flag, the feed rates are rebuilt as alternating Cutting and Rapid
             // segments, one fewer than Count - 1, starting with Cutting. This needs Count of at
             // least 2 or the array size is negative.
-            Depth = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21806));
+            Depth = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21803));
             SerializedFeedRates = null;
             FeedRates = new DrillFeedRate[Count - 2];
             for (int num = 0; num < FeedRates.Length; num++)

@@ -14,7 +14,7 @@ namespace RhinoTrim.UI
 
         internal ToolpathSettings(SerializationInfo info, StreamingContext context)
         {
-            FeedRate = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(58418));
+            FeedRate = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(58590));
         }
 
         /// <summary>

@@ -39,19 +39,19 @@ namespace RhinoTrim.UI
         /// </summary>
         internal UISettings(SerializationInfo info, StreamingContext ctx)
         {
-            ViewportId = DocumentResourceFiles.GetValueOrDefault<Guid>(info, StringTable.gyy(58602));
-            LayoutId = DocumentResourceFiles.GetValueOrDefault<Guid>(info, StringTable.gyy(58615));
-            SchemaVersion = DocumentResourceFiles.GetValueOrDefault<int>(info, StringTable.gyy(58499));
-            MainWindowLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58539));
-            ToolbarLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58548));
-            PropertiesLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58690));
-            LayersLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58733));
-            ConsoleLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58745));
-            ViewerLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58626));
-            ToolsLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58671));
-            HistoryLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58673));
-            SettingsLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58847));
-            HelpLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(58848));
+            ViewportId = DocumentResourceFiles.GetValueOrDefault<Guid>(info, StringTable.gyy(58764));
+            LayoutId = DocumentResourceFiles.GetValueOrDefault<Guid>(info, StringTable.gyy(58777));
+            SchemaVersion = DocumentResourceFiles.GetValueOrDefault<int>(info, StringTable.gyy(58789));
+            MainWindowLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(59981));
+            ToolbarLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(59998));
+            PropertiesLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(60004));
+            LayersLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(60023));
+            ConsoleLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(59907));
+            ViewerLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(59940));
+            ToolsLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(59953));
+            HistoryLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(60123));
+            SettingsLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(60129));
+            HelpLocation = DocumentResourceFiles.GetValueOrDefault<WindowLocation>(info, StringTable.gyy(60042));
         }
 
         internal Guid ViewportId;
