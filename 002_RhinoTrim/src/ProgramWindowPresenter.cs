@@ -108,7 +108,7 @@ internal class ProgramWindowPresenter : PropertyNotifier
         }
         catch (Exception)
         {
-            new MessageDialog(StringTable.Get(38246));
+            new MessageDialog(StringTable.Get(38246)).ShowModal();
         }
     }
     internal void BrowsePostProcessor()

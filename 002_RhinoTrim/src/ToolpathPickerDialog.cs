@@ -142,9 +142,8 @@ class ToolpathPickerDialog : Dialog<Toolpath>
             }
         };
 
-        // The placement is read from NewToolDialogLocation while Comms_Closed writes
-        // NewToolpathDialogLocation.
-        WidgetFactory.PlaceWindow(this, RhinoTrimDocument.Instance.NewToolDialogLocation.ToPoint());            
+        // The picker opens where Comms_Closed stored it last.
+        WidgetFactory.PlaceWindow(this, RhinoTrimDocument.Instance.NewToolpathDialogLocation.ToPoint());            
     }
 
     #region Toolpath Crap

@@ -59,6 +59,7 @@ namespace RhinoTrim.Tests
 			// string, so its binding stays as built: the button's action is called.
 			simulation.SeekNextCollision();
 			AssertAt(simulation, 2, span.StartPoint);
+			Click("btnStop");
 
 			Assert.Empty(DetectCollisions(Simulate(40)));
 		}

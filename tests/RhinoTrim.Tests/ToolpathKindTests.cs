@@ -10,97 +10,136 @@ using Xunit;
 
 namespace RhinoTrim.Tests
 {
+	/// <summary>
+	/// Each toolpath kind made from the Toolpaths root of the panel, picked on the command line and
+	/// calculated in its editor.
+	/// </summary>
 	public class ToolpathKindTests
 	{
 		[Fact]
 		public void TwoAxisProfileOffsetsTheRectangleByTheRadiusOnTheChosenSide()
 		{
-			var editor = NewToolpath("_new2axisToolpath", new EndMill { Diameter = 10, Height = 30 });
-			PickCurves(editor, new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0) }));
-			var profile = (ProfileToolpathPanel)editor;
-			profile.Tolerance = 0.01;
-			profile.SpecifyClosedCurveSide = true;
-			Dump(Calculate(editor));
+			var editor = NewProfile("_new2axisToolpath", NewMill(), null,
+				new PolylineCurve(new[] { new Point3d(50, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0), new Point3d(50, 0, 0) }));
+			editor.SpecifyClosedCurveSide = true;
+			AssertBox(Cuts(Calculate(editor)), -5, -5, 105, 55);
+
+			editor.Unlock();
+			editor.ClosedSide = ClosedCurveSide.Inside;
+			AssertBox(Cuts(Calculate(editor)), 5, 5, 95, 45);
 		}
 
 		[Fact]
-		public void ThreeAxis()
+		public void ThreeAxisProfileFollowsTheCurveHeights()
 		{
-			var editor = NewToolpath("_new3axisToolpath", new EndMill { Diameter = 10, Height = 30 }, new ThreeAxisMachine());
-			PickCurves(editor, new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 10), new Point3d(100, 0, 0) }));
-			var profile = (ProfileToolpathPanel)editor;
-			profile.Tolerance = 0.01;
-			Dump(Calculate(editor));
+			var editor = NewProfile("_new3axisToolpath", NewMill(), new ThreeAxisMachine(),
+				new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 10), new Point3d(100, 0, 0) }));
+			var cut = Cuts(Calculate(editor)).ToArray();
+			Assert.Equal(100, cut.Last().X - cut[0].X, 6);
+			Assert.All(cut, p => Assert.Equal(5, p.Y, 6));
+			Assert.All(cut, p => Assert.Equal(10 - Math.Abs(p.X - 50) / 5, p.Z, 6));
 		}
 
 		[Fact]
-		public void Disc()
+		public void DiscProfileRunsBesideTheLineAtTheDiscRadius()
 		{
-			var editor = NewToolpath("_newDiscToolpath", new Models.Disc { Diameter = 100, Thickness = 3 }, new ThreeAxisMachine());
-			PickCurves(editor, new LineCurve(new Point3d(0, 0, 0), new Point3d(100, 0, 0)));
-			var profile = (ProfileToolpathPanel)editor;
-			profile.Tolerance = 0.01;
-			Dump(Calculate(editor));
+			var editor = NewProfile("_newDiscToolpath", new Models.Disc { Diameter = 100, Thickness = 3 }, new ThreeAxisMachine(),
+				new LineCurve(new Point3d(0, 0, 0), new Point3d(100, 0, 0)));
+			AssertBox(Cuts(Calculate(editor)), 0, 50, 100, 50);
 		}
 
 		[Fact]
-		public void FiveAxis()
+		public void FiveAxisProfileInterpolatesTheToolAxisBetweenTwoAxes()
 		{
-			var editor = NewToolpath("_new5axisToolpath", new EndMill { Diameter = 10, Height = 30 }, HeadHead());
-			PickCurves(editor, new LineCurve(new Point3d(0, 0, 0), new Point3d(100, 0, 0)));
-			var profile = (FiveAxisProfileViewModel)editor;
-			profile.Tolerance = 0.01;
-			profile.SelectCurveNode(profile.CurvesRootNode.nodes[0]);
+			var editor = (FiveAxisProfileViewModel)NewProfile("_new5axisToolpath", NewMill(), HeadHead(),
+				new LineCurve(new Point3d(0, 0, 0), new Point3d(100, 0, 0)));
+			// Single axes (option 52300; hidden option names read as their ids): +Z (option 52246) at the
+			// start, and at the end one leaning 45 degrees towards +X.
+			editor.SelectCurveNode(editor.CurvesRootNode.nodes[0]);
 			RhinoApp.RunScript("52300 0,0,0 52246 100,0,0 150,0,50 Enter", false);
-			profile.EditProfileCurve();
-			foreach (var ta in ((FiveAxisProfileCurve)((ProfileToolpath)Field(editor, "CurrentToolpath")).Curves[0]).ToolAxes) Console.WriteLine("axis " + ta.Point + " " + ta.Axis);
-			Dump(Calculate(editor));
+			editor.EditProfileCurve();
+
+			var cut = Calculate(editor).OfType<FiveAxisCut>().Single().Points;
+			double Tilt(MovePoint p) => RhinoMath.ToDegrees(Vector3d.VectorAngle(p.ToolAxis, Vector3d.ZAxis));
+			// The axis turns evenly along the curve, from 0 to 45 degrees over its 100 mm.
+			Assert.All(cut, p => Assert.Equal(0.45 * p.Point.X, Tilt(p), 3));
 		}
 
 		[Theory]
 		[InlineData("_new2axisDrilling", false)]
 		[InlineData("_new3axisDrilling", true)]
 		[InlineData("_new5axisDrilling", true)]
-		public void Drilling(string kind, bool machine)
+		public void DrillingGivesARapidTheFeedToDepthAndTheRetractPerHole(string kind, bool machine)
 		{
-			var editor = (ToolpathHoleForm)NewToolpath(kind, new Drill { Diameter = 6, Length2 = 40 }, machine ? HeadHead() : null);
-			var ids = new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
-			RhinoApp.RunScript("HoleSelection=Points " + string.Join(" ", ids) + " Enter", false);
-			editor.PickHoles();
-			Console.WriteLine("holes " + ((DrillingToolpath)Field(editor, "CurrentToolpath")).Holes.Count + " " + editor.IsCalculateButtonEnabled);
-			editor.Depth = 10;
-			Dump(Calculate(editor));
+			var holes = Drill(kind, machine ? HeadHead() : null, DrillTapOperation.Drill);
+			Assert.Equal(2, holes.Length);
+			foreach (var (hole, x) in holes.Zip(new[] { 0.0, 50.0 }, (h, x) => (h, x)))
+			{
+				Assert.Equal(new[] { new Point3d(x, 0, 2), new Point3d(x, 0, 0), new Point3d(x, 0, -10), new Point3d(x, 0, 2) }, hole.Points.Select(p => p.Point));
+				Assert.Equal(new[] { DrillFeedRate.Rapid, DrillFeedRate.Cutting, DrillFeedRate.Rapid }, hole.FeedRates);
+			}
 		}
 
-		// A head-head machine whose head turns all round and tilts up to 100 degrees.
-		static HeadHeadMachine HeadHead() => new HeadHeadMachine
+		[Fact]
+		public void PeckDrillingFeedsInPecksAndBacksOffBetweenThem()
 		{
-			MinAngle = -360, MaxAngle = 360, HeadRadius = -100, ToolOffset = 100,
-			ToolDirection = Vector3d.XAxis, Axis = Vector3d.ZAxis, Normal = Vector3d.YAxis,
-		};
-
-		static void Dump(Move[] moves)
-		{
-			Assert.NotNull(moves);
-			foreach (var m in moves) Console.WriteLine(m.GetType().Name + " " + m.Count + " " + string.Join(" ", m.Points.Select(p => "(" + p.Point + "|" + p.ToolAxis + ")")));
+			var hole = Drill("_new2axisDrilling", null, DrillTapOperation.PeckDrill)[0];
+			// Pecks of 4 to the depth of 10, each followed by a back-off of 2 and a rapid return to 1 above the bottom.
+			Assert.Equal(new[] { 2, 0, -4, -2, -3, -8, -6, -7, -10, 2.0 }, hole.Points.Select(p => p.Point.Z));
+			Assert.Equal(3, hole.FeedRates.Count(f => f == DrillFeedRate.Cutting));
 		}
 
-		// Opens the editor of a new toolpath as the user does: the Toolpaths root's menu, the kind's button in
-		// the picker, then chooses the tool in the editor.
-		static ToolpathForm NewToolpath(string kindButton, Models.Tool tool, Machine machine = null)
+		[Fact]
+		public void MissingCurveOrToolGivesTheCodesMessage()
+		{
+			var editor = NewProfile("_new2axisToolpath", null, null);
+			Click(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
+			Assert.Empty(editor.CurvesRootNode.nodes);
+			Assert.False(editor.IsCalculateButtonEnabled);
+
+			PickCurves(editor, new LineCurve(new Point3d(0, 0, 0), new Point3d(100, 0, 0)));
+			Assert.False(editor.IsCalculateButtonEnabled);
+			string message = null;
+			TestHost.AnswerNextDialog<MessageDialog>(d => message = ((Label)((TableLayout)d.Content).Rows[0].Cells[0].Control).Text);
+			editor.Calculate();
+			Assert.Equal(StringTable.gyy(48724), message);
+			Assert.Null(editor.Host.Toolpath.Moves);
+		}
+
+		[Fact]
+		public void SwitchingACurveToTheOtherSideReversesItOnce()
+		{
+			var line = new LineCurve(new Point3d(0, 0, 0), new Point3d(10, 0, 0));
+			foreach (ProfileCurve curve in new ProfileCurve[] { new TwoAxisProfileCurve(line), new ThreeAxisProfileCurve(line), new DiscProfileCurve(line), new FiveAxisProfileCurve(line) })
+			{
+				curve.SetDirectionTo(CurveSide.Right);
+				Assert.Equal((CurveSide.Right, false), (curve.Side, curve.Direction));
+				curve.SetDirectionTo(CurveSide.Right);
+				Assert.Equal((CurveSide.Right, false), (curve.Side, curve.Direction));
+				curve.SetDirectionTo(CurveSide.Left);
+				Assert.Equal((CurveSide.Left, true), (curve.Side, curve.Direction));
+			}
+		}
+
+		// Opens the editor of a new toolpath as the user does (the Toolpaths root's menu, the kind's
+		// button in the picker) and chooses the tool and machine in the editor's lists.
+		static ToolpathForm NewToolpath(string kindButton, Models.Tool tool, Machine machine)
 		{
 			TestHost.Start();
 			TestHost.OpenPanel();
-			RhinoTrimDocument.Tools.SetTools(new[] { tool });
 			var document = RhinoTrimDocument.Instance;
 			document.SelectedItem = RhinoTrimDocument.Toolpaths;
 			document.SelectedItems = new GridTreeItem[] { RhinoTrimDocument.Toolpaths };
 			TestHost.AnswerNextDialog<ToolpathPickerDialog>(d => ((Button)Field(d, kindButton)).PerformClick());
 			((ButtonMenuItem)document.ContextMenu.Items[0]).PerformClick();
 			var editor = (ToolpathForm)Field(RhinoTrimDocument.Toolpaths, "_currentExecutor");
-			var tools = (ComboBox)Field(HoleEditorForm.ToolSelectorPanel.Instance, "toolComboBox");
-			tools.SelectedValue = tool;
-			Assert.Equal(tool.Id, editor.ToolId);
+			if (tool != null)
+			{
+				RhinoTrimDocument.Tools.SetTools(new[] { tool });
+				HoleEditorForm.ToolSelectorPanel.RefreshToolList();
+				((ComboBox)Field(HoleEditorForm.ToolSelectorPanel.Instance, "toolComboBox")).SelectedValue = tool;
+				Assert.Equal(tool.Id, editor.ToolId);
+			}
 			if (machine != null)
 			{
 				RhinoTrimDocument.Machines.SetMachines(new[] { machine });
@@ -111,21 +150,69 @@ namespace RhinoTrim.Tests
 			return editor;
 		}
 
-		// Picks the curves on the command line through the editor's pick button.
-		static void PickCurves(ToolpathForm editor, params Curve[] curves)
+		static ProfileToolpathPanel NewProfile(string kindButton, Models.Tool tool, Machine machine, params Curve[] curves)
+		{
+			var editor = (ProfileToolpathPanel)NewToolpath(kindButton, tool, machine);
+			if (curves.Length > 0)
+				PickCurves(editor, curves);
+			editor.Tolerance = 0.01;
+			return editor;
+		}
+
+		// Picks the curves on the command line through the pick button beside the curve tree.
+		static void PickCurves(ProfileToolpathPanel editor, params Curve[] curves)
 		{
 			var ids = curves.Select(c => RhinoDoc.ActiveDoc.Objects.Add(c).ToString());
 			RhinoApp.RunScript(string.Join(" ", ids) + " Enter", false);
-			Click(((StackLayout)((ProfileToolpathPanel)editor).TreeButtonBarContent.Content).Items[0].Control);
+			Click(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
+			Assert.Equal(curves.Length, editor.CurvesRootNode.Count);
 		}
 
+		// Two holes picked as points, a safety plane picked at height 20, depth 10 and a clearance of 2.
+		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation)
+		{
+			var editor = (ToolpathHoleForm)NewToolpath(kindButton, new Models.Drill { Diameter = 6, Length2 = 40 }, machine);
+			var ids = new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
+			RhinoApp.RunScript("HoleSelection=Points " + string.Join(" ", ids) + " Enter 0,0,20", false);
+			editor.PickHoles();
+			editor.PickSafetyGeometry();
+			editor.Depth = 10;
+			editor.Clearance = 2;
+			editor.OperationType = operation;
+			editor.Peck = 4;
+			editor.PeckApproachDistance = 1;
+			editor.PeckRetractDistance = 2;
+			var moves = Calculate(editor);
+			Assert.Equal(20, moves.OfType<Approach>().First().FirstPoint.Z, 6);
+			return moves.OfType<DrillHole>().ToArray();
+		}
+
+		// A head-head machine whose head turns all round and tilts up to 100 degrees (HeadRadius and
+		// ToolOffset hold the tilt limits).
+		static HeadHeadMachine HeadHead() => new HeadHeadMachine
+		{
+			MinAngle = -360, MaxAngle = 360, HeadRadius = -100, ToolOffset = 100,
+			ToolDirection = Vector3d.XAxis, Axis = Vector3d.ZAxis, Normal = Vector3d.YAxis,
+		};
+
+		static EndMill NewMill() => new EndMill { Diameter = 10, Height = 30 };
+
+		// The Calculate button: its enabled state is read from the editor, since bindings named
+		// by hidden strings do not refresh here.
 		static Move[] Calculate(ToolpathForm editor)
 		{
 			Assert.True(editor.IsCalculateButtonEnabled);
-			editor.CommitToolpath();
-			try { if (editor.Host.Toolpath is DrillingToolpath d) { var mm = ToolpathBuilder.BuildMoves(d); Console.WriteLine("built " + mm?.Length); var b = DocumentResourceFiles.Serialize(mm); Console.WriteLine("back " + DocumentResourceFiles.Deserialize<Move[]>(b)?.Length); } else editor.Host.Toolpath.Generate(System.Threading.CancellationToken.None); } catch (Exception e) { Console.WriteLine(e); }
 			editor.Calculate();
+			Assert.True(editor.IsLocked);
 			return editor.Host.Toolpath.Moves;
+		}
+
+		static Point3d[] Cuts(Move[] moves) => moves.OfType<Cut>().SelectMany(m => m.Points).Select(p => p.Point).ToArray();
+
+		static void AssertBox(Point3d[] points, double minX, double minY, double maxX, double maxY)
+		{
+			var box = new BoundingBox(points);
+			Assert.Equal(new[] { minX, minY, maxX, maxY }, new[] { box.Min.X, box.Min.Y, box.Max.X, box.Max.Y }.Select(v => Math.Round(v, 6)));
 		}
 
 		static object Field(object owner, string name)
@@ -140,7 +227,7 @@ namespace RhinoTrim.Tests
 		}
 
 		// An icon button runs its action on mouse up.
-		static void Click(object iconButton) =>
+		static void Click(Control iconButton) =>
 			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(iconButton, new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, PointF.Empty) });
 	}

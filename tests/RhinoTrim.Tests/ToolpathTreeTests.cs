@@ -18,14 +18,10 @@ namespace RhinoTrim.Tests
 		{
 			var source = Tree.Start(() => Calculated.TwoAxisProfile(Calculated.Rectangle(0, 0), "Pocket"));
 			Tree.Select(source);
-			var copy = Tree.Transform(Tree.ToolpathMenu.Transform, tool =>
+			var copy = Tree.Transform(Tree.ToolpathMenu.Transform, window =>
 			{
-				tool.Type = TransformType.Copy;
-				tool.XCount = 3;
-				tool.YCount = 2;
-				tool.XSpacing = 50;
-				tool.YSpacing = 40;
-				tool.IncludeOriginal = true;
+				Tree.Tab(window, 0, ("_txtXCount", 3), ("_txtYCount", 2), ("_txtXSpacing", 50.0), ("_txtYSpacing", 40.0));
+				Tree.Find<CheckBox>(window, "_chkIncludeOriginal").Checked = true;
 			});
 
 			var original = source.Toolpath.Moves.OfType<TwoAxisCut>().Single();
@@ -43,20 +39,16 @@ namespace RhinoTrim.Tests
 			var original = source.Toolpath.Moves.OfType<TwoAxisCut>().Single();
 
 			Tree.Select(source);
-			var rotated = Tree.Transform(Tree.ToolpathMenu.Transform, tool =>
-			{
-				tool.Type = TransformType.Rotate;
-				tool.RotCount = 2;
-				tool.AngleDegrees = 90;
-			});
+			var rotated = Tree.Transform(Tree.ToolpathMenu.Transform, window => Tree.Tab(window, 1, ("_txtRotCount", 2), ("_txtAngle", 90.0)));
 			var rotation = Transform.Rotation(Math.PI / 2, Vector3d.ZAxis, Point3d.Origin);
 			Calculated.AssertPoints(original.Points.Select(p => rotation * p.Point), rotated.Moves.OfType<TwoAxisCut>().Single());
 
 			Tree.Select(source);
-			var mirrored = Tree.Transform(Tree.ToolpathMenu.Transform, tool =>
+			var mirrored = Tree.Transform(Tree.ToolpathMenu.Transform, window =>
 			{
-				tool.Type = TransformType.Mirror;
-				tool.MirrorPlane = WorldPlane.YZ;
+				Tree.Tab(window, 2);
+				// The plane's radio list builds its buttons only once shown on a real platform, so the plane is set as it would.
+				((TransformTool)window.DataContext).MirrorPlane = WorldPlane.YZ;
 			});
 			var mirror = Transform.Mirror(RFrame.World.YZPlane);
 			Calculated.AssertPoints(original.Points.Select(p => mirror * p.Point), mirrored.Moves.OfType<TwoAxisCut>().Single());
@@ -99,8 +91,7 @@ namespace RhinoTrim.Tests
 			Tree.Click(Tree.ToolpathMenu.SaveAsTemplate);
 
 			// A new document reads CustomToolpaths.json again, as a new start of RhinoTrim does.
-			TestHost.Start();
-			TestHost.OpenPanel();
+			Tree.Start(null);
 			Tree.Select(RhinoTrimDocument.Toolpaths);
 			TestHost.AnswerNextDialog<ToolpathPickerDialog>(picker => Tree.Pick(picker, name, "_useItem"));
 			Tree.Click(Tree.ToolpathsMenu.AddToolpath);
@@ -160,11 +151,15 @@ namespace RhinoTrim.Tests
 			var copy = (TwoAxisProfileToolpath)RhinoTrimDocument.Toolpaths.GetToolpathObjects().Last();
 			Assert.NotEqual(source.Toolpath.Id, copy.Id);
 			Assert.Equal(source.Toolpath.Moves.Length, copy.Moves.Length);
-			copy.Curves[0] = copy.Curves[0].Translate2(new Vector3d(0, 0, 5));
+
+			// Moving the copy's curve and calculating it again, then clearing it, leaves the original as it was.
+			copy.Curves[0] = copy.Curves[0].Translate2(new Vector3d(0, 50, 0));
+			copy.Generate(CancellationToken.None);
+			var start = source.Toolpath.Moves.OfType<TwoAxisCut>().Single().FirstPoint;
+			Assert.Equal(start + new Vector3d(0, 50, 0), copy.Moves.OfType<TwoAxisCut>().Single().FirstPoint);
 			copy.Clear();
 			Assert.True(source.Toolpath.HasPreview);
-			Assert.NotNull(source.Toolpath.Moves);
-			Assert.Equal(0, ((TwoAxisProfileToolpath)source.Toolpath).Curves[0].StartPoint.Z);
+			Assert.Equal(start, source.Toolpath.Moves.OfType<TwoAxisCut>().Single().FirstPoint);
 		}
 
 		[Fact]
@@ -185,6 +180,10 @@ namespace RhinoTrim.Tests
 			var box = Tree.PreviewBox();
 			Assert.True(box.Max.X > 40 && box.Max.X < 300);
 			Assert.True(near.Visible);
+
+			Tree.Click(Tree.ToolpathsMenu.DeleteAll);
+			Assert.Empty(RhinoTrimDocument.Toolpaths.GetToolpathObjects());
+			Assert.Equal(BoundingBox.Empty, Tree.PreviewBox());
 		}
 	}
 
@@ -199,9 +198,9 @@ namespace RhinoTrim.Tests
 		/// A new document with the panel open and the given calculated toolpath in its tree. The
 		/// panel's menus are cached for one document, so they are built again for this one.
 		/// </summary>
-		internal static ToolpathCell Start(Func<Toolpath> toolpath)
+		internal static ToolpathCell Start(Func<Toolpath> toolpath, LicenseManager.LicenseInfo license = null)
 		{
-			TestHost.Start();
+			TestHost.Start(license);
 			TestHost.OpenPanel();
 			typeof(RhinoTrimDocument).GetMethod("ResetPanels", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(RhinoTrimDocument.Instance, null);
 			return toolpath == null ? null : Add(toolpath());
@@ -264,13 +263,13 @@ namespace RhinoTrim.Tests
 			throw new MissingFieldException(owner.GetType().Name, name);
 		}
 
-		/// <summary>Opens the transform window from the menu, sets it up and clicks Transform; returns the transformed copy.</summary>
-		internal static Toolpath Transform(Enum menuItem, Action<TransformTool> setUp)
+		/// <summary>Opens the transform window from the menu, fills it in and clicks Transform; returns the transformed copy.</summary>
+		internal static Toolpath Transform(Enum menuItem, Action<TransformDialog> fillIn)
 		{
 			var before = RhinoTrimDocument.Toolpaths.GetToolpathObjects().Length;
 			Click(menuItem);
 			var tool = Find<TransformTool>(RhinoTrimDocument.Toolpaths, "_currentSimulation");
-			setUp(tool);
+			fillIn(Find<TransformDialog>(tool, "Window"));
 			var context = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(null);
 			try
@@ -286,6 +285,18 @@ namespace RhinoTrim.Tests
 			var toolpaths = RhinoTrimDocument.Toolpaths.GetToolpathObjects();
 			Assert.Equal(before + 1, toolpaths.Length);
 			return (Toolpath)toolpaths.Last();
+		}
+
+		/// <summary>Selects a tab of the transform window and types values into its boxes.</summary>
+		internal static void Tab(TransformDialog window, int index, params (string control, object value)[] values)
+		{
+			var tabs = Find<TabControl>(window, "_tabControl");
+			tabs.SelectedIndex = index;
+			foreach (var (control, value) in values)
+			{
+				var input = Find<Control>(tabs.Pages[index], control);
+				input.GetType().GetProperty("Value").SetValue(input, value);
+			}
 		}
 
 		/// <summary>Selects the template row of the picker and clicks one of its buttons.</summary>
@@ -334,12 +345,12 @@ namespace RhinoTrim.Tests
 		internal static TwoAxisProfileToolpath TwoAxisProfile(Curve curve, string name, bool centre = false) =>
 			Calculate(new TwoAxisProfileToolpath(), curve, name, centre);
 
-		internal static TwoAxisProfileToolpath Calculate(TwoAxisProfileToolpath toolpath, Curve curve, string name, bool centre = false)
+		internal static TwoAxisProfileToolpath Calculate(TwoAxisProfileToolpath toolpath, Curve curve, string name, bool centre = false, global::RhinoTrim.Models.Tool tool = null)
 		{
 			Setup();
 			toolpath.Name = name;
 			toolpath.IsEnabled = true;
-			toolpath.StartId = Tool.Id;
+			toolpath.StartId = (tool ?? Tool).Id;
 			toolpath.ToolId = Machine.Id;
 			toolpath.SpeedProfile = new Speeds { SpindleRate = 12000, CuttingRate = 1000, PlungingRate = 300, LeadsRate = 500, TransferRate = 2000 };
 			toolpath.SafetySettings = new Safety { TransferHeight = 30, PlungeDistance = 5, ApproachDistance = 5, RetractDistance = 5 };

@@ -78,7 +78,7 @@ namespace RhinoTrim.Models
         /// </summary>
         internal Vector3d OrientationAxis => (Solution as FiveAxisMachineSolution)?.Orientation ?? Vector3d.Unset;
 
-        internal static MovePoint Unset => new MovePoint();
+        internal static MovePoint Unset => new MovePoint { Point = Point3d.Unset };
 
         internal MovePoint Clone() => new MovePoint(this);
 
