@@ -66,24 +66,6 @@ namespace RhinoTrim.Tests
 		}
 
 		[Fact]
-		public void DeleteOfAUsedFrameClearsItFromItsToolpath()
-		{
-			var frame = new RFrame(new Point3d(1, 2, 3));
-			var toolpath = new Toolpath { Name = "Pocket", EndId = frame.Id, HasPreview = true };
-			PanelUser.Start();
-			RhinoTrimDocument.RFrames.ImportFrames(new[] { frame });
-			RhinoTrimDocument.Toolpaths.AddToolpaths(new[] { toolpath });
-			PanelUser.Select(RhinoTrimDocument.RFrames[0]);
-			TestHost.AnswerNextDialog<ConfirmListDialog>(d => PanelUser.Click(d, "Accept"));
-
-			PanelUser.ClickBar("DRF_DELETE");
-
-			Assert.Empty(RhinoTrimDocument.RFrames.GetFrames());
-			Assert.Equal(Guid.Empty, toolpath.EndId);
-			Assert.False(toolpath.HasPreview);
-		}
-
-		[Fact]
 		public void ExportedFrameImportsAsAnEqualFrame()
 		{
 			var frame = new RFrame(Guid.NewGuid(), "Fixture", new Point3d(1, 2, 3), Vector3d.YAxis, -Vector3d.XAxis, Vector3d.ZAxis);

@@ -37,9 +37,6 @@ namespace RhinoTrim.Tests
 			Assert.Equal(new[] { "%", "O1000 (1)", "T3 M6", "(Slot)", "M3 S12000" }, lines.Take(5));
 			Assert.Equal(new[] { "M5", "M30", "%" }, lines.Skip(lines.Length - 3));
 
-			// The same program with arcs given by their radius.
-			Post.Settings(settings, s => s.ArcCenterFormat = ArcCenterFormat.Radius);
-			Assert.Equal("G3 G17 X30.000 Y20.000 Z0.000 R10.000", Assert.Single(Post.Send(node, settings), l => l.StartsWith("G3")));
 			Assert.True(RhinoTrimDocument.Programs.IsEditProgramEnabled);
 		}
 

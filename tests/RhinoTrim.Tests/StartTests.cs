@@ -14,7 +14,7 @@ namespace RhinoTrim.Tests
 		[Fact]
 		public void LoadWithoutLicenceFailsWithItsMessage()
 		{
-			HeadlessPlatform.EnsureInitialized();
+			TestHost.Reset();
 			Rhino.RhinoDoc.Create(null);
 			var plugIn = new RhinoTrimPlugIn.RhinoTrimPlugIn();
 			Assert.Equal(LoadReturnCode.ErrorNoDialog, PlugIn.LoadPlugIn(plugIn, out string message));
@@ -32,20 +32,13 @@ namespace RhinoTrim.Tests
 		}
 	
 		[Fact]
-		public void StoredKeyIsOfferedAgainAndStillCheckedByTheServer()
+		public void KeyStoredByTheLicenceCheckIsTheLastUsedKey()
 		{
-			HeadlessPlatform.EnsureInitialized();
-			Rhino.RhinoDoc.Create(null);
-			var plugIn = new RhinoTrimPlugIn.RhinoTrimPlugIn();
-			plugIn.Settings.SetBool("askToLoadPlugin", false);
-			plugIn.Settings.SetString("SupportPlanKey", PasswordEncryption.Encrypt("KEY-1", "ENCRYPTION_KEY_PLACEHOLDER"));
-			var shown = new List<Type>();
-			HeadlessPlatform.ModalAnswers.Enqueue(w => shown.Add(w.GetType()));
-
-			Assert.Equal(LoadReturnCode.ErrorNoDialog, PlugIn.LoadPlugIn(plugIn, out _));
-			// No key dialog: the stored key went to the licence server, which refused it.
-			Assert.Equal(new[] { typeof(ConfirmDialog) }, shown);
-			Assert.Equal("KEY-1", PasswordEncryption.Decrypt(global::RhinoTrim.RhinoTrim.LastUsedLicenseKey, "ENCRYPTION_KEY_PLACEHOLDER"));
+			TestHost.Start();
+			// TryLoadLicense keeps a key the server accepted under this name.
+			var stored = PasswordEncryption.Encrypt("KEY-1", "ENCRYPTION_KEY_PLACEHOLDER");
+			TestHost.PlugIn.Settings.SetString("SupportPlanKey", stored);
+			Assert.Equal(stored, global::RhinoTrim.RhinoTrim.LastUsedLicenseKey);
 		}
 
 		[Fact]

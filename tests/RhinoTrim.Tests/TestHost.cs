@@ -32,13 +32,24 @@ namespace RhinoTrim.Tests
 				Plan = true,
 			}));
 
+		/// <summary>
+		/// Sets up the headless platform; answers and command-line words an earlier test left unused
+		/// don't reach the next one.
+		/// </summary>
+		internal static void Reset()
+		{
+			HeadlessPlatform.EnsureInitialized();
+			while (HeadlessPlatform.ModalAnswers.TryDequeue(out _)) { }
+			while (HeadlessPlatform.DialogAnswers.TryDequeue(out _)) { }
+			var words = (System.Collections.ICollection)typeof(RhinoDoc).Assembly.GetType("Rhino.CommandLine")
+				.GetField("words", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			words.GetType().GetMethod("Clear").Invoke(words, null);
+		}
+
 		/// <summary>A new document with RhinoTrim loaded behind the licence check.</summary>
 		internal static RhinoTrimDocument Start(LicenseManager.LicenseInfo license = null)
 		{
-			HeadlessPlatform.EnsureInitialized();
-			// Answers a test queued and its dialogs did not take don't reach the next test.
-			while (HeadlessPlatform.ModalAnswers.TryDequeue(out _)) { }
-			while (HeadlessPlatform.DialogAnswers.TryDequeue(out _)) { }
+			Reset();
 			Doc = RhinoDoc.Create(null);
 			if (PlugIn == null)
 			{
@@ -60,7 +71,7 @@ namespace RhinoTrim.Tests
 		/// <summary>Opens the RhinoTrim panel of the active document, as the RhinoTrimPanel command does.</summary>
 		internal static RhinoTrimPanel OpenPanel()
 		{
-			Panels.OpenPanel(typeof(RhinoTrimPanel).GUID);
+			Panels.OpenPanel(RhinoTrimDocument.Instance.RhinoTrimPanelDockId, RhinoTrimPanel.PanelId, true);
 			return Panels.GetPanel<RhinoTrimPanel>(Doc);
 		}
 

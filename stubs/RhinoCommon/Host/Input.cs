@@ -504,7 +504,6 @@ namespace Rhino.Input.Custom
     {
         Point3d firstPoint = Point3d.Unset;
 
-        public string FirstPointPrompt { get; set; }
         public string SecondPointPrompt { get; set; }
         public bool AcceptZeroLengthLine { get; set; }
 
@@ -521,7 +520,6 @@ namespace Rhino.Input.Custom
             if (from == Point3d.Unset)
             {
                 var first = new GetPoint();
-                first.SetCommandPrompt(FirstPointPrompt);
                 if (first.Get() != GetResult.Point)
                     return first.CommandResult();
                 from = first.Point();

@@ -49,11 +49,6 @@ namespace Rhino.UI
             panelTypes[type.GUID] = type;
         }
 
-        public static void OpenPanel(Guid panelId)
-        {
-            OpenPanel(dockBars.TryGetValue(Key(panelId), out Guid dockBarId) ? dockBarId : defaultDockBarId, panelId, true);
-        }
-
         public static Guid OpenPanel(Guid dockBarId, Guid panelId)
         {
             return OpenPanel(dockBarId, panelId, true);
@@ -107,10 +102,7 @@ namespace Rhino.UI
     {
         protected OptionsDialogPage(string englishPageTitle)
         {
-            EnglishPageTitle = englishPageTitle;
         }
-
-        public string EnglishPageTitle { get; }
 
         /// <summary>The page's Eto control.</summary>
         public virtual object PageControl => null;
@@ -182,11 +174,6 @@ namespace Rhino.UI
         public static Eto.Drawing.Color ToEto(this System.Drawing.Color color)
         {
             return Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
-        }
-
-        public static System.Drawing.Color ToSystemDrawing(this Eto.Drawing.Color color)
-        {
-            return System.Drawing.Color.FromArgb(color.Ab, color.Rb, color.Gb, color.Bb);
         }
     }
 }
