@@ -31,8 +31,8 @@ namespace RhinoTrim.Models
     {
         EndMill,
         BallEndMill,
-        Drill,
-        Disc
+        Disc,
+        Drill
     }
 }
 

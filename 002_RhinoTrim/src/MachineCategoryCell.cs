@@ -154,7 +154,8 @@ internal class MachineCategoryCell : ChildItemStore
         List<MachineCell> frameRoutinesToDelete = new List<MachineCell>();
         foreach (MachineCell machineCell in items.Cast<MachineCell>())
         {
-            // Only machines that the toolpaths report as unused are removed.
+            // A machine is removed once its toolpath references are cleared; a cancelled
+            // confirmation keeps it.
             if (!RhinoTrimDocument.Toolpaths.ClearMachineReferences(machineCell.machine, true))
             {
                 continue;
@@ -306,8 +307,8 @@ internal class MachineCategoryCell : ChildItemStore
         {
             foreach (MachineCell machineCell in framesToDelete)
             {
-                // Selected machines that are still used by toolpaths are skipped without any
-                // message.
+                // A machine is removed once its toolpath references are cleared; a cancelled
+                // confirmation keeps it.
                 if (RhinoTrimDocument.Toolpaths.ClearMachineReferences(machineCell.machine, true))
                 {
                     items.Remove(machineCell);

@@ -249,6 +249,20 @@ internal class ToolpathGrid : ChildItemStore
         this.OnPropertyChanged(StringTable.Get(42517));
     }
 
+    /// <summary>
+    /// The transform's results take the place of the toolpaths of the cells it holds, in the same
+    /// order.
+    /// </summary>
+    internal void ReplaceToolpaths(RhinoTrim.Models.Toolpath[] toolpaths)
+    {
+        for (int i = 0; i < toolpaths.Length; i++)
+        {
+            this._currentSimulation.ToolpathCells[i].Toolpath = toolpaths[i];
+            this.ClearPreviewFor(this._currentSimulation.ToolpathCells[i]);
+        }
+        RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
+    }
+
     internal IEnumerable<RhinoTrim.Models.Toolpath> GetOrAddToolpaths(
       object[] objects)
     {

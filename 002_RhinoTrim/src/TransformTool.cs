@@ -384,8 +384,8 @@ internal class TransformTool : PropertyNotifier
     }
 
     /// <summary>
-    /// The work runs on duplicates, so the document toolpaths stay unchanged; AddToolpaths adds the
-    /// results to the grid. The window closes once that is done.
+    /// The work runs on duplicates, so the document toolpaths stay unchanged until ReplaceToolpaths
+    /// swaps the results in. The window closes once that is done.
     /// </summary>
     internal async void RunTransformAsync()
     {
@@ -487,7 +487,7 @@ internal class TransformTool : PropertyNotifier
 
         // This runs whether the work finished, was cancelled or threw. Whatever state the
         // duplicates reached is what gets stored.
-        RhinoTrimDocument.Toolpaths.AddToolpaths(toolpaths);
+        RhinoTrimDocument.Toolpaths.ReplaceToolpaths(toolpaths);
         IsFormEnabled = true;
         CloseWindow();
     }

@@ -17,6 +17,7 @@ namespace RhinoTrim.Tests
 		public void GridTransformGivesRowsTimesColumnsCopiesMovedByTheSpacing()
 		{
 			var source = Tree.Start(() => Calculated.TwoAxisProfile(Calculated.Rectangle(0, 0), "Pocket"));
+			var original = source.Toolpath.Moves.OfType<TwoAxisCut>().Single();
 			Tree.Select(source);
 			var copy = Tree.Transform(Tree.ToolpathMenu.Transform, window =>
 			{
@@ -24,12 +25,11 @@ namespace RhinoTrim.Tests
 				Tree.Find<CheckBox>(window, "_chkIncludeOriginal").Checked = true;
 			});
 
-			var original = source.Toolpath.Moves.OfType<TwoAxisCut>().Single();
 			var cuts = copy.Moves.OfType<TwoAxisCut>().ToArray();
 			Assert.Equal(6, cuts.Length);
 			for (int k = 0; k < cuts.Length; k++)
 				Calculated.AssertPoints(original.Points.Select(p => p.Point + new Vector3d(50 * (k % 3), 40 * (k / 3), 0)), cuts[k]);
-			Assert.Equal(2, RhinoTrimDocument.Toolpaths.GetToolpathObjects().Length);
+			Assert.Same(copy, source.Toolpath);
 		}
 
 		[Fact]
@@ -41,7 +41,8 @@ namespace RhinoTrim.Tests
 			Tree.Select(source);
 			var rotated = Tree.Transform(Tree.ToolpathMenu.Transform, window => Tree.Tab(window, 1, ("_txtRotCount", 2), ("_txtAngle", 90.0)));
 			var rotation = Transform.Rotation(Math.PI / 2, Vector3d.ZAxis, Point3d.Origin);
-			Calculated.AssertPoints(original.Points.Select(p => rotation * p.Point), rotated.Moves.OfType<TwoAxisCut>().Single());
+			var rotatedCut = rotated.Moves.OfType<TwoAxisCut>().Single();
+			Calculated.AssertPoints(original.Points.Select(p => rotation * p.Point), rotatedCut);
 
 			Tree.Select(source);
 			var mirrored = Tree.Transform(Tree.ToolpathMenu.Transform, window =>
@@ -51,7 +52,7 @@ namespace RhinoTrim.Tests
 				((TransformTool)window.DataContext).MirrorPlane = WorldPlane.YZ;
 			});
 			var mirror = Transform.Mirror(RFrame.World.YZPlane);
-			Calculated.AssertPoints(original.Points.Select(p => mirror * p.Point), mirrored.Moves.OfType<TwoAxisCut>().Single());
+			Calculated.AssertPoints(rotatedCut.Points.Select(p => mirror * p.Point), mirrored.Moves.OfType<TwoAxisCut>().Single());
 		}
 
 		[Fact]
@@ -263,7 +264,7 @@ namespace RhinoTrim.Tests
 			throw new MissingFieldException(owner.GetType().Name, name);
 		}
 
-		/// <summary>Opens the transform window from the menu, fills it in and clicks Transform; returns the transformed copy.</summary>
+		/// <summary>Opens the transform window from the menu, fills it in and clicks Transform; returns the transformed toolpath that took the source's place.</summary>
 		internal static Toolpath Transform(Enum menuItem, Action<TransformDialog> fillIn)
 		{
 			var before = RhinoTrimDocument.Toolpaths.GetToolpathObjects().Length;
@@ -283,7 +284,7 @@ namespace RhinoTrim.Tests
 				SynchronizationContext.SetSynchronizationContext(context);
 			}
 			var toolpaths = RhinoTrimDocument.Toolpaths.GetToolpathObjects();
-			Assert.Equal(before + 1, toolpaths.Length);
+			Assert.Equal(before, toolpaths.Length);
 			return (Toolpath)toolpaths.Last();
 		}
 

@@ -157,8 +157,9 @@ namespace RhinoTrim.Models
         }
 
         /// <summary>
-        /// The transforms change the toolpath's input and then generate again: a linear grid along
-        /// the frame X and Y, a polar array about the frame Z, and a mirror in a plane.
+        /// The transforms (a linear grid along the frame X and Y, a polar array about the frame Z, a
+        /// mirror in a plane) change a kind's input in its override; the base has no input and only
+        /// generates again.
         /// </summary>
         internal virtual void Cut(CancellationToken token, RFrame source, int count, int lineCount, double spacing, double lineSpacing, bool keepOriginals)
         {
