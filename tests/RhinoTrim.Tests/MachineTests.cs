@@ -157,16 +157,7 @@ namespace RhinoTrim.Tests
 
 		static void SelectMachine() => Select(RhinoTrimPanel.Instance, RhinoTrimDocument.Machines[0]);
 
-		static T Field<T>(object owner, string name)
-		{
-			for (var type = owner.GetType(); type != null; type = type.BaseType)
-			{
-				var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-				if (field != null)
-					return (T)field.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
+		static T Field<T>(object owner, string name) => TestHost.Field<T>(owner, name);
 
 		/// <summary>Selects the item in the panel's tree, as a click on its row does.</summary>
 		static void Select(RhinoTrimPanel panel, ITreeGridItem item) => Field<TreeGridView>(panel, "treeView").SelectedItem = item;

@@ -126,15 +126,6 @@ namespace RhinoTrim.Tests
 			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(Field(SimulatePanel.Instance, button), new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, PointF.Empty) });
 
-		static object Field(object owner, string name)
-		{
-			for (var type = owner.GetType(); type != null; type = type.BaseType)
-			{
-				var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (field != null)
-					return field.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
+		static object Field(object owner, string name) => TestHost.Field<object>(owner, name);
 	}
 }

@@ -79,6 +79,18 @@ namespace RhinoTrim.Tests
 		internal static void AnswerNextDialog<T>(Action<T> answer) where T : Eto.Forms.Window =>
 			HeadlessPlatform.ModalAnswers.Enqueue(window => answer((T)window));
 
+		/// <summary>A field of the object or of one of its base classes, public or not.</summary>
+		internal static T Field<T>(object owner, string name)
+		{
+			for (var type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (field != null)
+					return (T)field.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, name);
+		}
+
 		internal static void SetStatic(Type type, string property, object value) =>
 			type.GetProperty(property, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
 	}

@@ -215,16 +215,7 @@ namespace RhinoTrim.Tests
 			Assert.Equal(new[] { minX, minY, maxX, maxY }, new[] { box.Min.X, box.Min.Y, box.Max.X, box.Max.Y }.Select(v => Math.Round(v, 6)));
 		}
 
-		static object Field(object owner, string name)
-		{
-			for (var type = owner.GetType(); type != null; type = type.BaseType)
-			{
-				var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (field != null)
-					return field.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
+		static object Field(object owner, string name) => TestHost.Field<object>(owner, name);
 
 		// An icon button runs its action on mouse up.
 		static void Click(Control iconButton) =>

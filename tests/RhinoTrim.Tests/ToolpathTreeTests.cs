@@ -250,19 +250,7 @@ namespace RhinoTrim.Tests
 		internal static void AnswerFileDialog(string path) =>
 			HeadlessPlatform.DialogAnswers.Enqueue(dialog => { ((FileDialog)dialog).FileName = path; return DialogResult.Ok; });
 
-		internal static T Field<T>(object owner, string name) =>
-			(T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy).GetValue(owner);
-
-		internal static T Find<T>(object owner, string name)
-		{
-			for (var type = owner.GetType(); type != null; type = type.BaseType)
-			{
-				var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-				if (field != null)
-					return (T)field.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
+		internal static T Find<T>(object owner, string name) => TestHost.Field<T>(owner, name);
 
 		/// <summary>Opens the transform window from the menu, fills it in and clicks Transform; returns the transformed toolpath that took the source's place.</summary>
 		internal static Toolpath Transform(Enum menuItem, Action<TransformDialog> fillIn)
