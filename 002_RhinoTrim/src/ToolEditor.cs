@@ -185,9 +185,10 @@ internal abstract class ToolEditor : PropertyNotifier
             // Keeps the record's Id on the working copy so that it replaces the tool under the
             // same identity.
             Tool.Id = changes.Id;
-            // From here on the record holds this same object, so further edits in this editor act
-            // on it directly.
-            ToolRecord.Tool = Tool;
+            // The record gets a copy under the same Id, so later edits in this editor are compared
+            // with the saved tool on the next Save.
+            ToolRecord.Tool = Tool.Clone();
+            ToolRecord.Tool.Id = Tool.Id;
             RhinoTrimDocument.Toolpaths.RefreshTools();
         }
         else

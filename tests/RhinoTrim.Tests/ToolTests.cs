@@ -140,6 +140,16 @@ namespace RhinoTrim.Tests
 			Assert.Equal(8, ((EndMill)RhinoTrimDocument.Tools.FindTool(item.Id)).Diameter);
 			Assert.False(toolpath.HasPreview);
 			Assert.Equal(item.Id, toolpath.StartId);
+
+			// A second edit in the same editor reaches the saved tool only on Save, and clears the
+			// toolpath calculated since.
+			toolpath.HasPreview = true;
+			values[0].Value = 10;
+			Assert.Equal(8, ((EndMill)RhinoTrimDocument.Tools.FindTool(item.Id)).Diameter);
+			TestHost.AnswerNextDialog<ConfirmListDialog>(d => PanelUser.Click(d, "Accept"));
+			PanelUser.Click(form, "Save");
+			Assert.Equal(10, ((EndMill)RhinoTrimDocument.Tools.FindTool(item.Id)).Diameter);
+			Assert.False(toolpath.HasPreview);
 			form.Close();
 		}
 
