@@ -33,11 +33,12 @@ namespace RhinoTrim.Tests
 			}));
 
 		/// <summary>
-		/// Sets up the headless platform; answers and command-line words an earlier test left unused
-		/// don't reach the next one.
+		/// Sets up the headless platform, whose synchronization context takes the test runner's place on
+		/// the UI thread; answers and command-line words an earlier test left unused don't reach the next one.
 		/// </summary>
 		internal static void Reset()
 		{
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
 			HeadlessPlatform.EnsureInitialized();
 			while (HeadlessPlatform.ModalAnswers.TryDequeue(out _)) { }
 			while (HeadlessPlatform.DialogAnswers.TryDequeue(out _)) { }

@@ -19,14 +19,18 @@ namespace RhinoTrim.Tests
 		[Fact]
 		public void TwoAxisProfileOffsetsTheRectangleByTheRadiusOnTheChosenSide()
 		{
-			var editor = NewProfile("_new2axisToolpath", NewMill(), null,
-				new PolylineCurve(new[] { new Point3d(50, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0), new Point3d(50, 0, 0) }));
-			editor.SpecifyClosedCurveSide = true;
-			AssertBox(Cuts(Calculate(editor)), -5, -5, 105, 55);
+			// A 100x50 rectangle drawn from its corner, cut with a 6 mm end mill; the side is chosen in the
+			// editor's curve section.
+			var editor = NewProfile("_new2axisToolpath", new EndMill { Diameter = 6, Height = 30 }, null,
+				new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0) }));
+			var section = ShowCurveSection(editor);
+			((CheckBox)Field(section, "thirdCheck")).Checked = true;
+			AssertBox(Cuts(Calculate(editor)), -3, -3, 103, 53);
 
 			editor.Unlock();
-			editor.ClosedSide = ClosedCurveSide.Inside;
-			AssertBox(Cuts(Calculate(editor)), 5, 5, 95, 45);
+			((RadioButtonList)Field(section, "secondChoiceList")).Children.OfType<RadioButton>().Last().Checked = true;
+			Assert.Equal(ClosedCurveSide.Inside, editor.ClosedSide);
+			AssertBox(Cuts(Calculate(editor)), 3, 3, 97, 47);
 		}
 
 		[Fact]
@@ -157,6 +161,14 @@ namespace RhinoTrim.Tests
 				PickCurves(editor, curves);
 			editor.Tolerance = 0.01;
 			return editor;
+		}
+
+		// Shows the curve section of the editor, as a click on its row in the list of sections does.
+		static HoleEditorForm.CurveTreePanel ShowCurveSection(ToolpathForm editor)
+		{
+			var sections = TestHost.Field<HoleEditorForm>(editor, "Form").Children.OfType<ItemListPanel>().Single();
+			((GridView)Field(sections, "gridview")).SelectedRow = sections.items.IndexOf(HoleEditorForm.CurveTreePanel.Instance);
+			return HoleEditorForm.CurveTreePanel.Instance;
 		}
 
 		// Picks the curves on the command line through the pick button beside the curve tree.

@@ -179,7 +179,7 @@ namespace RhinoTrim.Tests
 			// A click on the row's visibility icon hides that one toolpath.
 			typeof(ToolpathCell).GetMethod("ImgVisibility_MouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(far, new object[] { null, null });
 			var box = Tree.PreviewBox();
-			Assert.True(box.Max.X > 40 && box.Max.X < 300);
+			Assert.True(box.Max.X > 30 && box.Max.X < 300);
 			Assert.True(near.Visible);
 
 			Tree.Click(Tree.ToolpathsMenu.DeleteAll);

@@ -1,7 +1,9 @@
 // Stand-in for RhinoCommon (part of the Rhino 3D host), not the real library: Rhino hosts Eto's
 // platform, and this is a headless one. It draws nothing and is no renderer: every Eto handler is
 // a proxy that keeps the values set on it, answers defaults and raises the widget's change events,
-// so that forms, dialogs and panels can be created and driven from code (examples and tests).
+// so that forms, dialogs and panels can be created and driven from code (examples and tests). As a
+// host platform does, a container's handler lists its content as its visual controls, so a shown
+// window loads its controls; and the UI thread gets a synchronization context that runs posted work.
 namespace Rhino.UI.Headless
 {
     using System;
@@ -11,6 +13,7 @@ namespace Rhino.UI.Headless
     using System.Linq;
     using System.Reflection;
     using System.Runtime.ExceptionServices;
+    using System.Threading;
     using System.Threading.Tasks;
     using Castle.DynamicProxy;
     using Eto;
@@ -57,7 +60,8 @@ namespace Rhino.UI.Headless
 
         /// <summary>
         /// Sets up the headless platform and the process's single Eto Application once, and makes the
-        /// platform current on the calling thread. Safe to call any number of times from any thread.
+        /// platform current on the calling thread, with the UI thread's synchronization context when the
+        /// thread has none. Safe to call any number of times from any thread.
         /// </summary>
         public static Application EnsureInitialized()
         {
@@ -72,8 +76,29 @@ namespace Rhino.UI.Headless
                 }
                 if (Instance != instance)
                     Initialize(instance);
+                if (SynchronizationContext.Current == null)
+                    SynchronizationContext.SetSynchronizationContext(new HeadlessSynchronizationContext());
                 return Application.Instance;
             }
+        }
+
+        /// <summary>
+        /// The UI thread's context. With no message loop to post to, posted work runs at once on the
+        /// posting thread, one piece at a time, as the headless Application.Invoke does.
+        /// </summary>
+        sealed class HeadlessSynchronizationContext : SynchronizationContext
+        {
+            readonly object gate = new object();
+
+            public override void Post(SendOrPostCallback d, object state) => Send(d, state);
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                lock (gate)
+                    d(state);
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         internal static object CreateHandler(Type handlerType)
@@ -116,6 +141,13 @@ namespace Rhino.UI.Headless
                 {
                     var size = (Size)Get("Size");
                     return name == "Width" ? size.Width : size.Height;
+                }
+                if (name == "VisualControls")
+                {
+                    var panel = Widget as Panel;
+                    if (panel != null)
+                        return panel.Content == null ? new Control[0] : new[] { panel.Content };
+                    return (Widget as Eto.Forms.Container)?.Controls ?? new Control[0];
                 }
                 if (name == "SelectedItems" && properties.ContainsKey("SelectedItem"))
                 {

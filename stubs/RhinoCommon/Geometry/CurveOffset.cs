@@ -56,7 +56,8 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
-        /// Offsets a planar curve by distance, in the plane with the given normal, toward the side of directionPoint.
+        /// Offsets a planar curve by distance, in the plane with the given normal, toward the side of directionPoint
+        /// (for a point on the curve, its side of the nearest segment that it is off).
         /// Pieces that overlap at inside corners are trimmed where they cross; gaps at outside corners are closed
         /// as cornerStyle says (Sharp and None extend the pieces until they meet, Round adds an arc about the corner).
         /// </summary>
@@ -88,11 +89,28 @@ namespace Rhino.Geometry
             if (distance == 0)
                 return new[] { DuplicateCurve() };
 
+            double joinTol = tolerance > 0 ? Math.Min(tolerance * 1e-3, 1e-7) : 1e-9;
             ClosestPoint(directionPoint, out double tc);
             var side = Vector3d.CrossProduct(TangentAt(tc), n);
-            double d = (directionPoint - PointAt(tc)) * side >= 0 ? distance : -distance;
+            var from = PointAt(tc);
+            if (from.DistanceTo(directionPoint) <= joinTol)
+            {
+                // a direction point on the curve tells no side there: the nearest segment it is off does
+                double best = double.MaxValue;
+                foreach (var s in segs)
+                {
+                    double ts = s.ClosestParameter(directionPoint);
+                    double dist = s.PointAt(ts).DistanceTo(directionPoint);
+                    if (dist > joinTol && dist < best)
+                    {
+                        best = dist;
+                        side = Vector3d.CrossProduct(s.TangentAt(ts), n);
+                        from = s.PointAt(ts);
+                    }
+                }
+            }
+            double d = (directionPoint - from) * side >= 0 ? distance : -distance;
             bool closed = IsClosed;
-            double joinTol = tolerance > 0 ? Math.Min(tolerance * 1e-3, 1e-7) : 1e-9;
 
             var pieces = new List<OffsetPiece>();
             foreach (var s in segs)
