@@ -99,9 +99,12 @@ internal class GizmoSettingsPanel : ScrollableSection
 
         #region 第四个GroupBox的控件
 
-        // Only the colour picker is created here. The binding pattern used for the other colour
-        // pickers is not applied to it.
         this.curveSideColorPicker = new ColorPicker();
+        this.curveSideColorPicker.ValueBinding.BindDataContext(
+            Binding.Property((RenderSettings s) => s.CurveSideArrowColor).Convert<Color>(
+                (System.Drawing.Color c) => Rhino.UI.EtoExtensions.ToEto(c),
+                (Color c) => System.Drawing.Color.FromArgb(c.ToArgb())),
+            DualBindingMode.TwoWay);
 
         this.curveSideArrowLengthBox = WidgetFactory.CreateDecimalInput(true, false);
         this.curveSideArrowLengthBox.ValueBinding.BindDataContext<RenderSettings>((RenderSettings s) => s.CurveSideArrowLength, DualBindingMode.TwoWay);
@@ -115,9 +118,12 @@ internal class GizmoSettingsPanel : ScrollableSection
 
         #region 第五个GroupBox的控件
 
-        // Only the colour picker is created here. The binding pattern used for the other colour
-        // pickers is not applied to it.
         this.curveDirectionColorPicker = new ColorPicker();
+        this.curveDirectionColorPicker.ValueBinding.BindDataContext(
+            Binding.Property((RenderSettings s) => s.CurveDirectionArrowColor).Convert<Color>(
+                (System.Drawing.Color c) => Rhino.UI.EtoExtensions.ToEto(c),
+                (Color c) => System.Drawing.Color.FromArgb(c.ToArgb())),
+            DualBindingMode.TwoWay);
         this.curveDirectionArrowLengthBox = WidgetFactory.CreateDecimalInput(true, false);
         this.curveDirectionArrowLengthBox.ValueBinding.BindDataContext<RenderSettings>((RenderSettings s) => s.CurveDirectionArrowLength, DualBindingMode.TwoWay);
         this.curveDirectionArrowSizeBox = WidgetFactory.CreateDecimalInput(true, false);

@@ -1,5 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using Eto.Forms;
+using Rhino;
+using Rhino.FileIO;
 using Rhino.PlugIns;
 using RhinoTrim.UI;
 using Xunit;
@@ -44,6 +48,10 @@ namespace RhinoTrim.Tests
 			control.Children.OfType<NumericMaskedTextStepper<int>>().First().Value = 30;
 			OpenSection(page, 1);
 			control.Children.OfType<ColorPicker>().First().Value = Eto.Drawing.Colors.Red;
+			OpenSection(page, 2);
+			var arrows = control.Children.OfType<GizmoSettingsPanel>().Single();
+			TestHost.Field<ColorPicker>(arrows, "curveSideColorPicker").Value = Eto.Drawing.Colors.Green;
+			TestHost.Field<ColorPicker>(arrows, "curveDirectionColorPicker").Value = Eto.Drawing.Colors.Blue;
 			OpenSection(page, 3);
 			control.Children.OfType<NumericMaskedTextBox<double>>().First().Value = 12.5;
 			Assert.True(page.OnApply());
@@ -51,6 +59,15 @@ namespace RhinoTrim.Tests
 			Assert.Equal(30, document.UISettings.SchemaVersion);
 			Assert.Equal(System.Drawing.Color.Red.ToArgb(), document.CutColor.ToArgb());
 			Assert.Equal(12.5, document.ToolpathSettings.FeedRate);
+
+			// The arrow colours are saved with the document.
+			var path = Path.Combine(Path.GetTempPath(), "rhinotrim-" + Guid.NewGuid() + ".3dm");
+			Assert.True(TestHost.Doc.Write3dmFile(path, new FileWriteOptions()));
+			TestHost.Start();
+			RhinoDoc.Open(path, out _);
+			File.Delete(path);
+			Assert.Equal(System.Drawing.Color.Green.ToArgb(), RhinoTrimDocument.Instance.CurveSideArrowColor.ToArgb());
+			Assert.Equal(System.Drawing.Color.Blue.ToArgb(), RhinoTrimDocument.Instance.CurveDirectionArrowColor.ToArgb());
 		}
 	}
 }
