@@ -48,7 +48,7 @@ internal class FrameCell : EditableTreeItem
         // The text box is read-only unless its row is selected, so only a selected frame's name
         // can be typed into.
         nameTextBox.BindDataContext((TextBox m) => m.ReadOnly, Binding.Property((ToolItem m) => m.IsSelected).Convert<bool>(selected => !selected), DualBindingMode.OneWay, false, false);
-        nameTextBox.TextBinding.BindDataContext((FrameCell m) => m.Name, DualBindingMode.OneWay);
+        nameTextBox.TextBinding.BindDataContext((FrameCell m) => m.Name, DualBindingMode.TwoWay);
 
         nameLabel = new Label()
         {

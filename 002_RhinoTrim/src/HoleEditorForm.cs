@@ -49,8 +49,7 @@ internal partial class HoleEditorForm : Form
     Maximizable = false;
 
     nameTextBox = WidgetFactory.CreateTextBox(300, 24);
-    // OneWay: the model's name is shown here, but typing in the box does not write back to it.
-    nameTextBox.TextBinding.BindDataContext<ToolpathForm>(f => f.Name, DualBindingMode.OneWay);
+    nameTextBox.TextBinding.BindDataContext<ToolpathForm>(f => f.Name, DualBindingMode.TwoWay);
     unlockButton = WidgetFactory.CreateButton(Images.padlock);
     unlockButton.BindDataContext(b => b.Enabled, (ToolpathForm vm) => vm.IsLocked);
 

@@ -34,7 +34,7 @@ class MachineCell : EditableTreeItem
         // Read-only follows the selection state inverted, so the box accepts typing only while its
         // row is selected.
         nameTextBox.BindDataContext(c => c.ReadOnly, Binding.Property((ToolItem m) => m.IsSelected).Convert(s => !s), DualBindingMode.OneWay);
-        nameTextBox.TextBinding.BindDataContext((FrameCell m) => m.Name, DualBindingMode.OneWay);
+        nameTextBox.TextBinding.BindDataContext((FrameCell m) => m.Name, DualBindingMode.TwoWay);
         //lbl name
         nameLabel = new Label
         {

@@ -75,7 +75,7 @@ internal class ToolpathCell : EditableTreeItem
         };
         // The name box is read-only unless this row is selected.
         txtName.BindDataContext(c => c.ReadOnly, Binding.Property((ToolpathCell t) => t.IsSelected).Convert(b => !b), DualBindingMode.OneWay);
-        txtName.TextBinding.BindDataContext((ToolpathCell c) => c.Name, DualBindingMode.OneWay);
+        txtName.TextBinding.BindDataContext((ToolpathCell c) => c.Name, DualBindingMode.TwoWay);
         
 
         lblName = new Label()

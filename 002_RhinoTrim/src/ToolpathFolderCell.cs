@@ -49,7 +49,7 @@ internal class ToolpathFolderCell : EditableTreeItem2
         // The name box is read-only unless this row is selected, so an unselected row cannot be
         // typed into.
         txtName.BindDataContext(c => c.ReadOnly, Binding.Property((ToolpathFolderCell g) => g.IsSelected).Convert(b => !b), DualBindingMode.OneWay);
-        txtName.TextBinding.BindDataContext((ToolpathFolderCell g) => g.Name, DualBindingMode.OneWay);
+        txtName.TextBinding.BindDataContext((ToolpathFolderCell g) => g.Name, DualBindingMode.TwoWay);
         
         lblName = new Label()
         {

@@ -31,6 +31,11 @@ namespace RhinoTrim.Tests
 			((RadioButtonList)Field(section, "secondChoiceList")).Children.OfType<RadioButton>().Last().Checked = true;
 			Assert.Equal(ClosedCurveSide.Inside, editor.ClosedSide);
 			AssertBox(Cuts(Calculate(editor)), 3, 3, 97, 47);
+
+			var form = TestHost.Field<HoleEditorForm>(editor, "Form");
+			TestHost.Field<TextBox>(form, "nameTextBox").Text = "Pocket";
+			TestHost.Field<Button>(form, "saveButton").PerformClick();
+			Assert.Equal("Pocket", editor.Host.Toolpath.Name);
 		}
 
 		[Fact]

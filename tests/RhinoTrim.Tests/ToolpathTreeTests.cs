@@ -164,6 +164,30 @@ namespace RhinoTrim.Tests
 		}
 
 		[Fact]
+		public void ToolpathAndFolderRowsTakeANameTypedInPlace()
+		{
+			var toolpath = Tree.Start(() => Calculated.TwoAxisProfile(Calculated.Rectangle(0, 0), "Pocket"));
+			Tree.Select(RhinoTrimDocument.Toolpaths);
+			Tree.Click(Tree.ToolpathsMenu.AddFolder);
+			var folder = (ToolpathFolderCell)Tree.Last();
+
+			// A click on the selected row's name opens its box (the swap is raised under a hidden name, so
+			// the row's bindings are read again); a click on the row closes it.
+			foreach (var (row, name) in new (GridTreeItem, string)[] { (toolpath, "Outline"), (folder, "Outlines") })
+			{
+				Tree.Select(row);
+				Tree.ShowRow(row);
+				Tree.MouseUp(Tree.Find<Label>(row, "lblName"));
+				Tree.Find<Panel>(row, "overlay").UpdateBindings(BindingUpdateMode.Destination);
+				Tree.Find<TextBox>(row, "txtName").Text = name;
+				Tree.MouseUp(Tree.Find<Control>(row, "contentControl"));
+			}
+
+			Assert.Equal("Outline", toolpath.Toolpath.Name);
+			Assert.Equal("Outlines", folder.Folder.Name);
+		}
+
+		[Fact]
 		public void PreviewDrawsOnlyVisibleToolpaths()
 		{
 			var near = Tree.Start(() => Calculated.TwoAxisProfile(Calculated.Rectangle(0, 0), "Near"));
@@ -246,6 +270,18 @@ namespace RhinoTrim.Tests
 			Assert.True(button.Enabled, button.Text + " is disabled");
 			button.PerformClick();
 		}
+
+		/// <summary>Shows a row as the tree does: the column's cell makes the row's control, whose data context is the row.</summary>
+		internal static void ShowRow(GridTreeItem row)
+		{
+			var tree = Find<TreeGridView>(Rhino.UI.Panels.GetPanel<global::RhinoTrim.UI.Panels.RhinoTrimPanel>(TestHost.Doc), "treeView");
+			var cell = (CustomCell)tree.Columns[0].DataCell;
+			cell.CreateCell(new CellEventArgs(tree, cell, 0, 0, row, CellStates.None, null)).DataContext = row;
+		}
+
+		internal static void MouseUp(Control control) =>
+			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty) });
 
 		internal static void AnswerFileDialog(string path) =>
 			HeadlessPlatform.DialogAnswers.Enqueue(dialog => { ((FileDialog)dialog).FileName = path; return DialogResult.Ok; });
