@@ -144,23 +144,23 @@ internal partial class SettingsForm : Form
 			// Delimiter kinds outside the three named cases show the same key as Comma.
 			delimiterList.SelectedKeyBinding.BindDataContext(Binding.Property((PostSettingsForm context) => context.Delimiter).Convert((DelimiterKind kind) => kind switch
 			{
-				DelimiterKind.Comma => StringTable.gyy(63994), 
-				DelimiterKind.Space => StringTable.gyy(63984), 
-				DelimiterKind.Char => StringTable.gyy(63884), 
-				_ => StringTable.gyy(63994), 
+				DelimiterKind.Comma => StringTable.gyy(63829), 
+				DelimiterKind.Space => StringTable.gyy(63827), 
+				DelimiterKind.Char => StringTable.gyy(63855), 
+				_ => StringTable.gyy(63829), 
 			}, delegate(string key)
 			{
 				if (key != null)
 				{
-					if (key == StringTable.gyy(63883))
+					if (key == StringTable.gyy(63829))
 					{
 						return DelimiterKind.Comma;
 					}
-					if (key == StringTable.gyy(63873))
+					if (key == StringTable.gyy(63827))
 					{
 						return DelimiterKind.Space;
 					}
-					if (key == StringTable.gyy(63901))
+					if (key == StringTable.gyy(63855))
 					{
 						return DelimiterKind.Char;
 					}

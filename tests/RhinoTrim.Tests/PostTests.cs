@@ -204,6 +204,9 @@ namespace RhinoTrim.Tests
 				s.ArcCenterFormat = ArcCenterFormat.Absolute;
 				s.ArcMinAngle = 2.5;
 				s.IsXModal = true;
+				// Space, chosen in the delimiter list of the first page.
+				var format = Tree.Find<ItemListPanel>(Tree.Find<SettingsForm>(s, "_window"), "pageNavigator").items[0];
+				Tree.Find<RadioButtonList>(format, "delimiterList").Children.OfType<RadioButton>().ElementAt(1).Checked = true;
 			});
 			Assert.True(RhinoTrimDocument.Programs.IsNewPostProcessorEnabled);
 
@@ -215,6 +218,7 @@ namespace RhinoTrim.Tests
 			Assert.Equal("$G $X $Y $Z $F", reopened.LinearMotion);
 			Assert.Equal(3, reopened.LinearCoordinateDecimalPlaces);
 			Assert.Equal('%', reopened.ProgramStartChar);
+			Assert.Equal(DelimiterKind.Space, reopened.Delimiter);
 			Assert.Equal(ArcCenterFormat.Absolute, reopened.ArcCenterFormat);
 			Assert.Equal(2.5, reopened.ArcMinAngle);
 			Assert.True(reopened.IsXModal);
