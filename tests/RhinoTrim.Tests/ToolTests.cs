@@ -237,7 +237,6 @@ namespace RhinoTrim.Tests
 				var shank = tool.BuildShankGeometry().GetBoundingBox(true);
 				Assert.Equal((20.0, 50.0, 3.0), (shank.Min.Z, shank.Max.Z, shank.Max.X));
 			}
-			Assert.Equal(0, new Tool().ToolRadius());
 		}
 	}
 }

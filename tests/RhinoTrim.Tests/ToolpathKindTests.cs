@@ -77,7 +77,6 @@ namespace RhinoTrim.Tests
 		[Theory]
 		[InlineData("_new2axisDrilling", false)]
 		[InlineData("_new3axisDrilling", true)]
-		[InlineData("_new5axisDrilling", true)]
 		public void DrillingGivesARapidTheFeedToDepthAndTheRetractPerHole(string kind, bool machine)
 		{
 			var holes = Drill(kind, machine ? HeadHead() : null, DrillTapOperation.Drill);
@@ -86,6 +85,21 @@ namespace RhinoTrim.Tests
 			{
 				Assert.Equal(new[] { new Point3d(x, 0, 2), new Point3d(x, 0, 0), new Point3d(x, 0, -10), new Point3d(x, 0, 2) }, hole.Points.Select(p => p.Point));
 				Assert.Equal(new[] { DrillFeedRate.Rapid, DrillFeedRate.Cutting, DrillFeedRate.Rapid }, hole.FeedRates);
+			}
+		}
+
+		[Fact]
+		public void MultiAxisDrillingDrillsAlongTheTiltedHolesAxis()
+		{
+			// Circles on a plane tilted 30 degrees about Y, picked as curves: the axis is the circles' normal.
+			var axis = new Vector3d(0.5, 0, Math.Sqrt(0.75));
+			var circles = new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(c => new ArcCurve(new Arc(new Circle(new Plane(c, axis), 3), 2 * Math.PI)));
+			var holes = Drill("_new5axisDrilling", HeadHead(), DrillTapOperation.Drill, "HoleSelection=Curves", circles.ToArray());
+			Assert.Equal(2, holes.Length);
+			foreach (var (hole, c) in holes.Zip(new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }, (h, c) => (h, c)))
+			{
+				Assert.Equal(4, hole.Points.Count());
+				Assert.All(new[] { c + 2 * axis, c, c - 10 * axis, c + 2 * axis }.Zip(hole.Points, (e, p) => e.DistanceTo(p.Point)), d => Assert.True(d < 1e-9));
 			}
 		}
 
@@ -185,12 +199,14 @@ namespace RhinoTrim.Tests
 			Assert.Equal(curves.Length, editor.CurvesRootNode.Count);
 		}
 
-		// Two holes picked as points, a safety plane picked at height 20, depth 10 and a clearance of 2.
-		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation)
+		// Two holes picked (as points, unless curves are given), a safety plane picked at height 20,
+		// depth 10 and a clearance of 2.
+		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation, string selection = "HoleSelection=Points", Curve[] curves = null)
 		{
 			var editor = (ToolpathHoleForm)NewToolpath(kindButton, new Models.Drill { Diameter = 6, Length2 = 40 }, machine);
-			var ids = new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
-			RhinoApp.RunScript("HoleSelection=Points " + string.Join(" ", ids) + " Enter 0,0,20", false);
+			var ids = curves?.Select(c => RhinoDoc.ActiveDoc.Objects.Add(c).ToString())
+				?? new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
+			RhinoApp.RunScript(selection + " " + string.Join(" ", ids) + " Enter 0,0,20", false);
 			editor.PickHoles();
 			editor.PickSafetyGeometry();
 			editor.Depth = 10;

@@ -48,8 +48,7 @@ namespace RhinoTrim.Tests
 			var mirrored = Tree.Transform(Tree.ToolpathMenu.Transform, window =>
 			{
 				Tree.Tab(window, 2);
-				// The plane's radio list builds its buttons only once shown on a real platform, so the plane is set as it would.
-				((TransformTool)window.DataContext).MirrorPlane = WorldPlane.YZ;
+				Tree.Find<RadioButtonList>(Tree.Find<TabControl>(window, "_tabControl").Pages[2], "_rdoMirrorPlane").Children.OfType<RadioButton>().ElementAt(1).Checked = true;
 			});
 			var mirror = Transform.Mirror(RFrame.World.YZPlane);
 			Calculated.AssertPoints(rotatedCut.Points.Select(p => mirror * p.Point), mirrored.Moves.OfType<TwoAxisCut>().Single());
@@ -295,18 +294,9 @@ namespace RhinoTrim.Tests
 			Click(menuItem);
 			var tool = Find<TransformTool>(RhinoTrimDocument.Toolpaths, "_currentSimulation");
 			fillIn(Find<TransformDialog>(tool, "Window"));
-			var context = SynchronizationContext.Current;
-			SynchronizationContext.SetSynchronizationContext(null);
-			try
-			{
-				Press(Find<Button>(Find<TransformDialog>(tool, "Window"), "_btnTransform"));
-				for (int i = 0; i < 600 && Find<TransformTool>(RhinoTrimDocument.Toolpaths, "_currentSimulation") != null; i++)
-					Thread.Sleep(50);
-			}
-			finally
-			{
-				SynchronizationContext.SetSynchronizationContext(context);
-			}
+			Press(Find<Button>(Find<TransformDialog>(tool, "Window"), "_btnTransform"));
+			for (int i = 0; i < 600 && Find<TransformTool>(RhinoTrimDocument.Toolpaths, "_currentSimulation") != null; i++)
+				Thread.Sleep(50);
 			var toolpaths = RhinoTrimDocument.Toolpaths.GetToolpathObjects();
 			Assert.Equal(before, toolpaths.Length);
 			return (Toolpath)toolpaths.Last();

@@ -30,23 +30,6 @@ namespace Rhino.Geometry
             m_00 = m_11 = m_22 = m_33 = diagonal;
         }
 
-        public double M00 { get => m_00; set => m_00 = value; }
-        public double M01 { get => m_01; set => m_01 = value; }
-        public double M02 { get => m_02; set => m_02 = value; }
-        public double M03 { get => m_03; set => m_03 = value; }
-        public double M10 { get => m_10; set => m_10 = value; }
-        public double M11 { get => m_11; set => m_11 = value; }
-        public double M12 { get => m_12; set => m_12 = value; }
-        public double M13 { get => m_13; set => m_13 = value; }
-        public double M20 { get => m_20; set => m_20 = value; }
-        public double M21 { get => m_21; set => m_21 = value; }
-        public double M22 { get => m_22; set => m_22 = value; }
-        public double M23 { get => m_23; set => m_23 = value; }
-        public double M30 { get => m_30; set => m_30 = value; }
-        public double M31 { get => m_31; set => m_31 = value; }
-        public double M32 { get => m_32; set => m_32 = value; }
-        public double M33 { get => m_33; set => m_33 = value; }
-
         public static Transform Identity => new Transform(1.0);
 
         public static Transform Unset

@@ -94,10 +94,7 @@ namespace Rhino.Display
     {
         public DisplayMaterial(Color diffuse)
         {
-            Diffuse = diffuse;
         }
-
-        public Color Diffuse { get; set; }
     }
 
     /// <summary>The drawing surface of one frame; with no renderer, nothing is drawn.</summary>

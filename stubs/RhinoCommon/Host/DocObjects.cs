@@ -16,7 +16,6 @@ namespace Rhino.DocObjects
     {
         None = 0,
         Point = 1,
-        PointSet = 2,
         Curve = 4,
         Surface = 8,
         Brep = 0x10,
@@ -29,10 +28,7 @@ namespace Rhino.DocObjects
 
     public enum ObjectColorSource
     {
-        ColorFromLayer = 0,
         ColorFromObject = 1,
-        ColorFromMaterial = 2,
-        ColorFromParent = 3,
     }
 
     public class ObjectAttributes

@@ -20,15 +20,8 @@ namespace Rhino.Input
         Nothing = 2,
         Option = 3,
         Number = 4,
-        Color = 5,
-        Undo = 6,
-        Miss = 7,
         Point = 8,
-        Point2d = 9,
-        Line2d = 10,
-        Rectangle2d = 11,
         Object = 12,
-        String = 13,
     }
 
     public static class RhinoGet
@@ -87,8 +80,6 @@ namespace Rhino.Input.Custom
     public enum GeometryAttributeFilter
     {
         AcceptAllAttributes = 0,
-        WireCurve = 1,
-        EdgeCurve = 2,
         ClosedCurve = 4,
         OpenCurve = 8,
     }

@@ -14,13 +14,11 @@ namespace Rhino.PlugIns
     public enum LoadReturnCode
     {
         Success = 0,
-        ErrorShowDialog = 1,
         ErrorNoDialog = 2,
     }
 
     public enum PlugInLoadTime
     {
-        Disabled = 0,
         AtStartup = 1,
         WhenNeeded = 2,
     }

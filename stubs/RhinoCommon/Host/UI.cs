@@ -13,15 +13,11 @@ namespace Rhino.UI
     public enum PanelType
     {
         PerDoc = 0,
-        System = 1,
     }
 
     public enum ShowPanelReason
     {
         Show = 0,
-        Hide = 1,
-        HideOnDeactivate = 2,
-        ShowOnDeactivate = 3,
     }
 
     public interface IPanel
@@ -118,14 +114,7 @@ namespace Rhino.UI
 
     public enum ShowMessageResult
     {
-        None = 0,
         OK = 1,
-        Cancel = 2,
-        Abort = 3,
-        Retry = 4,
-        Ignore = 5,
-        Yes = 6,
-        No = 7,
     }
 
     public static class Dialogs
