@@ -95,24 +95,8 @@ class ToolTreePanel : ScrollableSection
         clearButton = WidgetFactory.IconButton.CreateIconButtonTwo("Remove all shank parts", editor.ClearShank, 24);
         clearButton.Enabled = editor.IsClearShankButtonEnabled;
 
-        RadialGrid = new TreeGridView
-        {
-            ShowHeader = false,
-            RowHeight = RowHeight,
-            Size = new Size(250, 300),
-            DataStore = editor.Shank
-        };
-        RadialGrid.Columns.Add(new GridColumn
-        {
-            AutoSize = true,
-            DataCell = new CustomCell { CreateCell = args => (args.Item as ToolEditor.ComponentNode)?.CreateCell(args) }
-        });
-        RadialGrid.SelectedItemChanged += (s, e) =>
-        {
-            editor.SelectedShankComponent = RadialGrid.SelectedItem;
-            preview.Invalidate();
-        };
-        RadialGrid.CellDoubleClick += (s, e) => editor.EditSelectedShank();
+        RadialGrid = ToolEditor.CreateComponentGrid(editor.Shank, RowHeight, new Size(250, 300),
+            part => editor.SelectedShankComponent = part, editor.EditSelectedShank, preview);
 
         Content = new TableLayout
         {

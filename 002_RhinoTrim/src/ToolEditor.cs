@@ -824,6 +824,27 @@ internal abstract class ToolEditor : PropertyNotifier
     }
 
     /// <summary>
+    /// The grid of the shank or holder parts: each row is drawn by its ComponentNode, a new selection
+    /// is handed to select and drawn highlighted in the preview, and a double click edits the part.
+    /// </summary>
+    internal static TreeGridView CreateComponentGrid(ITreeGridStore<ITreeGridItem> parts, int rowHeight, Size size, Action<object> select, Action edit, Drawable preview)
+    {
+        var grid = new TreeGridView { ShowHeader = false, RowHeight = rowHeight, Size = size, DataStore = parts };
+        grid.Columns.Add(new GridColumn
+        {
+            AutoSize = true,
+            DataCell = new CustomCell { CreateCell = args => (args.Item as ComponentNode)?.CreateCell(args) }
+        });
+        grid.SelectedItemChanged += (s, e) =>
+        {
+            select(grid.SelectedItem);
+            preview.Invalidate();
+        };
+        grid.CellDoubleClick += (s, e) => edit();
+        return grid;
+    }
+
+    /// <summary>
     /// This class wraps a shank or holder component of the tool for display in a TreeGridView.
     /// </summary>
     public class ComponentNode : ITreeGridItem, INotifyPropertyChanged

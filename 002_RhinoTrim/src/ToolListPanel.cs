@@ -29,24 +29,8 @@ class ToolListPanel : ScrollableSection
         clearButton = WidgetFactory.IconButton.CreateIconButtonTwo("Remove all holder parts", editor.ClearHolder, 24);
         clearButton.Enabled = editor.IsClearHolderButtonEnabled;
 
-        componentGrid = new TreeGridView
-        {
-            ShowHeader = false,
-            RowHeight = RowHeight,
-            Size = new Eto.Drawing.Size(250, 270),
-            DataStore = editor.Holder
-        };
-        componentGrid.Columns.Add(new GridColumn
-        {
-            AutoSize = true,
-            DataCell = new CustomCell { CreateCell = args => (args.Item as ToolEditor.ComponentNode)?.CreateCell(args) }
-        });
-        componentGrid.SelectedItemChanged += (s, e) =>
-        {
-            editor.SelectedHolderComponent = componentGrid.SelectedItem;
-            preview.Invalidate();
-        };
-        componentGrid.CellDoubleClick += (s, e) => editor.EditSelectedHolder();
+        componentGrid = ToolEditor.CreateComponentGrid(editor.Holder, RowHeight, new Eto.Drawing.Size(250, 270),
+            part => editor.SelectedHolderComponent = part, editor.EditSelectedHolder, preview);
 
         Content = new TableLayout
         {
