@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
-using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Geometry;
@@ -122,9 +120,7 @@ namespace RhinoTrim.Tests
 			return (SimulationController)Field(SimulatePanel.Instance, "vm");
 		}
 
-		static void Click(string button) =>
-			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(Field(SimulatePanel.Instance, button), new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, PointF.Empty) });
+		static void Click(string button) => TestHost.MouseUp((Control)Field(SimulatePanel.Instance, button));
 
 		static object Field(object owner, string name) => TestHost.Field<object>(owner, name);
 	}

@@ -92,6 +92,11 @@ namespace RhinoTrim.Tests
 			throw new MissingFieldException(owner.GetType().Name, name);
 		}
 
+		/// <summary>A click on a control that acts on mouse up, as icon buttons and row labels do.</summary>
+		internal static void MouseUp(Eto.Forms.Control control) =>
+			typeof(Eto.Forms.Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(control, new object[] { new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty) });
+
 		internal static void SetStatic(Type type, string property, object value) =>
 			type.GetProperty(property, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
 	}

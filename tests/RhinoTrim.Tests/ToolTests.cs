@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI.Headless;
 using RhinoTrim.Models;
@@ -52,8 +51,7 @@ namespace RhinoTrim.Tests
 			if (control is Button pressed)
 				pressed.PerformClick();
 			else
-				typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, PointF.Empty) });
+				TestHost.MouseUp(control);
 		}
 
 		/// <summary>The last shown window of this type.</summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Geometry;
@@ -94,7 +92,7 @@ namespace RhinoTrim.Tests
 			// Circles on a plane tilted 30 degrees about Y, picked as curves: the axis is the circles' normal.
 			var axis = new Vector3d(0.5, 0, Math.Sqrt(0.75));
 			var circles = new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(c => new ArcCurve(new Arc(new Circle(new Plane(c, axis), 3), 2 * Math.PI)));
-			var holes = Drill("_new5axisDrilling", HeadHead(), DrillTapOperation.Drill, "HoleSelection=Curves", circles.ToArray());
+			var holes = Drill("_new5axisDrilling", HeadHead(), DrillTapOperation.Drill, circles.ToArray());
 			Assert.Equal(2, holes.Length);
 			foreach (var (hole, c) in holes.Zip(new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }, (h, c) => (h, c)))
 			{
@@ -116,7 +114,7 @@ namespace RhinoTrim.Tests
 		public void MissingCurveOrToolGivesTheCodesMessage()
 		{
 			var editor = NewProfile("_new2axisToolpath", null, null);
-			Click(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
+			TestHost.MouseUp(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
 			Assert.Empty(editor.CurvesRootNode.nodes);
 			Assert.False(editor.IsCalculateButtonEnabled);
 
@@ -195,18 +193,18 @@ namespace RhinoTrim.Tests
 		{
 			var ids = curves.Select(c => RhinoDoc.ActiveDoc.Objects.Add(c).ToString());
 			RhinoApp.RunScript(string.Join(" ", ids) + " Enter", false);
-			Click(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
+			TestHost.MouseUp(((StackLayout)editor.TreeButtonBarContent.Content).Items[0].Control);
 			Assert.Equal(curves.Length, editor.CurvesRootNode.Count);
 		}
 
 		// Two holes picked (as points, unless curves are given), a safety plane picked at height 20,
 		// depth 10 and a clearance of 2.
-		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation, string selection = "HoleSelection=Points", Curve[] curves = null)
+		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation, Curve[] curves = null)
 		{
 			var editor = (ToolpathHoleForm)NewToolpath(kindButton, new Models.Drill { Diameter = 6, Length2 = 40 }, machine);
 			var ids = curves?.Select(c => RhinoDoc.ActiveDoc.Objects.Add(c).ToString())
 				?? new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
-			RhinoApp.RunScript(selection + " " + string.Join(" ", ids) + " Enter 0,0,20", false);
+			RhinoApp.RunScript((curves == null ? "HoleSelection=Points " : "HoleSelection=Curves ") + string.Join(" ", ids) + " Enter 0,0,20", false);
 			editor.PickHoles();
 			editor.PickSafetyGeometry();
 			editor.Depth = 10;
@@ -249,10 +247,5 @@ namespace RhinoTrim.Tests
 		}
 
 		static object Field(object owner, string name) => TestHost.Field<object>(owner, name);
-
-		// An icon button runs its action on mouse up.
-		static void Click(Control iconButton) =>
-			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(iconButton, new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, PointF.Empty) });
 	}
 }

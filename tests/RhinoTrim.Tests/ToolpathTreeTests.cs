@@ -176,10 +176,10 @@ namespace RhinoTrim.Tests
 			{
 				Tree.Select(row);
 				Tree.ShowRow(row);
-				Tree.MouseUp(Tree.Find<Label>(row, "lblName"));
+				TestHost.MouseUp(Tree.Find<Label>(row, "lblName"));
 				Tree.Find<Panel>(row, "overlay").UpdateBindings(BindingUpdateMode.Destination);
 				Tree.Find<TextBox>(row, "txtName").Text = name;
-				Tree.MouseUp(Tree.Find<Control>(row, "contentControl"));
+				TestHost.MouseUp(Tree.Find<Control>(row, "contentControl"));
 			}
 
 			Assert.Equal("Outline", toolpath.Toolpath.Name);
@@ -277,10 +277,6 @@ namespace RhinoTrim.Tests
 			var cell = (CustomCell)tree.Columns[0].DataCell;
 			cell.CreateCell(new CellEventArgs(tree, cell, 0, 0, row, CellStates.None, null)).DataContext = row;
 		}
-
-		internal static void MouseUp(Control control) =>
-			typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty) });
 
 		internal static void AnswerFileDialog(string path) =>
 			HeadlessPlatform.DialogAnswers.Enqueue(dialog => { ((FileDialog)dialog).FileName = path; return DialogResult.Ok; });
