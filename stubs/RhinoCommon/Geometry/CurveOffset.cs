@@ -90,23 +90,19 @@ namespace Rhino.Geometry
                 return new[] { DuplicateCurve() };
 
             double joinTol = tolerance > 0 ? Math.Min(tolerance * 1e-3, 1e-7) : 1e-9;
-            ClosestPoint(directionPoint, out double tc);
-            var side = Vector3d.CrossProduct(TangentAt(tc), n);
-            var from = PointAt(tc);
-            if (from.DistanceTo(directionPoint) <= joinTol)
+            // the side is that of the nearest segment the direction point is off: a point on the curve tells no side there
+            var side = new Vector3d();
+            var from = directionPoint;
+            double best = double.MaxValue;
+            foreach (var s in segs)
             {
-                // a direction point on the curve tells no side there: the nearest segment it is off does
-                double best = double.MaxValue;
-                foreach (var s in segs)
+                double ts = s.ClosestParameter(directionPoint);
+                double dist = s.PointAt(ts).DistanceTo(directionPoint);
+                if (dist > joinTol && dist < best)
                 {
-                    double ts = s.ClosestParameter(directionPoint);
-                    double dist = s.PointAt(ts).DistanceTo(directionPoint);
-                    if (dist > joinTol && dist < best)
-                    {
-                        best = dist;
-                        side = Vector3d.CrossProduct(s.TangentAt(ts), n);
-                        from = s.PointAt(ts);
-                    }
+                    best = dist;
+                    side = Vector3d.CrossProduct(s.TangentAt(ts), n);
+                    from = s.PointAt(ts);
                 }
             }
             double d = (directionPoint - from) * side >= 0 ? distance : -distance;
