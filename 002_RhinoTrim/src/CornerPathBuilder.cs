@@ -872,7 +872,7 @@ internal static class CornerPathBuilder
 
             if (int1Found)
             {
-                trimParams = new BlendSpan(backToolProbeExpT, nearestIntersectionT2);
+                trimParams = new BlendSpan(nearestIntersectionT2, backToolProbeExpT);
                 return true;
             }
 
@@ -1078,12 +1078,14 @@ internal static class CornerPathBuilder
                     // The same gap before a corner point, stopping half way after the last
                     // external corner in range.
                     var diff = Math.Min(stepLength / curveLength, (tvEnd - tvStart) / 2);
-                    if (TryGetExternalCornersBetween(tvStart, tvEnd - diff, out var tvSpike))
+                    if (TryGetExternalCornersBetween(tvEnd - diff, tvEnd, out var tvSpike))
                         diff = (tvEnd - tvSpike[tvSpike.Length - 1]) / 2;
                     tvEnd -= diff;
                 }
 
-                offsetSegs.AddRange(BuildOffsetPoints(tvStart, tvEnd, tolerance));
+                var gapPoints = BuildOffsetPoints(tvStart, tvEnd, tolerance);
+                if (gapPoints != null)
+                    offsetSegs.AddRange(gapPoints);
 
                 if (inter.HasCornerPoint)
                     offsetSegs.Add(new PathPoint(inter.CornerPoint, inter.CornerDirection));
@@ -1092,7 +1094,7 @@ internal static class CornerPathBuilder
             var lastSpan = trimParams[trimParams.Count - 1];
             // Open tail after the last span; a seam-crossing span ends below 1 too and its tail is
             // already covered by the start.
-            if (lastSpan.End < 1)
+            if (!(isClosed && lastSpan.OverlapsStart) && lastSpan.End < 1)
             {
                 double tailStart = lastSpan.End;
 
@@ -1104,7 +1106,9 @@ internal static class CornerPathBuilder
                     tailStart += diff;
                 }
 
-                offsetSegs.AddRange(BuildOffsetPoints(tailStart, 1, tolerance));
+                var tailPoints = BuildOffsetPoints(tailStart, 1, tolerance);
+                if (tailPoints != null)
+                    offsetSegs.AddRange(tailPoints);
             }
             else if (lastSpan.End == 1 && lastSpan.HasCornerPoint)
             {
