@@ -76,13 +76,13 @@ static class CornerRunFinder
                             // run at the tail end. The scan then stops at the last non-spike
                             // index, so the tail is not reported twice.
                             if((i == 0) && original.IsClosed){ //Special case for the start of closed curves.
-                                for(int j = spikeNode.Length -1; j > -1; j--){
+                                for(int j = spikeNode.Length -2; j > -1; j--){
                                     if(!spikeNode[j]){
                                             spikeNodeLength = j;
                                             inNode = true;
-                                            // If the very last node is the non-spike one, the run
+                                            // If the last written node is the non-spike one, the run
                                             // begins at 0.
-                                            first = j < (spikeNode.Length -1)?(j + 1):0;
+                                            first = j < (spikeNode.Length -2)?(j + 1):0;
                                             break;
                                     }
                                 }
