@@ -485,9 +485,9 @@ internal static class CurveGeometryHelpers {
   #region debugging
 
   internal static BoundingBox GetVisibleBoundingBox() {
-    // A new BoundingBox starts out invalid. It stays invalid when there are no matching objects,
+    // BoundingBox.Empty starts out invalid. It stays invalid when there are no matching objects,
     // and the first Union replaces it.
-    var results = new BoundingBox();
+    var results = BoundingBox.Empty;
 
     var visibleLayers = RhinoDoc.ActiveDoc.Layers.Where(l => l.IsVisible).Select(l => l.Index).ToArray();
     var rhinoObjs     = RhinoDoc.ActiveDoc.Objects.Where(obj => IsVisibleInLayers(obj, visibleLayers)).ToArray();
