@@ -75,8 +75,7 @@ class CurveOffsetPage2 : HoleEditorForm
       offset.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.AxialOffset);
 
       // The icon button opens the offset preview through the view model; it is placed both beside
-      // the offset input and in its own row, and the same control instance appears in both
-      // layouts.
+      // the offset input and in its own row, and each layout holds its own control instance.
       overlays_btn = WidgetFactory.IconButton.CreateIconButtonSeven(null, ShowOffset, 24);
 
       corner_select = WidgetFactory.CreateRadioList(Orientation.Horizontal);
@@ -116,7 +115,7 @@ class CurveOffsetPage2 : HoleEditorForm
                     offset, overlays_btn, null
                   }
                 })),
-                new TableRow( TableLayout.AutoSized(overlays_btn), null),
+                new TableRow( TableLayout.AutoSized(WidgetFactory.IconButton.CreateIconButtonSeven(null, ShowOffset, 24)), null),
                 new TableRow( "Corner Options", corner_select)
               }
             }
