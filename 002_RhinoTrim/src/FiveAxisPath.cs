@@ -79,7 +79,7 @@ internal class FiveAxisPath : MoveHolder
             curve = new LineCurve(start, end);
         }
         Polyline polyline = CurveGeometryHelpers.PolylineAlongCurveSegments(curve, UnitConverter.ConvertToMillimeters(0.01), 0.2);
-        // A zero-length polyline, when start equals end, makes every fraction 0/0.
+        // A zero-length polyline, when start equals end, takes its fraction from the vertex index instead.
         double num1 = polyline.Length;
         double num2 = 0.0;
         // Seeding with the first vertex makes the first step add zero distance.
@@ -92,7 +92,7 @@ internal class FiveAxisPath : MoveHolder
             // starts at startDirection and ends at endDirection.
             num2 += point3d.DistanceTo(point);
             point3d = point;
-            vector3dList.Add(CurveGeometryHelpers.RotateTowardWithDocTolerance(startDirection, endDirection, num2 / num1));
+            vector3dList.Add(CurveGeometryHelpers.RotateTowardWithDocTolerance(startDirection, endDirection, num1 > 0.0 ? num2 / num1 : (polyline.Count > 1 ? (point3dList.Count - 1) / (double)(polyline.Count - 1) : 1.0)));
         }
         MovePoint[] movePointArray1 = new MovePoint[point3dList.Count];
         for (int index = 0; index < point3dList.Count; ++index)
