@@ -134,10 +134,9 @@ internal partial class HoleEditorForm : Form
 			previewCheckBox.BindDataContext<CheckBox, ToolpathHoleForm, bool?>(s=>s.Checked, m=>m.RigidTapping);
 
 			marginBox = WidgetFactory.CreateDecimalInput(true, false);
-			// The displayed orientation passes through ClampAngle; because only a forward
-			// converter is given, what gets written back to SpindleOrientation depends on that
-			// converter's reverse behavior.
-			marginBox.BindDataContext(s => s.Value, Binding.Property((ToolpathHoleForm m) => m.SpindleOrientation).Convert<double>(OperationRules.Default.ClampAngle));
+			// The orientation passes through ClampAngle both ways, so an entered value is
+			// written back to SpindleOrientation capped at 360.
+			marginBox.BindDataContext(s => s.Value, Binding.Property((ToolpathHoleForm m) => m.SpindleOrientation).Convert<double>(OperationRules.Default.ClampAngle, OperationRules.Default.ClampAngle));
 			marginBox.ToolTip = "Orientation in degrees from +X to the drill tip - positive can be right or left hand depending on your tap";
 			optionsGroup = new GroupBox()
 			{
