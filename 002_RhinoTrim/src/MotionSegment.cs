@@ -146,6 +146,9 @@ internal class MotionSegment : MoveHolder
                     // respect minimum peck depth in case minimum peck is greater than current computed one
                     if (maxDepth < peckDrillParameters.MinimumPeck) maxDepth = peckDrillParameters.MinimumPeck;
 
+                    // finish the hole once a reduced peck no longer advances the depth
+                    if (depth + maxDepth <= depth) maxDepth = drillDistance - depth;
+
                     // do not go deeper than the drill distance
                     if (drillDistance - depth < maxDepth) maxDepth = drillDistance - depth;
 

@@ -143,6 +143,11 @@ internal class MoveFactory : MoveHolder
             {
               num5 = peckParameters.MinimumPeck;
             }
+            // Once a reduced peck no longer advances the depth, the hole is finished.
+            if (num3 + num5 <= num3)
+            {
+              num5 = depth - num3;
+            }
             if (depth - num3 < num5)
             {
               num5 = depth - num3;

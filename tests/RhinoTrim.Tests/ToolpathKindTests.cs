@@ -108,6 +108,15 @@ namespace RhinoTrim.Tests
 			// Pecks of 4 to the depth of 10, each followed by a back-off of 2 and a rapid return to 1 above the bottom.
 			Assert.Equal(new[] { 2, 0, -4, -2, -3, -8, -6, -7, -10, 2.0 }, hole.Points.Select(p => p.Point.Z));
 			Assert.Equal(3, hole.FeedRates.Count(f => f == DrillFeedRate.Cutting));
+
+			// Pecks halved each time with no minimum (4, 2, 1, ...) add up to no more than 8: once a peck no
+			// longer deepens the hole, the next one goes to the depth of 10.
+			var editor = HoleEditor("_new2axisDrilling", null, DrillTapOperation.PeckDrill);
+			editor.PeckReductionFactor = 0.5;
+			editor.MinimumPeck = 0;
+			var calculated = System.Threading.Tasks.Task.Run(() => Calculate(editor));
+			Assert.True(calculated.Wait(TimeSpan.FromSeconds(30)), "the pecks never reach the depth");
+			Assert.Equal(-10, calculated.Result.OfType<DrillHole>().First().Points.Min(p => p.Point.Z), 6);
 		}
 
 		[Fact]
@@ -201,6 +210,13 @@ namespace RhinoTrim.Tests
 		// depth 10 and a clearance of 2.
 		static DrillHole[] Drill(string kindButton, Machine machine, DrillTapOperation operation, Curve[] curves = null)
 		{
+			var moves = Calculate(HoleEditor(kindButton, machine, operation, curves));
+			Assert.Equal(20, moves.OfType<Approach>().First().FirstPoint.Z, 6);
+			return moves.OfType<DrillHole>().ToArray();
+		}
+
+		static ToolpathHoleForm HoleEditor(string kindButton, Machine machine, DrillTapOperation operation, Curve[] curves = null)
+		{
 			var editor = (ToolpathHoleForm)NewToolpath(kindButton, new Models.Drill { Diameter = 6, Length2 = 40 }, machine);
 			var ids = curves?.Select(c => RhinoDoc.ActiveDoc.Objects.Add(c).ToString())
 				?? new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0) }.Select(p => RhinoDoc.ActiveDoc.Objects.AddPoint(p).ToString());
@@ -213,9 +229,7 @@ namespace RhinoTrim.Tests
 			editor.Peck = 4;
 			editor.PeckApproachDistance = 1;
 			editor.PeckRetractDistance = 2;
-			var moves = Calculate(editor);
-			Assert.Equal(20, moves.OfType<Approach>().First().FirstPoint.Z, 6);
-			return moves.OfType<DrillHole>().ToArray();
+			return editor;
 		}
 
 		// A head-head machine whose head turns all round and tilts up to 100 degrees (HeadRadius and
