@@ -190,8 +190,8 @@ internal class PostSettingsForm : PropertyNotifier
     }
 
     /// <summary>
-    /// This never sets e.Cancel, so the window always closes. The only choice offered is whether to
-    /// save first, through a Yes/No box.
+    /// This sets e.Cancel only when the requested save fails, so the window stays open with its
+    /// changes. The only choice offered is whether to save first, through a Yes/No box.
     /// </summary>
     internal void HandleClosing(object sender, 
                                 CancelEventArgs e)
@@ -218,13 +218,17 @@ internal class PostSettingsForm : PropertyNotifier
 
             if (result == DialogResult.Yes)
             {
-                // Any exception from Save is swallowed so that closing continues. The changes then
-                // stay unsaved and no message is shown.
+                // If Save throws, the error is shown and closing is cancelled, so the changes
+                // stay in the open form.
                 try
                 {
                     Save();
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, MessageBoxType.Error);
+                    e.Cancel = true;
+                }
             }
         }
     }
