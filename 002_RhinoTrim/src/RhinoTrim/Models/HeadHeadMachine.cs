@@ -112,6 +112,8 @@ namespace RhinoTrim.Models
             ReferencePoint = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, "HeadTable");
             ToolDirection = DocumentResourceFiles.GetValueOrDefault<Vector3d>(info, "HeadTableAxis");
             deserializedObstacles = DocumentResourceFiles.GetValueOrDefault<GeometryBase[]>(info, "TableModel");
+            CollisionGeometry = new GeometryBase[] { };
+            Obstacles = new GeometryBase[] { };
 
             return;
         }

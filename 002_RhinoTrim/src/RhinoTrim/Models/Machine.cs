@@ -86,6 +86,7 @@ namespace RhinoTrim.Models
             Origin = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, "Anchor");
             Axis = DocumentResourceFiles.GetValueOrDefault<Vector3d>(info, "Xform");
             Normal = DocumentResourceFiles.GetValueOrDefault<Vector3d>(info, "Zform");
+            Geometry = Array.Empty<GeometryBase>();
         }
 
         /// <summary>
