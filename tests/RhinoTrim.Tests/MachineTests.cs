@@ -61,6 +61,15 @@ namespace RhinoTrim.Tests
 			// Tilted 120 degrees, past the secondary axis limits of +-90.
 			var beyond = new Vector3d(Math.Sin(Math.PI * 2 / 3), 0, Math.Cos(Math.PI * 2 / 3));
 			Assert.Null(machine.GetSolutions(new ToolAxis { Point = new Point3d(10, 0, 0), Axis = beyond, Orientation = Vector3d.Unset }));
+
+			// With a model angle of 10 on the secondary axis, both tilts still turn the tool onto the target axis.
+			machine.HeadLength = 10;
+			Assert.All(machine.GetSolutions(new ToolAxis { Point = new Point3d(10, 0, 0), Axis = tilted, Orientation = Vector3d.Unset }), o =>
+			{
+				var axis = machine.Axis;
+				axis.Transform(o.SecondaryAxisTransform);
+				Assert.True((axis - tilted).Length < 1e-9);
+			});
 		}
 
 		[Fact]

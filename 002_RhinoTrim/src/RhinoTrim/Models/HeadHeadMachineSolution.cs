@@ -253,7 +253,7 @@ namespace RhinoTrim.Models
             // The two mirror-image tilts reach the same part angle. For example, with HeadLength
             // 0, a part at 30° and an axis at 0°, the tilts are +30 and -30.
             double degree_tilt_one = machine.HeadLength + (angle - start_angle);
-            double degree_tilt_two = -degree_tilt_one;
+            double degree_tilt_two = 2 * machine.HeadLength - degree_tilt_one;
 
             HeadHeadMachineSolution tiltOne = new HeadHeadMachineSolution(machine, origin, partOrientation, degree_tilt_one);
             HeadHeadMachineSolution tiltTwo = new HeadHeadMachineSolution(machine, origin, partOrientation, degree_tilt_two);
@@ -466,7 +466,7 @@ namespace RhinoTrim.Models
             bool[] isFlipped = new bool[solutions.Length];
             for (int i = 0; i < solutions.Length; i++)
             {
-                orientError[i] = solutions[i].Orientation * previous.Orientation;
+                orientError[i] = -(solutions[i].Orientation * previous.Orientation);
 
                 // SnapAngleToTarget trims the angle list, so a clone is tested to keep each
                 // candidate intact.
