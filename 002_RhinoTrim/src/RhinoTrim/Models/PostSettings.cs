@@ -483,8 +483,8 @@ namespace RhinoTrim.Models
             StartPoint = DocumentResourceFiles.GetValueOrDefault<Point3d>(info, "StartPoint");
         }
         /// <summary>
-        /// Runs after the whole object graph is deserialized. If no tabs were saved, Tabs stays
-        /// null here, unlike the empty array set by the curve constructor.
+        /// Runs after the whole object graph is deserialized. If no tabs were saved, Tabs is set
+        /// to an empty array, as the curve constructor does.
         /// </summary>
         [OnDeserialized]
         protected void RestoreTabs(StreamingContext context)
@@ -497,6 +497,10 @@ namespace RhinoTrim.Models
                     Tabs[i] = savedTabs[i];
                 }
                 savedTabs = null;
+            }
+            else
+            {
+                Tabs = new Point3d[0];
             }
         }
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
