@@ -43,11 +43,14 @@ namespace RhinoTrim.Models
             IsActive = other.IsActive;
             Origin = other.Origin;
             TargetMachine = other.TargetMachine == null ? null : other.TargetMachine.Duplicate();
-            // Throws if the source has null Toolpaths; every element is duplicated, so each copy
-            // gets new ids and its own stored moves.
-            Toolpaths = new ProgramToolpath[other.Toolpaths.Length];
-            for (int i = 0; i < Toolpaths.Length; i++)
-                Toolpaths[i] = other.Toolpaths[i].Duplicate();
+            // A source with null Toolpaths gives a copy with null Toolpaths; every element is
+            // duplicated, so each copy gets new ids and its own stored moves.
+            if (other.Toolpaths != null)
+            {
+                Toolpaths = new ProgramToolpath[other.Toolpaths.Length];
+                for (int i = 0; i < Toolpaths.Length; i++)
+                    Toolpaths[i] = other.Toolpaths[i].Duplicate();
+            }
         }
 
         internal Program(SerializationInfo info, StreamingContext context)
