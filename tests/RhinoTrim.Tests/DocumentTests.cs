@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using Rhino;
 using Rhino.FileIO;
@@ -154,6 +155,31 @@ namespace RhinoTrim.Tests
 			Assert.Empty(RhinoTrimDocument.Tools.GetTools());
 			Assert.Equal(0, RhinoTrimDocument.Toolpaths.Count);
 			File.Delete(path);
+		}
+
+		[Fact]
+		public void DataSavedBeforeItsVersionFlagsReadsWithTheOlderDefaults()
+		{
+			SerializationInfo Saved<T>(params (string key, object value)[] values)
+			{
+				var info = new SerializationInfo(typeof(T), new FormatterConverter());
+				foreach (var (key, value) in values)
+					info.AddValue(key, value);
+				return info;
+			}
+			var safety = new Safety(Saved<Safety>(("tsheight", 50.0), ("psdist", 5.0), ("rframe", false)), default);
+			Assert.Equal((SafetyGeometry.Plane, 1.0), (safety.Type, safety.SphereRadius));
+
+			var extensions = new[] { ("liextend", (object)1.0), ("liangle", 0.0), ("loextend", 2.0), ("loangle", 0.0) };
+			Assert.Equal(90, new LeadInOut(Saved<LeadInOut>(extensions), default).LeadInArcAngle);
+			var arcsAndRamps = new[] { ("v3leadinout", (object)true), ("liradius", 3.0), ("liarcangle", 45.0), ("loradius", 3.0),
+				("loarcangle", 45.0), ("contover", 0.0), ("ruselh", true), ("rampheight", 1.0), ("rampangle", 10.0) };
+			var leads = new LeadInOut(Saved<LeadInOut>(extensions.Concat(arcsAndRamps).ToArray()), default);
+			Assert.Equal((45.0, 1.0, 0.0), (leads.LeadInArcAngle, leads.RampHeight, leads.RampHeightLeadOut));
+
+			// A head-head machine saved without its geometry can still be duplicated.
+			var machine = new HeadHeadMachine(Saved<HeadHeadMachine>(("HeadToolLength", 10.0)), default);
+			Assert.Equal(10, ((HeadHeadMachine)machine.Duplicate()).HeadLength);
 		}
 	}
 }

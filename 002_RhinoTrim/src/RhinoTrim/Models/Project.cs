@@ -185,7 +185,7 @@ namespace RhinoTrim.Models
             PlungeDistance = (double)info.GetValue("psdist", typeof(double));
             UseRFrame = (bool)info.GetValue("rframe", typeof(bool));
             // Unpack v3 serialized data.
-            if ((bool)info.GetValue("r3", typeof(bool)))
+            if (DocumentResourceFiles.GetValueOrDefault<bool>(info, "r3"))
             {
                 ApproachDistance = (double)info.GetValue("appdist", typeof(double));
                 RetractDistance = (double)info.GetValue("rdist", typeof(double));
@@ -265,7 +265,7 @@ namespace RhinoTrim.Models
             LeadOutExtendDistance = (double)info.GetValue("loextend", typeof(double));
             LeadOutExtendAngle = (double)info.GetValue("loangle", typeof(double));
             // Check if version 3.
-            if ((bool)info.GetValue("v3leadinout", typeof(bool)))
+            if (DocumentResourceFiles.GetValueOrDefault<bool>(info, "v3leadinout"))
             {
                 LeadInArcRad = (double)info.GetValue("liradius", typeof(double));
                 LeadInArcAngle = (double)info.GetValue("liarcangle", typeof(double));
@@ -277,7 +277,7 @@ namespace RhinoTrim.Models
                 RampHeight = (double)info.GetValue("rampheight", typeof(double));
                 RampAngle = (double)info.GetValue("rampangle", typeof(double));
                 // Check for another version 3 data.
-                if ((bool)info.GetValue("v31lio", typeof(bool)))
+                if (DocumentResourceFiles.GetValueOrDefault<bool>(info, "v31lio"))
                 {
                     UseRampHeightLeadOut = (bool)info.GetValue("ruselholo", typeof(bool));
                     RampHeightLeadOut = (double)info.GetValue("rhlo", typeof(double));
