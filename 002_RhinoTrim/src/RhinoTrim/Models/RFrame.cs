@@ -299,9 +299,9 @@ namespace RhinoTrim.Models
                 case 2:
                     //flat or linear box
                     Point3d[] other_cpts = gBBox.GetCorners();
-                    // Flat and linear boxes check only the first four corners.
-                    Point3d[] other_mapCpts_mm_zeromm = new Point3d[4];
-                    for (int i = 0; i < 4; i++)
+                    // Flat and linear boxes check all eight corners.
+                    Point3d[] other_mapCpts_mm_zeromm = new Point3d[8];
+                    for (int i = 0; i < 8; i++)
                         other_mapCpts_mm_zeromm[i] = ToWorld(other_cpts[i]);
                     //return maximum Z-coord
                     double other_currMaxZ = other_mapCpts_mm_zeromm[0][2];
