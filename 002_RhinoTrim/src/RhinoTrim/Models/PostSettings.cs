@@ -632,7 +632,7 @@ namespace RhinoTrim.Models
             }
             var tmpCurve = Curve.DuplicateCurve();
             tmpCurve.Transform(amount);
-            var tmpPoint = amount * StartPoint;
+            var tmpPoint = StartPoint == Point3d.Unset ? Point3d.Unset : amount * StartPoint;
             var result = new TwoAxisProfileCurve();
             result.Id = Guid.NewGuid();
             result.Curve = tmpCurve;
