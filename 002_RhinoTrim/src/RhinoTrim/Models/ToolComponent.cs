@@ -60,7 +60,7 @@ namespace RhinoTrim.Models
                 foreach (var p in Points) if (p.X > MaxX) MaxX = p.X;
                 return 2 * MaxX;
             }
-            else return Math.Max(EndRadius, StartRadius);
+            else return 2 * Math.Max(EndRadius, StartRadius);
         }
 
         internal ToolComponent()
