@@ -140,7 +140,7 @@ class ToolpathPlayer
     /// </summary>
     internal BoundingBox ComputeBounds()
     {
-        var boundingBox = new BoundingBox();
+        var boundingBox = BoundingBox.Empty;
         for (int i = 0; i <= moveNo; i++)
         {
             var moveboundingbox = Moves[i].ComputeBoundingBox(false);

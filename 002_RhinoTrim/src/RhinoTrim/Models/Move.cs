@@ -266,7 +266,7 @@ namespace RhinoTrim.Models
         internal virtual BoundingBox ComputeBoundingBox(bool worldAligned)
         {
             if (Points == null)
-                return new BoundingBox();
+                return BoundingBox.Empty;
 
             return ToolpathCurve.GetBoundingBox(worldAligned);
         }

@@ -78,6 +78,7 @@ namespace RhinoTrim.Models
             // Every copy gets a new Id, whatever NewId says.
             Id = Guid.NewGuid();
             Name = string.IsNullOrEmpty(original.Name) ? "Fresado recomendado" : string.Copy(original.Name);
+            Type = original.Type;
             IsEnabled = original.IsEnabled;
             HasPreview = original.HasPreview;
             StartId = original.StartId;
@@ -186,7 +187,7 @@ namespace RhinoTrim.Models
         internal virtual BoundingBox GetBoundingBox(bool accurate)
         {
             // An empty starting box; Union with it leaves just the moves' own extent.
-            BoundingBox BoundingBoxRaw = new BoundingBox();
+            BoundingBox BoundingBoxRaw = BoundingBox.Empty;
             foreach (var move in Moves)
             {
                 BoundingBoxRaw.Union(move.ComputeBoundingBox(accurate));
