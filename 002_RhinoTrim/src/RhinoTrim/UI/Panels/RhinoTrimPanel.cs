@@ -289,7 +289,9 @@ namespace RhinoTrim.UI.Panels
             object target = info.Item;
             // The kind is the "item_text" string written by OnTreeMouseMove. It decides which
             // targets accept the drop.
-            string itemKind = Encoding.UTF8.GetString(e.Data.GetData("item_text"));
+            byte[] kindData = e.Data.GetData("item_text");
+            if (kindData == null) { e.Effects = DragEffects.None; return; }
+            string itemKind = Encoding.UTF8.GetString(kindData);
             switch (itemKind)
             {
                 case "Toolpath":
@@ -350,7 +352,9 @@ namespace RhinoTrim.UI.Panels
             TreeGridViewDragInfo info = treeView.GetDragInfo(e);
             if (info == null) { return; }
             GridTreeItem target = info.Item as GridTreeItem;
-            string itemKind = Encoding.UTF8.GetString(e.Data.GetData("item_text"));
+            byte[] kindData = e.Data.GetData("item_text");
+            if (kindData == null) { return; }
+            string itemKind = Encoding.UTF8.GetString(kindData);
             // These guids are the whole selection at drag start, not just the row under the
             // pointer.
             Guid[] guids = DocumentResourceFiles.DeserializeGuids(e.Data.GetData("item_guids"));
