@@ -305,7 +305,7 @@ internal class ToolGroup : ChildItemStore
     /// </summary>
     internal void ExportSelectedTool()
     {
-        var item = this.selectedTools?.First();
+        var item = this.selectedTools?.FirstOrDefault();
         if (null != item)
         {
             bool hasDirectory = Uri.TryCreate(RhinoTrim.RhinoTrim.DefaultToolLocation, UriKind.Absolute, out Uri directory);

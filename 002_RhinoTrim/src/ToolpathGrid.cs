@@ -820,7 +820,7 @@ internal class ToolpathGrid : ChildItemStore
     internal void ExportToolpath()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathCell at1 = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
+        ToolpathCell at1 = (selectedItems != null ? selectedItems.FirstOrDefault() : null) as ToolpathCell;
         if (at1 == null)
             return;
         Uri result;
