@@ -481,10 +481,10 @@ internal abstract class ToolpathForm : PropertyNotifier
 					}
 
 					Rhino.Geometry.Point3d point = getPoint.Point();
-					// The picked world point is passed through RFrame.ToWorld, and its Z is stored
-					// as the height. The conduit later draws that height back through
+					// The picked world point is passed through the chosen frame's ToWorld, and its
+					// Z is stored as the height. The conduit later draws that height back through
 					// InverseTransform.
-					Rhino.Geometry.Point3d localPoint = RFrame.ToWorld(point);
+					Rhino.Geometry.Point3d localPoint = (UseRFrameForTransferHeight ? RFrame : RhinoTrim.Models.RFrame.World).ToWorld(point);
 					TransferPlaneHeight = localPoint[2];
 					break;
 				}
