@@ -679,8 +679,10 @@ internal class ToolpathGrid : ChildItemStore
     {
         get
         {
-            // There is no selection check here. DuplicateSelected relies on _selectedItems being
-            // non-null.
+            // DuplicateSelected relies on _selectedItems being non-null, so the action is disabled
+            // without a selection.
+            if (this._selectedItems == null)
+                return false;
             if (this._currentExecutor == null && this._currentSimulation == null)
                 return true;
             return !this.GetAllTPs().Any(this.IsCellBusy);
