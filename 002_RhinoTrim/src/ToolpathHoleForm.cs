@@ -1754,6 +1754,7 @@ internal class ToolpathHoleForm : ToolpathForm
             return h;
           }, new HoleTreeItem[] { item });
           result = true;
+          break;
         }
         else
         {
