@@ -100,7 +100,9 @@ class ToolpathOptionsDialog : HoleEditorForm {
             // string tables.
             layout.Rows.Add(TableLayout.AutoSized(new GroupBox { Text = "Toolpath Settings", Padding = 5, Content = new TableLayout { Spacing = new Size(2, 2), Rows = {
                 new TableRow(RG.Get(RG.UI_OFFSET_REGION_ANGLE_TOLERANCE), OffsetRegionAngleTolerance_Textbox),
-                new TableRow(RG.Get(RG.UI_CURVE_SAMPLING_RATIO), CurveSampleRatio_Slider)
+                new TableRow(RG.Get(RG.UI_CURVE_SAMPLING_RATIO), CurveSampleRatio_Slider),
+                new TableRow("Ignore toolpath errors", IgnoreToolpathErrors_CheckBox),
+                new TableRow("Use V2 solver", UseV2Solver_CheckBox)
             } } }));
 
             // A null row is an empty row that takes up the remaining height, keeping both group
