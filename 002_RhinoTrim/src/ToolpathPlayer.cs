@@ -391,10 +391,11 @@ class ToolpathPlayer
                 }
                 else
                 {
-                    if (moveStep + 1 > currentMove.Count)
+                    if (moveStep + 1 >= currentMove.Count - 1)
                     {
                         moveNo++;
                         moveStep = 0;
+                        currentMove = Moves[moveNo];
                         currentIndex++;
                         SetCurrentPoint();
                     }
