@@ -18,7 +18,7 @@ partial class HoleEditorForm : Form
 
             internal void SetHolesAxis()
             {
-                dataContext.MoveSelectedHoles();
+                dataContext.SetSelectedHolesAxis();
             }
 
             internal void SetHolesDepth()
@@ -31,18 +31,15 @@ partial class HoleEditorForm : Form
                 dataContext.SetSelectedHolesDiameter();
             }
 
-            /// <summary>
-            /// Despite the name, this copies the selected holes rather than setting a pattern.
-            /// </summary>
-            internal void SetHolesPattern()
+            internal void MoveHoles()
             {
-                dataContext.CopySelectedHoles();
+                dataContext.MoveSelectedHoles();
             }
 
             /// <summary>
-            /// Despite the name, this places copies of the selected holes.
+            /// Places copies of the selected holes.
             /// </summary>
-            internal void SetHolesSpacing()
+            internal void CopyHoles()
             {
                 dataContext.PlaceSelectedHolesCopies();
             }
@@ -73,7 +70,7 @@ partial class HoleEditorForm : Form
             removeHolesItem.BindDataContext(m => m.Enabled, (ToolpathHoleForm dt) => dt.IsRemoveHolesEnabled);
 
             setHolesAxisItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6938), StringTable.gyy(6930));
-            setHolesAxisItem.Click += (s, e) => holeSettings.MoveSelectedHoles();
+            setHolesAxisItem.Click += (s, e) => holeSettings.SetSelectedHolesAxis();
             setHolesAxisItem.BindDataContext(m => m.Enabled, (ToolpathHoleForm dt) => dt.IsSetHolesAxisEnabled);
 
             setHolesDepthItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6955), StringTable.gyy(6972));

@@ -102,12 +102,12 @@ partial class HoleEditorForm : Form
 		internal static int ScrollbarWidth = 25;
 		void OnGridSizeChanged(object sender, EventArgs e)
 		{
-			nameColumn.Width = holeGrid.Width - 25;
-			toolPanel.Width = holeGrid.Width - 25;
+			nameColumn.Width = holeGrid.Width - ScrollbarWidth;
+			itemButtonBar.Width = holeGrid.Width - ScrollbarWidth;
 		}
-		void OnClearHolesClicked(object sender, EventArgs e) => holeModel.PickHoles();
+		void OnPickHolesClicked(object sender, EventArgs e) => holeModel.PickHoles();
 		void OnClearAllHolesClicked(object sender, EventArgs e) => holeModel.ClearAllHoles();
-		void Refresh() => holeModel.PickHoleAxis();
+		void PickHoleAxis() => holeModel.PickHoleAxis();
 	}
 
 	internal class ClearHolesPanel : Panel
@@ -128,15 +128,15 @@ partial class HoleEditorForm : Form
 			}
 			return cachedPanel;
 		}
-		ImageView clearHolesAllButton;
-		ImageView clearHolesButton;
+		ImageView pickHolesButton;
+		ImageView clearAllHolesButton;
 		ClearHolesPanel()
 		{
-			clearHolesAllButton = IconButton.CreateIconButtonOne(StringTable.gyy(5291), () => cachedModel.PickHoles(), HoleEditorForm.HoleSettingsView.ScrollbarWidth - 4);
-			clearHolesButton = IconButton.CreateIconButtonTwo(StringTable.gyy(5304), () => cachedModel.ClearAllHoles(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			pickHolesButton = IconButton.CreateIconButtonOne(StringTable.gyy(5291), () => cachedModel.PickHoles(), HoleEditorForm.HoleSettingsView.ScrollbarWidth - 4);
+			clearAllHolesButton = IconButton.CreateIconButtonTwo(StringTable.gyy(5304), () => cachedModel.ClearAllHoles(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			// Enabled follows the named property of whatever ToolpathHoleForm is set as the data
 			// context.
-			clearHolesButton.BindDataContext(
+			clearAllHolesButton.BindDataContext(
 				(ImageView m) => m.Enabled,
 				(ToolpathHoleForm m) => m.IsClearHolesEnabled
 				);
@@ -147,7 +147,7 @@ partial class HoleEditorForm : Form
 				Spacing = 3,
 				Orientation = Orientation.Vertical,
 				HorizontalContentAlignment = HorizontalAlignment.Center,
-				Items = { clearHolesAllButton, clearHolesButton, null }
+				Items = { pickHolesButton, clearAllHolesButton, null }
 			};
 		}
 	}
@@ -183,7 +183,7 @@ partial class HoleEditorForm : Form
 				(ImageView m) => m.Enabled,
 				(ToolpathHoleForm m) => m.IsRemoveHoleEnabled
 				);
-			setAxisButton = new IconButton(StringTable.gyy(5464), StringTable.gyy(5456), StringTable.gyy(5473), () => cachedModel.MoveSelectedHole(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			setAxisButton = new IconButton(StringTable.gyy(5464), StringTable.gyy(5456), StringTable.gyy(5473), () => cachedModel.SetSelectedHoleAxis(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			setAxisButton.BindDataContext(
 				(ImageView m) => m.Enabled,
 				(ToolpathHoleForm m) => m.IsSetHoleAxisEnabled
@@ -203,7 +203,7 @@ partial class HoleEditorForm : Form
 				(ImageView m) => m.Enabled,
 				(ToolpathHoleForm m) => m.IsSetHoleTopEnabled
 				);
-			moveHoleButton = new IconButton(StringTable.gyy(5604), StringTable.gyy(5601), StringTable.gyy(5623), () => cachedModel.CopySelectedHole(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			moveHoleButton = new IconButton(StringTable.gyy(5604), StringTable.gyy(5601), StringTable.gyy(5623), () => cachedModel.MoveSelectedHole(), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			moveHoleButton.BindDataContext(
 				(ImageView m) => m.Enabled,
 				(ToolpathHoleForm m) => m.IsMoveHoleEnabled

@@ -13,30 +13,30 @@ internal partial class HoleEditorForm : Form
 			this.removeHoleMenuItem = WidgetFactory.CreateMenuItemWithIconTwo(StringTable.gyy(5552));
 			// The delegate is created on first use and kept in a static field. Later menus
 			// subscribe the same delegate instead of allocating a new one.
-			this.removeHoleMenuItem.Click += ContextMenuHandlers.RemoveHoleClickHandler ?? (ContextMenuHandlers.RemoveHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnRemoveHoleClick));
+			this.removeHoleMenuItem.Click += ContextMenuHandlers.RemoveHoleClickHandler ?? (ContextMenuHandlers.RemoveHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnRemoveHoleClick));
 			// OneWay binding: Enabled follows the model flag and is never written back. The item
 			// stays greyed out until the model reports the selection allows removal.
 			this.removeHoleMenuItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsRemoveHoleEnabled, DualBindingMode.OneWay, false, false);
 			this.setAxisItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6720), StringTable.gyy(6744));
-			this.setAxisItem.Click += ContextMenuHandlers.SetHoleAxisClickHandler ?? (ContextMenuHandlers.SetHoleAxisClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnSetHoleAxisClick));
+			this.setAxisItem.Click += ContextMenuHandlers.SetHoleAxisClickHandler ?? (ContextMenuHandlers.SetHoleAxisClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnSetHoleAxisClick));
 			this.setAxisItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsSetHoleAxisEnabled, DualBindingMode.OneWay, false, false);
 			this.setDepthItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6737), StringTable.gyy(6762));
-			this.setDepthItem.Click += ContextMenuHandlers.SetHoleDepthClickHandler ?? (ContextMenuHandlers.SetHoleDepthClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnSetHoleDepthClick));
+			this.setDepthItem.Click += ContextMenuHandlers.SetHoleDepthClickHandler ?? (ContextMenuHandlers.SetHoleDepthClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnSetHoleDepthClick));
 			this.setDepthItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsSetHoleDepthEnabled, DualBindingMode.OneWay, false, false);
 			this.setDiameterItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6780), StringTable.gyy(6768));
-			this.setDiameterItem.Click += ContextMenuHandlers.SetHoleDiameterClickHandler ?? (ContextMenuHandlers.SetHoleDiameterClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnSetHoleDiameterClick));
+			this.setDiameterItem.Click += ContextMenuHandlers.SetHoleDiameterClickHandler ?? (ContextMenuHandlers.SetHoleDiameterClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnSetHoleDiameterClick));
 			this.setDiameterItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsSetHoleDiameterEnabled, DualBindingMode.OneWay, false, false);
 			this.setHoleTopMenuItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6661), StringTable.gyy(6684));
-			this.setHoleTopMenuItem.Click += ContextMenuHandlers.SetHoleTopClickHandler ?? (ContextMenuHandlers.SetHoleTopClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnSetHoleTopClick));
+			this.setHoleTopMenuItem.Click += ContextMenuHandlers.SetHoleTopClickHandler ?? (ContextMenuHandlers.SetHoleTopClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnSetHoleTopClick));
 			this.setHoleTopMenuItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsSetHoleTopEnabled, DualBindingMode.OneWay, false, false);
 			this.moveHoleMenuItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6676), StringTable.gyy(6673));
-			this.moveHoleMenuItem.Click += ContextMenuHandlers.MoveHoleClickHandler ?? (ContextMenuHandlers.MoveHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnMoveHoleClick));
+			this.moveHoleMenuItem.Click += ContextMenuHandlers.MoveHoleClickHandler ?? (ContextMenuHandlers.MoveHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnMoveHoleClick));
 			this.moveHoleMenuItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsMoveHoleEnabled, DualBindingMode.OneWay, false, false);
 			this.copyHoleMenuItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6702), StringTable.gyy(6688));
-			this.copyHoleMenuItem.Click += ContextMenuHandlers.CopyHoleClickHandler ?? (ContextMenuHandlers.CopyHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnCopyHoleClick));
+			this.copyHoleMenuItem.Click += ContextMenuHandlers.CopyHoleClickHandler ?? (ContextMenuHandlers.CopyHoleClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnCopyHoleClick));
 			this.copyHoleMenuItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsCopyHoleEnabled, DualBindingMode.OneWay, false, false);
 			this.setOrientationItem = WidgetFactory.CreateIconMenuItem(StringTable.gyy(6717), StringTable.gyy(6860));
-			this.setOrientationItem.Click += ContextMenuHandlers.SetOrientationClickHandler ?? (ContextMenuHandlers.SetOrientationClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance31.OnSetOrientationClick));
+			this.setOrientationItem.Click += ContextMenuHandlers.SetOrientationClickHandler ?? (ContextMenuHandlers.SetOrientationClickHandler = new EventHandler<EventArgs>(ContextMenuHandlers.Instance.OnSetOrientationClick));
 			this.setOrientationItem.BindDataContext(item => item.Enabled, (ToolpathHoleForm model) => model.IsSetOrientationEnabled, DualBindingMode.OneWay, false, false);
 			// The order of this array is the order the items appear in the menu.
 			base.Items.AddRange(new ButtonMenuItem[]
@@ -81,7 +81,7 @@ internal partial class HoleEditorForm : Form
 			/// <summary>
 			/// The only instance, and the target of every cached click delegate below.
 			/// </summary>
-			public static readonly HoleEditorForm.HoleContextMenu.ContextMenuHandlers Instance31 = new HoleEditorForm.HoleContextMenu.ContextMenuHandlers();
+			public static readonly HoleEditorForm.HoleContextMenu.ContextMenuHandlers Instance = new HoleEditorForm.HoleContextMenu.ContextMenuHandlers();
 
 			public static EventHandler<EventArgs> RemoveHoleClickHandler;
 
@@ -108,7 +108,7 @@ internal partial class HoleEditorForm : Form
 
 			internal void OnSetHoleAxisClick(object sender, EventArgs e)
 			{
-				HoleEditorForm.HoleContextMenu.cachedModel.MoveSelectedHole();
+				HoleEditorForm.HoleContextMenu.cachedModel.SetSelectedHoleAxis();
 			}
 
 			internal void OnSetHoleDepthClick(object sender, EventArgs e)
@@ -128,7 +128,7 @@ internal partial class HoleEditorForm : Form
 
 			internal void OnMoveHoleClick(object sender, EventArgs e)
 			{
-				HoleEditorForm.HoleContextMenu.cachedModel.CopySelectedHole();
+				HoleEditorForm.HoleContextMenu.cachedModel.MoveSelectedHole();
 			}
 
 			internal void OnCopyHoleClick(object sender, EventArgs e)
@@ -163,11 +163,11 @@ internal partial class HoleEditorForm : Form
 
 		private ImageView setHolesDiameterButton;
 
-		private ImageView setHolesTopButton;
-
 		private ImageView moveHolesButton;
 
 		private ImageView copyHolesButton;
+
+		private ImageView clearHolesOrientationsButton;
 
 		/// <summary>
 		/// Built only through GetInstance, which stores the model before calling this.
@@ -176,22 +176,22 @@ internal partial class HoleEditorForm : Form
 		{
 			// Each button's width is tied to the tree panel's column offset minus 4. For example,
 			// an offset of 28 gives 24. Changing that offset resizes every button here.
-			this.removeHolesButton = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(6876), ButtonActionHandlers.RemoveHolesAction ?? (ButtonActionHandlers.RemoveHolesAction = new Action(ButtonActionHandlers.Instance32.RemoveHoles)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.removeHolesButton = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(6876), ButtonActionHandlers.RemoveHolesAction ?? (ButtonActionHandlers.RemoveHolesAction = new Action(ButtonActionHandlers.Instance.RemoveHoles)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			// Enabled is driven one way from the model's flag. Clicks are only reachable when the
 			// model says the current hole selection allows them.
 			this.removeHolesButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsRemoveHolesEnabled, DualBindingMode.OneWay, false, false);
-			this.setHolesAxisButton = new WidgetFactory.IconButton(StringTable.gyy(6892), StringTable.gyy(6884), StringTable.gyy(6901), ButtonActionHandlers.SetHolesAxisAction ?? (ButtonActionHandlers.SetHolesAxisAction = new Action(ButtonActionHandlers.Instance32.SetHolesAxis)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.setHolesAxisButton = new WidgetFactory.IconButton(StringTable.gyy(6892), StringTable.gyy(6884), StringTable.gyy(6901), ButtonActionHandlers.SetHolesAxisAction ?? (ButtonActionHandlers.SetHolesAxisAction = new Action(ButtonActionHandlers.Instance.SetHolesAxis)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			this.setHolesAxisButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsSetHolesAxisEnabled, DualBindingMode.OneWay, false, false);
-			this.setHolesDepthButton = new WidgetFactory.IconButton(StringTable.gyy(6798), StringTable.gyy(6791), StringTable.gyy(6801), ButtonActionHandlers.SetHolesDepthAction ?? (ButtonActionHandlers.SetHolesDepthAction = new Action(ButtonActionHandlers.Instance32.SetHolesDepth)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.setHolesDepthButton = new WidgetFactory.IconButton(StringTable.gyy(6798), StringTable.gyy(6791), StringTable.gyy(6801), ButtonActionHandlers.SetHolesDepthAction ?? (ButtonActionHandlers.SetHolesDepthAction = new Action(ButtonActionHandlers.Instance.SetHolesDepth)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			this.setHolesDepthButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsSetHolesDepthEnabled, DualBindingMode.OneWay, false, false);
-			this.setHolesDiameterButton = new WidgetFactory.IconButton(StringTable.gyy(6827), StringTable.gyy(6847), StringTable.gyy(6980), ButtonActionHandlers.SetHolesDiameterAction ?? (ButtonActionHandlers.SetHolesDiameterAction = new Action(ButtonActionHandlers.Instance32.SetHolesDiameter)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.setHolesDiameterButton = new WidgetFactory.IconButton(StringTable.gyy(6827), StringTable.gyy(6847), StringTable.gyy(6980), ButtonActionHandlers.SetHolesDiameterAction ?? (ButtonActionHandlers.SetHolesDiameterAction = new Action(ButtonActionHandlers.Instance.SetHolesDiameter)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
 			this.setHolesDiameterButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsSetHolesDiameterEnabled, DualBindingMode.OneWay, false, false);
-			this.setHolesTopButton = new WidgetFactory.IconButton(StringTable.gyy(7001), StringTable.gyy(6998), StringTable.gyy(7012), ButtonActionHandlers.SetHolesPatternAction ?? (ButtonActionHandlers.SetHolesPatternAction = new Action(ButtonActionHandlers.Instance32.SetHolesPattern)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
-			this.setHolesTopButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsMoveHolesEnabled, DualBindingMode.OneWay, false, false);
-			this.moveHolesButton = WidgetFactory.IconButton.CreateIconButtonThree(StringTable.gyy(7009), ButtonActionHandlers.SetHolesSpacingAction ?? (ButtonActionHandlers.SetHolesSpacingAction = new Action(ButtonActionHandlers.Instance32.SetHolesSpacing)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
-			this.moveHolesButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsCopyHolesEnabled, DualBindingMode.OneWay, false, false);
-			this.copyHolesButton = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(7038), ButtonActionHandlers.ClearHolesOrientationsAction ?? (ButtonActionHandlers.ClearHolesOrientationsAction = new Action(ButtonActionHandlers.Instance32.ClearHolesOrientations)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
-			this.copyHolesButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsClearHolesOrientationsEnabled, DualBindingMode.OneWay, false, false);
+			this.moveHolesButton = new WidgetFactory.IconButton(StringTable.gyy(7001), StringTable.gyy(6998), StringTable.gyy(7012), ButtonActionHandlers.MoveHolesAction ?? (ButtonActionHandlers.MoveHolesAction = new Action(ButtonActionHandlers.Instance.MoveHoles)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.moveHolesButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsMoveHolesEnabled, DualBindingMode.OneWay, false, false);
+			this.copyHolesButton = WidgetFactory.IconButton.CreateIconButtonThree(StringTable.gyy(7009), ButtonActionHandlers.CopyHolesAction ?? (ButtonActionHandlers.CopyHolesAction = new Action(ButtonActionHandlers.Instance.CopyHoles)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.copyHolesButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsCopyHolesEnabled, DualBindingMode.OneWay, false, false);
+			this.clearHolesOrientationsButton = WidgetFactory.IconButton.CreateIconButtonTwo(StringTable.gyy(7038), ButtonActionHandlers.ClearHolesOrientationsAction ?? (ButtonActionHandlers.ClearHolesOrientationsAction = new Action(ButtonActionHandlers.Instance.ClearHolesOrientations)), HoleEditorForm.CurveTreePanel.ColumnWidthOffset - 4);
+			this.clearHolesOrientationsButton.BindDataContext(button => button.Enabled, (ToolpathHoleForm model) => model.IsClearHolesOrientationsEnabled, DualBindingMode.OneWay, false, false);
 			// Buttons are laid out left to right in the listed order, 3 units apart and centred
 			// vertically.
 			base.Content = new StackLayout
@@ -205,9 +205,9 @@ internal partial class HoleEditorForm : Form
 					this.setHolesAxisButton,
 					this.setHolesDepthButton,
 					this.setHolesDiameterButton,
-					this.setHolesTopButton,
 					this.moveHolesButton,
 					this.copyHolesButton,
+					this.clearHolesOrientationsButton,
 					null
 				}
 			};
@@ -236,9 +236,9 @@ internal partial class HoleEditorForm : Form
 
 			public static Action SetHolesDiameterAction;
 
-			public static Action SetHolesPatternAction;
+			public static Action MoveHolesAction;
 
-			public static Action SetHolesSpacingAction;
+			public static Action CopyHolesAction;
 
 			public static Action ClearHolesOrientationsAction;
 
@@ -246,7 +246,7 @@ internal partial class HoleEditorForm : Form
 			/// One shared handler object. Every cached action above is bound to it, so all panels
 			/// call the same methods.
 			/// </summary>
-			public static readonly HoleEditorForm.HoleActionPanel.ButtonActionHandlers Instance32 = new HoleEditorForm.HoleActionPanel.ButtonActionHandlers();
+			public static readonly HoleEditorForm.HoleActionPanel.ButtonActionHandlers Instance = new HoleEditorForm.HoleActionPanel.ButtonActionHandlers();
 		}
 	}
 }

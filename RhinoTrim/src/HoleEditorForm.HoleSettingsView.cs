@@ -33,13 +33,13 @@ internal partial class HoleEditorForm : Form
             this.Size     = new Size(365, -1);
             // The toolbar strip takes the scrollbar width as its height, and the side strip below
             // takes it as its width. Both strips therefore line up with the grid's scrollbar.
-            this.toolPanel = new Panel {Padding = 2, Height = ScrollbarWidth};
+            this.itemButtonBar = new Panel {Padding = 2, Height = ScrollbarWidth};
             // The button bar contents come from the model one way. Swapping ItemButtonBarContent
             // or TreeButtonBarContent in the model replaces these panels' contents.
-            this.toolPanel.BindDataContext(panel => panel.Content, (ToolpathHoleForm dm) => dm.ItemButtonBarContent,
+            this.itemButtonBar.BindDataContext(panel => panel.Content, (ToolpathHoleForm dm) => dm.ItemButtonBarContent,
                                            DualBindingMode.OneWay);
-            this.bottomPanel = new Panel {Padding = 2, Width = ScrollbarWidth};
-            this.bottomPanel.BindDataContext(panel => panel.Content, (ToolpathHoleForm dm) => dm.TreeButtonBarContent,
+            this.treeButtonBar = new Panel {Padding = 2, Width = ScrollbarWidth};
+            this.treeButtonBar.BindDataContext(panel => panel.Content, (ToolpathHoleForm dm) => dm.TreeButtonBarContent,
                                              DualBindingMode.OneWay);
             this.nameColumn = new GridColumn
             {
@@ -88,59 +88,54 @@ internal partial class HoleEditorForm : Form
             this.holeGrid.DragOver             += OnTreeDragOver;
             this.holeGrid.DragDrop             += OnTreeDragDrop;
 
-            // The field names do not match their handlers. This button clears holes and the next
-            // one clears all holes.
-            this.expandButton = WidgetFactory.CreateButton(StringTable.Get(5238));
-            this.expandButton.Click += OnClearHolesClicked;
-            this.collapseButton = WidgetFactory.CreateButton(StringTable.Get(5133));
-            this.collapseButton.Click += OnClearAllHolesClicked;
+            this.pickHolesButton = WidgetFactory.CreateButton(StringTable.Get(5238));
+            this.pickHolesButton.Click += OnPickHolesClicked;
+            this.clearAllHolesButton = WidgetFactory.CreateButton(StringTable.Get(5133));
+            this.clearAllHolesButton.Click += OnClearAllHolesClicked;
 
-            // The field names do not match the bindings. This check drives UseSingleHoleDepth,
-            // enabledCheck drives UseSingleHoleAxis, and overrideCheck drives
-            // UseSingleHoleDiameter.
-            this.showHiddenCheck = WidgetFactory.CreateCheckBox();
-            this.showHiddenCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleDepth,
+            this.singleHoleDepthCheck = WidgetFactory.CreateCheckBox();
+            this.singleHoleDepthCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleDepth,
                                                  DualBindingMode.TwoWay);
-            this.enabledCheck = WidgetFactory.CreateCheckBox();
-            this.enabledCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleAxis,
+            this.singleHoleAxisCheck = WidgetFactory.CreateCheckBox();
+            this.singleHoleAxisCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleAxis,
                                               DualBindingMode.TwoWay);
             // The axis check is disabled whenever the model reports IsUseSingleHoleAxisEnabled as
             // false.
-            this.enabledCheck.BindDataContext(cb => cb.Enabled, (ToolpathHoleForm dm) => dm.IsUseSingleHoleAxisEnabled,
+            this.singleHoleAxisCheck.BindDataContext(cb => cb.Enabled, (ToolpathHoleForm dm) => dm.IsUseSingleHoleAxisEnabled,
                                               DualBindingMode.OneWay);
-            this.overrideCheck = WidgetFactory.CreateCheckBox();
-            this.overrideCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleDiameter,
+            this.singleHoleDiameterCheck = WidgetFactory.CreateCheckBox();
+            this.singleHoleDiameterCheck.BindDataContext(cb => cb.Checked, (ToolpathHoleForm dm) => (bool?) dm.UseSingleHoleDiameter,
                                                DualBindingMode.TwoWay);
 
             // Each value box is editable only while its matching "use single" check is on. Its
             // value is written back to HoleDepth or HoleDiameter.
-            this.valueBox = WidgetFactory.CreateDecimalInput(true, false);
-            this.valueBox.ValueBinding.BindDataContext((ToolpathHoleForm dm) => dm.HoleDepth, DualBindingMode.TwoWay);
-            this.valueBox.BindDataContext(ndt => ndt.Enabled,
+            this.holeDepthBox = WidgetFactory.CreateDecimalInput(true, false);
+            this.holeDepthBox.ValueBinding.BindDataContext((ToolpathHoleForm dm) => dm.HoleDepth, DualBindingMode.TwoWay);
+            this.holeDepthBox.BindDataContext(ndt => ndt.Enabled,
                                           Binding.Property((ToolpathHoleForm dm) => dm.UseSingleHoleDepth),
                                           DualBindingMode.OneWay);
-            this.secondValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            this.secondValueBox.ValueBinding.BindDataContext((ToolpathHoleForm dm) => dm.HoleDiameter, DualBindingMode.TwoWay);
-            this.secondValueBox.BindDataContext(ndt => ndt.Enabled,
+            this.holeDiameterBox = WidgetFactory.CreateDecimalInput(true, false);
+            this.holeDiameterBox.ValueBinding.BindDataContext((ToolpathHoleForm dm) => dm.HoleDiameter, DualBindingMode.TwoWay);
+            this.holeDiameterBox.BindDataContext(ndt => ndt.Enabled,
                                                 Binding.Property((ToolpathHoleForm dm) => dm.UseSingleHoleDiameter),
                                                 DualBindingMode.OneWay);
 
-            this.statusLabel = new Label();
+            this.holeAxisLabel = new Label();
             // The axis label's text is formatted from HoleAxis through a converter. Only the
             // model-to-label direction is shown.
-            this.statusLabel.TextBinding.BindDataContext(Binding.Property((ToolpathHoleForm dm) => dm.HoleAxis)
+            this.holeAxisLabel.TextBinding.BindDataContext(Binding.Property((ToolpathHoleForm dm) => dm.HoleAxis)
                                                                 .Convert(DelegateCache.Instance28.FormatVector2),
                                                          DualBindingMode.TwoWay);
-            this.statusLabel.BindDataContext(ctrl => ctrl.Enabled, (ToolpathHoleForm dm) => dm.UseSingleHoleAxis,
+            this.holeAxisLabel.BindDataContext(ctrl => ctrl.Enabled, (ToolpathHoleForm dm) => dm.UseSingleHoleAxis,
                                              DualBindingMode.OneWay);
             // The bound Enabled value is replaced here right after binding. The label is enabled
             // only when the host toolpath is a MultiAxisDrillingToolpath, until the
             // UseSingleHoleAxis binding next fires.
-            this.statusLabel.Enabled = holeModel.Host.Toolpath is MultiAxisDrillingToolpath;
+            this.holeAxisLabel.Enabled = holeModel.Host.Toolpath is MultiAxisDrillingToolpath;
 
-            // The icon button calls Refresh. Its enabled state follows IsDrawHoleAxisEnabled.
-            this.previewImage = WidgetFactory.IconButton.CreateIconButtonSeven(StringTable.Get(5131), Refresh, 24);
-            this.previewImage.BindDataContext(iv => iv.Enabled, (ToolpathHoleForm dm) => dm.IsDrawHoleAxisEnabled,
+            // The icon button calls PickHoleAxis. Its enabled state follows IsDrawHoleAxisEnabled.
+            this.pickHoleAxisButton = WidgetFactory.IconButton.CreateIconButtonSeven(StringTable.Get(5131), PickHoleAxis, 24);
+            this.pickHoleAxisButton.BindDataContext(iv => iv.Enabled, (ToolpathHoleForm dm) => dm.IsDrawHoleAxisEnabled,
                                               DualBindingMode.OneWay);
 
             Content = new TableLayout
@@ -148,7 +143,7 @@ internal partial class HoleEditorForm : Form
                           Padding = 5, Spacing = new Size(5, 5),
                           Rows =
                                  {
-                                     new TableRow(this.toolPanel),
+                                     new TableRow(this.itemButtonBar),
                                      new TableRow
                                      {
                                          ScaleHeight = true,
@@ -165,7 +160,7 @@ internal partial class HoleEditorForm : Form
                                                  Spacing = 5,
                                                  Items =
                                                  {
-                                                     this.bottomPanel, this.holeGrid
+                                                     this.treeButtonBar, this.holeGrid
                                                  }
                                              }
                                          }
@@ -180,7 +175,7 @@ internal partial class HoleEditorForm : Form
                                              Rows =
                                              {
                                                  new TableRow(StringTable.Get(5162),
-                                                              this.enabledCheck),
+                                                              this.singleHoleAxisCheck),
                                                  TableLayout.AutoSized(new StackLayout
                                                  {
                                                      Orientation =
@@ -190,13 +185,13 @@ internal partial class HoleEditorForm : Form
                                                      Spacing = 2,
                                                      Items =
                                                      {
-                                                         StringTable.Get(5172), this.statusLabel, this.previewImage
+                                                         StringTable.Get(5172), this.holeAxisLabel, this.pickHoleAxisButton
                                                      }
                                                  }),
-                                                 new TableRow(StringTable.Get(5171), this.showHiddenCheck),
-                                                 new TableRow(StringTable.Get(5342), this.valueBox),
-                                                 new TableRow(StringTable.Get(5334), this.overrideCheck),
-                                                 new TableRow(StringTable.Get(5372), this.secondValueBox)
+                                                 new TableRow(StringTable.Get(5171), this.singleHoleDepthCheck),
+                                                 new TableRow(StringTable.Get(5342), this.holeDepthBox),
+                                                 new TableRow(StringTable.Get(5334), this.singleHoleDiameterCheck),
+                                                 new TableRow(StringTable.Get(5372), this.holeDiameterBox)
                                              }
                                          }
                                      })

@@ -154,19 +154,19 @@ partial class HoleEditorForm : Form
         private ToolpathHoleForm holeModel;
         private PointF? dragStart;
         private bool isDragging;
-        private Panel toolPanel;
-        private Panel bottomPanel;
+        private Panel itemButtonBar;
+        private Panel treeButtonBar;
         private TreeGridView holeGrid;
         private GridColumn nameColumn;
-        private Button expandButton;
-        private Button collapseButton;
-        private CheckBox showHiddenCheck;
-        private NumericMaskedTextBox<double> valueBox;
-        private CheckBox enabledCheck;
-        private Label statusLabel;
-        private ImageView previewImage;
-        private CheckBox overrideCheck;
-        private NumericMaskedTextBox<double> secondValueBox;
+        private Button pickHolesButton;
+        private Button clearAllHolesButton;
+        private CheckBox singleHoleDepthCheck;
+        private NumericMaskedTextBox<double> holeDepthBox;
+        private CheckBox singleHoleAxisCheck;
+        private Label holeAxisLabel;
+        private ImageView pickHoleAxisButton;
+        private CheckBox singleHoleDiameterCheck;
+        private NumericMaskedTextBox<double> holeDiameterBox;
 
         #region -- Instance --
         /// <summary>

@@ -1176,9 +1176,8 @@ internal class ToolpathHoleForm : ToolpathForm
   /// <summary>
   /// Sets the hole axis of the selected hole by two picked points.
   /// </summary>
-  internal void MoveSelectedHole()
+  internal void SetSelectedHoleAxis()
   {
-    // Despite its name, this method changes the axis of the selected hole, not its position.
     if (selectedHole != null && setHoleAxis(new HoleTreeItem[] { selectedHole }))
       MarkDirty();
   }
@@ -1186,7 +1185,7 @@ internal class ToolpathHoleForm : ToolpathForm
   /// <summary>
   /// Sets the hole axis of the selected holes by two picked points.
   /// </summary>
-  internal void MoveSelectedHoles()
+  internal void SetSelectedHolesAxis()
   {
     if (selectedHoles != null && setHoleAxis(selectedHoles))
       MarkDirty();
@@ -1240,9 +1239,8 @@ internal class ToolpathHoleForm : ToolpathForm
   /// <summary>
   /// Moves the selected hole by an offset.
   /// </summary>
-  internal void CopySelectedHole()
+  internal void MoveSelectedHole()
   {
-    // Despite its name, this method moves the selected hole rather than copying it.
     if (selectedHole != null && moveHole(new HoleTreeItem[] { selectedHole }))
       MarkDirty();
   }
@@ -1250,7 +1248,7 @@ internal class ToolpathHoleForm : ToolpathForm
   /// <summary>
   /// Moves the selected holes by an offset.
   /// </summary>
-  internal void CopySelectedHoles()
+  internal void MoveSelectedHoles()
   {
     if (selectedHoles != null && moveHole(selectedHoles))
       MarkDirty();
