@@ -270,14 +270,13 @@ internal static class CurveGeometryHelpers {
     // Get the nearest intersection event
     intersectionPt = arr[0].PointA;
     intersectionParam = arr[0].ParameterA;
-    // Despite the name, this holds a plain distance. The loop picks the hit nearest to l.From, and
-    // the first hit wins a tie.
-    var distSquared = l.From.DistanceTo(intersectionPt);
+    // The loop picks the hit nearest to l.From, and the first hit wins a tie.
+    var nearestDistance = l.From.DistanceTo(intersectionPt);
     for(int i = 1; i < arr.Length; ++i) {
-      if(l.From.DistanceTo(arr[i].PointA) < distSquared) {
+      if(l.From.DistanceTo(arr[i].PointA) < nearestDistance) {
         intersectionPt = arr[i].PointA;
         intersectionParam = arr[i].ParameterA;
-        distSquared = l.From.DistanceTo(intersectionPt);
+        nearestDistance = l.From.DistanceTo(intersectionPt);
       }
     }
 
