@@ -18,116 +18,116 @@ partial class SettingsForm
 		{
 			// linear motion
 
-			this.titleBox = WidgetFactory.CreateTextBox();
+			this.linearMotionCodeBlockBox = WidgetFactory.CreateTextBox();
 			// This box is shown under the Arc Motion group as "Behavior:", yet it edits
 			// LinearMotionCodeBlock, and its tooltip lists the linear motion code keywords to
 			// match that property.
-			this.titleBox.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearMotionCodeBlock);
-			this.enabledCheck = WidgetFactory.CreateCheckBox();
-			this.enabledCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsLinearMotionCodeModal);
+			this.linearMotionCodeBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearMotionCodeBlock);
+			this.linearMotionCodeModalCheck = WidgetFactory.CreateCheckBox();
+			this.linearMotionCodeModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsLinearMotionCodeModal);
 
 			// Both boolean arguments are passed as false for decimal places here and for rotary
 			// places below, so the two inputs are built the same way.
-			this.precisionBox = WidgetFactory.CreateIntegerInput(false, false);
-			this.precisionBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.LinearCoordinateDecimalPlaces);
-			this.optionCheckOne = WidgetFactory.CreateCheckBox();
-			this.optionCheckOne.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.LinearCoordinateTrailingZeroes);
+			this.linearCoordinateDecimalPlacesBox = WidgetFactory.CreateIntegerInput(false, false);
+			this.linearCoordinateDecimalPlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.LinearCoordinateDecimalPlaces);
+			this.linearCoordinateTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
+			this.linearCoordinateTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.LinearCoordinateTrailingZeroes);
 
 			// X linear motion
 
-			this.codeBox = WidgetFactory.CreateWideTextBox();
-			this.codeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.XBlock);
-			// Despite the field name, this box edits IsXModal and is the X row in the Linear
-			// Motion group; the Y and Z checkboxes below follow the same pattern.
-			this.useLeadingZeroesCheck = WidgetFactory.CreateCheckBox();
-			this.useLeadingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsXModal);
+			this.xBlockBox = WidgetFactory.CreateWideTextBox();
+			this.xBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.XBlock);
+			// This box is the X row in the Linear Motion group; the Y and Z checkboxes below
+			// follow the same pattern.
+			this.xModalCheck = WidgetFactory.CreateCheckBox();
+			this.xModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsXModal);
 
 			// Y linear motion
 
-			this.valueBox = WidgetFactory.CreateWideTextBox();
-			this.valueBox.TextBinding.BindDataContext((PostSettingsForm m) => m.YBlock);
-			this.showUnitsCheck = WidgetFactory.CreateCheckBox();
-			this.showUnitsCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsYModal);
+			this.yBlockBox = WidgetFactory.CreateWideTextBox();
+			this.yBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.YBlock);
+			this.yModalCheck = WidgetFactory.CreateCheckBox();
+			this.yModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsYModal);
 
 			// Z linear motion
 
-			this.unitBox = WidgetFactory.CreateWideTextBox();
-			this.unitBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ZBlock);
-			this.enableDecimalCheck = WidgetFactory.CreateCheckBox();
-			this.enableDecimalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsZModal);
+			this.zBlockBox = WidgetFactory.CreateWideTextBox();
+			this.zBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ZBlock);
+			this.zModalCheck = WidgetFactory.CreateCheckBox();
+			this.zModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsZModal);
 
 			// linear rapid motion
 
-			this.nameBox = WidgetFactory.CreateTextBox();
+			this.rapidMotionCodeBlockBox = WidgetFactory.CreateTextBox();
 			// Shown under Arc Motion as "Direction Representation:", but it edits
 			// RapidMotionCodeBlock, with the rapid motion code keywords in its tooltip.
-			this.nameBox.TextBinding.BindDataContext((PostSettingsForm m) => m.RapidMotionCodeBlock);
-			this.flagCheck = WidgetFactory.CreateCheckBox();
-			this.flagCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsRapidMotionCodeModal);
+			this.rapidMotionCodeBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.RapidMotionCodeBlock);
+			this.rapidMotionCodeModalCheck = WidgetFactory.CreateCheckBox();
+			this.rapidMotionCodeModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsRapidMotionCodeModal);
 			// This checkbox belongs to the rapid settings in the model but is laid out in the
 			// Rotary Axis group, not the Rapid Motion group; moving it changes only where it
 			// shows, not what it edits.
-			this.optionCheckFive = WidgetFactory.CreateCheckBox();
-			this.optionCheckFive.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.RapidMotionOnRotaryOnlyLinearMoves);
+			this.rapidMotionOnRotaryOnlyLinearMovesCheck = WidgetFactory.CreateCheckBox();
+			this.rapidMotionOnRotaryOnlyLinearMovesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.RapidMotionOnRotaryOnlyLinearMoves);
 
 			// linear rotary coordinate value motion
 
-			this.countBox = WidgetFactory.CreateIntegerInput(false, false);
-			this.countBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.RotaryCoordinateDecimalPlaces);
-			this.optionCheckFour = WidgetFactory.CreateCheckBox();
-			this.optionCheckFour.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.RotaryCoordinateTrailingZeroes);
+			this.rotaryCoordinateDecimalPlacesBox = WidgetFactory.CreateIntegerInput(false, false);
+			this.rotaryCoordinateDecimalPlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.RotaryCoordinateDecimalPlaces);
+			this.rotaryCoordinateTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
+			this.rotaryCoordinateTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.RotaryCoordinateTrailingZeroes);
 
 			// Labelled "A axis mode:" on the page while bound to the primary rotary axis; the next
 			// checkbox, "C axis mode:", is bound to the secondary one.
-			this.optionCheckTwo = WidgetFactory.CreateCheckBox();
-			this.optionCheckTwo.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsPrimaryRotaryAxisModal);
-			this.optionCheckThree = WidgetFactory.CreateCheckBox();
-			this.optionCheckThree.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsSecondaryRotaryAxisModal);
+			this.primaryRotaryAxisModalCheck = WidgetFactory.CreateCheckBox();
+			this.primaryRotaryAxisModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsPrimaryRotaryAxisModal);
+			this.secondaryRotaryAxisModalCheck = WidgetFactory.CreateCheckBox();
+			this.secondaryRotaryAxisModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => m.IsSecondaryRotaryAxisModal);
 
 			// P block
 
-			this.limitBox = WidgetFactory.CreateWideTextBox();
-			this.limitBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PBlock);
+			this.pBlockBox = WidgetFactory.CreateWideTextBox();
+			this.pBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PBlock);
 
 			// S block
 
-			this.offsetBox = WidgetFactory.CreateWideTextBox();
-			this.offsetBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SBlock);
+			this.sBlockBox = WidgetFactory.CreateWideTextBox();
+			this.sBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SBlock);
 
 			// The four template areas share a fixed 200 by 150 size, and spell check is off
 			// because template keywords are not dictionary words and would otherwise be
 			// underlined.
-			this.noteTextArea = new TextArea
+			this.linearMotionArea = new TextArea
 			{
 				SpellCheck = false,
 				Width = 200,
 				Height = 150
 			};
-			this.noteTextArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearMotion);
+			this.linearMotionArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearMotion);
 
-			this.commentTextArea = new TextArea
+			this.rotaryMotionArea = new TextArea
 			{
 				SpellCheck = false,
 				Width = 200,
 				Height = 150
 			};
-			this.commentTextArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RotaryMotion);
+			this.rotaryMotionArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RotaryMotion);
 
-			this.descriptionTextArea = new TextArea
+			this.linearRapidMotionArea = new TextArea
 			{
 				SpellCheck = false,
 				Width = 200,
 				Height = 150
 			};
-			this.descriptionTextArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearRapidMotion);
+			this.linearRapidMotionArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LinearRapidMotion);
 
-			this.remarksTextArea = new TextArea
+			this.rotaryRapidMotionArea = new TextArea
 			{
 				SpellCheck = false,
 				Width = 200,
 				Height = 150
 			};
-			this.remarksTextArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RotaryRapidMotion);
+			this.rotaryRapidMotionArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RotaryRapidMotion);
 
 			// Only the first three group boxes are AutoSized rows; the remaining rows take the
 			// default sizing, and the trailing null row absorbs the spare height so the content
@@ -147,12 +147,12 @@ partial class SettingsForm
 							Spacing = new Size(5, 5),
 							Rows =
 							{
-								new TableRow("Modal:", this.enabledCheck),
-								new TableRow("Decimal Places:", TableLayout.AutoSized(this.precisionBox)),
-								new TableRow("Trailing Zeroes:", this.optionCheckOne),
-								new TableRow(StringTable.Get(612), this.useLeadingZeroesCheck),
-								new TableRow(StringTable.Get(631), this.showUnitsCheck),
-								new TableRow(StringTable.Get(514), this.enableDecimalCheck),
+								new TableRow("Modal:", this.linearMotionCodeModalCheck),
+								new TableRow("Decimal Places:", TableLayout.AutoSized(this.linearCoordinateDecimalPlacesBox)),
+								new TableRow("Trailing Zeroes:", this.linearCoordinateTrailingZeroesCheck),
+								new TableRow(StringTable.Get(612), this.xModalCheck),
+								new TableRow(StringTable.Get(631), this.yModalCheck),
+								new TableRow(StringTable.Get(514), this.zModalCheck),
 							}
 						}
 					}),
@@ -166,7 +166,7 @@ partial class SettingsForm
 							Spacing = new Size(5, 5),
 							Rows =
 							{
-								new TableRow(StringTable.Get(571), this.flagCheck),
+								new TableRow(StringTable.Get(571), this.rapidMotionCodeModalCheck),
 							}
 						}
 					}),
@@ -180,11 +180,11 @@ partial class SettingsForm
 							Spacing = new Size(5, 5),
 							Rows =
 							{
-								new TableRow("Decimal places:", this.countBox),
-								new TableRow("Trailing Zeroes:", this.optionCheckFour),
-								new TableRow("Rapid on rotary only motion:", this.optionCheckFive),
-								new TableRow("A axis mode:", this.optionCheckTwo),
-								new TableRow("C axis mode:", this.optionCheckThree),
+								new TableRow("Decimal places:", this.rotaryCoordinateDecimalPlacesBox),
+								new TableRow("Trailing Zeroes:", this.rotaryCoordinateTrailingZeroesCheck),
+								new TableRow("Rapid on rotary only motion:", this.rapidMotionOnRotaryOnlyLinearMovesCheck),
+								new TableRow("A axis mode:", this.primaryRotaryAxisModalCheck),
+								new TableRow("C axis mode:", this.secondaryRotaryAxisModalCheck),
 							}
 						}
 					}),
@@ -206,13 +206,13 @@ partial class SettingsForm
 									Text = "Behavior:",
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.LinearMotionCodeKeywords)
 								},
-								this.titleBox,
+								this.linearMotionCodeBlockBox,
 								new Label
 								{
 									Text = "Direction Representation:",
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.RapidMotionCodeKeywords)
 								},
-								this.nameBox,
+								this.rapidMotionCodeBlockBox,
 							}
 						}
 					},
@@ -234,31 +234,31 @@ partial class SettingsForm
 									Text = StringTable.Get(982),
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.XBlockKeywords)
 								},
-								this.codeBox,
+								this.xBlockBox,
 								new Label
 								{
 									Text = StringTable.Get(1006),
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.YBlockKeywords)
 								},
-								this.valueBox,
+								this.yBlockBox,
 								new Label
 								{
 									Text = StringTable.Get(998),
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.ZBlockKeywords)
 								},
-								this.unitBox,
+								this.zBlockBox,
 								new Label
 								{
 									Text = StringTable.Get(1022),
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.PBlockKeywords)
 								},
-								this.limitBox,
+								this.pBlockBox,
 								new Label
 								{
 									Text = StringTable.Get(896),
 									ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.SBlockKeywords)
 								},
-								this.offsetBox,
+								this.sBlockBox,
 							}
 						}
 					},
@@ -268,28 +268,28 @@ partial class SettingsForm
 						Text = "Linear Motion Template:",
 						ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.LinearMotionTemplateKeywords) 
 					},
-					this.noteTextArea,
+					this.linearMotionArea,
 
 					new Label
 					{ 
 						Text = "Rotary Motion Template:",
 						ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.RotaryMotionTemplateKeywords)
 					},
-					this.commentTextArea,
+					this.rotaryMotionArea,
 
 					new Label
 					{
 						Text = "Linear Rapid Motion Template:",
 						ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.RapidLinearMotionTemplateKeywords)
 					},
-					this.descriptionTextArea,
+					this.linearRapidMotionArea,
 
 					new Label
 					{
 						Text = "Rotary Rapid Motion Template:",
 						ToolTip = StringTable.Get(786) + string.Join(", ", ArcHelpTexts.RapidRotaryMotionTemplateKeywords)
 					},
-					this.remarksTextArea,
+					this.rotaryRapidMotionArea,
 
 					null,
 				}

@@ -152,32 +152,32 @@ internal partial class SettingsForm : Eto.Forms.Form
 
     private partial class CannedCycleEditor : ScrollableSection
     {
-        private Eto.Forms.TextBox titleBox;
-        private Eto.Forms.TextBox subtitleBox;
-        private Eto.Forms.TextArea descriptionArea;
-        private Eto.Forms.TextArea notesArea;
-        private Eto.Forms.TextBox pathBox;
-        private Eto.Forms.TextBox urlBox;
-        private Eto.Forms.TextBox userBox;
-        private Eto.Forms.TextBox passwordBox;
-        private Eto.Forms.TextBox hostBox;
-        private Eto.Forms.NumericMaskedTextBox<int> portBox;
-        private Eto.Forms.CheckBox enabledCheck;
-        private Eto.Forms.TextBox tagBox;
-        private Eto.Forms.TextArea summaryArea;
-        private Eto.Forms.TextBox locationBox;
-        private Eto.Forms.TextArea remarksArea;
-        private Eto.Forms.TextBox keyBox;
-        private Eto.Forms.TextBox valueBox;
-        private Eto.Forms.TextBox ownerBox;
-        private Eto.Forms.TextBox regionBox;
-        private Eto.Forms.TextBox codeBox;
-        private Eto.Forms.TextBox labelBox;
-        private Eto.Forms.TextBox sourceBox;
-        private Eto.Forms.TextArea bodyArea;
-        private Eto.Forms.TextBox aliasBox;
-        private Eto.Forms.TextArea headerArea;
-        private Eto.Forms.TextArea footerArea;
-        private Eto.Forms.TextBox extraBox;
+        private Eto.Forms.TextBox cycleStopCodeBox;
+        private Eto.Forms.TextBox cycleStopBlockBox;
+        private Eto.Forms.TextArea nextCycleLocationBlockArea;
+        private Eto.Forms.TextArea lastCycleLocationBlockArea;
+        private Eto.Forms.TextBox startingPlaneRetractCodeBox;
+        private Eto.Forms.TextBox referencePlaneRetractCodeBox;
+        private Eto.Forms.TextBox cycleReferencePlaneBlockBox;
+        private Eto.Forms.TextBox cycleDepthBlockBox;
+        private Eto.Forms.TextBox cycleDwellBlockBox;
+        private Eto.Forms.NumericMaskedTextBox<int> cycleDwellCoordinatePlacesBox;
+        private Eto.Forms.CheckBox cycleDwellTrailingZeroesCheck;
+        private Eto.Forms.TextBox drillCycleCodeBox;
+        private Eto.Forms.TextArea drillCycleBlockArea;
+        private Eto.Forms.TextBox peckDrillCycleCodeBox;
+        private Eto.Forms.TextArea peckDrillCycleBlockArea;
+        private Eto.Forms.TextBox peckBlockBox;
+        private Eto.Forms.TextBox minimumPeckBlockBox;
+        private Eto.Forms.TextBox peckReductionFactorBlockBox;
+        private Eto.Forms.TextBox peckApproachDistanceBlockBox;
+        private Eto.Forms.TextBox peckRetractDistanceBlockBox;
+        private Eto.Forms.TextBox peckExitCountBlockBox;
+        private Eto.Forms.TextBox reamCycleCodeBox;
+        private Eto.Forms.TextArea reamCycleBlockArea;
+        private Eto.Forms.TextBox tapCycleCodeBox;
+        private Eto.Forms.TextArea tapCycleBlockArea;
+        private Eto.Forms.TextArea rigidTapCycleBlockArea;
+        private Eto.Forms.TextBox cycleSpindleOrientationBlockBox;
     }
 }

@@ -19,19 +19,18 @@ internal partial class SettingsForm : Form
             DataContext = mdc;
 
             // Every field in this constructor is bound TwoWay. An edit writes straight back to the
-            // settings object, and changes to that object show up in the control. Field names do
-            // not follow the setting they edit, so check the lambda before moving a control.
-            titleBox = WidgetFactory.CreateTextBox();
+            // settings object, and changes to that object show up in the control.
+            cycleStopCodeBox = WidgetFactory.CreateTextBox();
             // The stop code goes in a narrow box. Block templates further down use
             // CreateWideTextBox or a TextArea because they hold longer text.
-            titleBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleStopCode, DualBindingMode.TwoWay);
+            cycleStopCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleStopCode, DualBindingMode.TwoWay);
 
-            subtitleBox = WidgetFactory.CreateWideTextBox();
-            subtitleBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleStopBlock, DualBindingMode.TwoWay);
+            cycleStopBlockBox = WidgetFactory.CreateWideTextBox();
+            cycleStopBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleStopBlock, DualBindingMode.TwoWay);
 
             // Multi-line templates use a fixed 200 by 150 TextArea with spell checking turned off.
             // G-code words and placeholders would otherwise be flagged as misspelled.
-            descriptionArea = new TextArea()
+            nextCycleLocationBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
@@ -39,111 +38,110 @@ internal partial class SettingsForm : Form
             };
             // The text is bound as one string, line breaks included. Any splitting into lines
             // happens wherever NextCycleLocationBlock is read.
-            descriptionArea.TextBinding.BindDataContext((PostSettingsForm m) => m.NextCycleLocationBlock, DualBindingMode.TwoWay);
+            nextCycleLocationBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.NextCycleLocationBlock, DualBindingMode.TwoWay);
 
-            notesArea = new TextArea()
+            lastCycleLocationBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150
             };
-            notesArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LastCycleLocationBlock, DualBindingMode.TwoWay);
+            lastCycleLocationBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.LastCycleLocationBlock, DualBindingMode.TwoWay);
 
-            pathBox = WidgetFactory.CreateTextBox();
-            pathBox.TextBinding.BindDataContext((PostSettingsForm m) => m.StartingPlaneRetractCode, DualBindingMode.TwoWay);
+            startingPlaneRetractCodeBox = WidgetFactory.CreateTextBox();
+            startingPlaneRetractCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.StartingPlaneRetractCode, DualBindingMode.TwoWay);
 
-            urlBox = WidgetFactory.CreateTextBox();
-            urlBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ReferencePlaneRetractCode, DualBindingMode.TwoWay);
+            referencePlaneRetractCodeBox = WidgetFactory.CreateTextBox();
+            referencePlaneRetractCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ReferencePlaneRetractCode, DualBindingMode.TwoWay);
 
-            userBox = WidgetFactory.CreateWideTextBox();
-            userBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleReferencePlaneBlock, DualBindingMode.TwoWay);
+            cycleReferencePlaneBlockBox = WidgetFactory.CreateWideTextBox();
+            cycleReferencePlaneBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleReferencePlaneBlock, DualBindingMode.TwoWay);
 
-            // This box is bound to CycleDepthBlock, whatever its name suggests.
-            passwordBox = WidgetFactory.CreateWideTextBox();
-            passwordBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleDepthBlock, DualBindingMode.TwoWay);
+            cycleDepthBlockBox = WidgetFactory.CreateWideTextBox();
+            cycleDepthBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleDepthBlock, DualBindingMode.TwoWay);
 
-            hostBox = WidgetFactory.CreateWideTextBox();
-            hostBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleDwellBlock, DualBindingMode.TwoWay);
+            cycleDwellBlockBox = WidgetFactory.CreateWideTextBox();
+            cycleDwellBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleDwellBlock, DualBindingMode.TwoWay);
 
             // The dwell coordinate places setting is an integer, so it is bound through
             // ValueBinding rather than TextBinding.
-            portBox = WidgetFactory.CreateIntegerInput(false, false);
-            portBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.CycleDwellCoordinatePlaces, DualBindingMode.TwoWay);
+            cycleDwellCoordinatePlacesBox = WidgetFactory.CreateIntegerInput(false, false);
+            cycleDwellCoordinatePlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.CycleDwellCoordinatePlaces, DualBindingMode.TwoWay);
 
-            enabledCheck = WidgetFactory.CreateCheckBox();
+            cycleDwellTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
             // CheckBox.Checked is a bool?, so the bool setting is cast to bool? to match the
             // property type in the binding. In a TwoWay binding, the value written back is the
             // checked state converted back to the setting's type.
-            enabledCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.CycleDwellTrailingZeroes, DualBindingMode.TwoWay);
+            cycleDwellTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.CycleDwellTrailingZeroes, DualBindingMode.TwoWay);
 
             // The cycle codes from here on (drill, peck, ream, tap) are short codes. Each has a
             // matching block template TextArea bound to the *CycleBlock setting with the same
             // prefix.
-            tagBox = WidgetFactory.CreateTextBox();
-            tagBox.TextBinding.BindDataContext((PostSettingsForm m) => m.DrillCycleCode, DualBindingMode.TwoWay);
+            drillCycleCodeBox = WidgetFactory.CreateTextBox();
+            drillCycleCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.DrillCycleCode, DualBindingMode.TwoWay);
 
-            summaryArea = new TextArea()
+            drillCycleBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150
             };
-            summaryArea.TextBinding.BindDataContext((PostSettingsForm m) => m.DrillCycleBlock, DualBindingMode.TwoWay);
+            drillCycleBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.DrillCycleBlock, DualBindingMode.TwoWay);
 
-            locationBox = WidgetFactory.CreateTextBox();
-            locationBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckDrillCycleCode, DualBindingMode.TwoWay);
+            peckDrillCycleCodeBox = WidgetFactory.CreateTextBox();
+            peckDrillCycleCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckDrillCycleCode, DualBindingMode.TwoWay);
 
-            remarksArea = new TextArea()
+            peckDrillCycleBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150
             };
-            remarksArea.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckDrillCycleBlock, DualBindingMode.TwoWay);
+            peckDrillCycleBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckDrillCycleBlock, DualBindingMode.TwoWay);
 
             // The peck parameter templates (peck, minimum peck, reduction factor, approach,
             // retract, exit count) each use a single wide line.
-            keyBox = WidgetFactory.CreateWideTextBox();
-            keyBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckBlock, DualBindingMode.TwoWay);
+            peckBlockBox = WidgetFactory.CreateWideTextBox();
+            peckBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckBlock, DualBindingMode.TwoWay);
 
-            valueBox = WidgetFactory.CreateWideTextBox();
-            valueBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MinimumPeckBlock, DualBindingMode.TwoWay);
+            minimumPeckBlockBox = WidgetFactory.CreateWideTextBox();
+            minimumPeckBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MinimumPeckBlock, DualBindingMode.TwoWay);
 
-            ownerBox = WidgetFactory.CreateWideTextBox();
-            ownerBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckReductionFactorBlock, DualBindingMode.TwoWay);
+            peckReductionFactorBlockBox = WidgetFactory.CreateWideTextBox();
+            peckReductionFactorBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckReductionFactorBlock, DualBindingMode.TwoWay);
 
-            regionBox = WidgetFactory.CreateWideTextBox();
-            regionBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckApproachDistanceBlock, DualBindingMode.TwoWay);
+            peckApproachDistanceBlockBox = WidgetFactory.CreateWideTextBox();
+            peckApproachDistanceBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckApproachDistanceBlock, DualBindingMode.TwoWay);
 
-            codeBox = WidgetFactory.CreateWideTextBox();
-            codeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckRetractDistanceBlock, DualBindingMode.TwoWay);
+            peckRetractDistanceBlockBox = WidgetFactory.CreateWideTextBox();
+            peckRetractDistanceBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckRetractDistanceBlock, DualBindingMode.TwoWay);
 
-            labelBox = WidgetFactory.CreateWideTextBox();
-            labelBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckExitCountBlock, DualBindingMode.TwoWay);
+            peckExitCountBlockBox = WidgetFactory.CreateWideTextBox();
+            peckExitCountBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.PeckExitCountBlock, DualBindingMode.TwoWay);
 
-            sourceBox = WidgetFactory.CreateTextBox();
-            sourceBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ReamCycleCode, DualBindingMode.TwoWay);
+            reamCycleCodeBox = WidgetFactory.CreateTextBox();
+            reamCycleCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.ReamCycleCode, DualBindingMode.TwoWay);
 
-            bodyArea = new TextArea()
+            reamCycleBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150
             };
-            bodyArea.TextBinding.BindDataContext((PostSettingsForm m) => m.ReamCycleBlock, DualBindingMode.TwoWay);
+            reamCycleBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.ReamCycleBlock, DualBindingMode.TwoWay);
 
-            aliasBox = WidgetFactory.CreateTextBox();
-            aliasBox.TextBinding.BindDataContext((PostSettingsForm m) => m.TapCycleCode, DualBindingMode.TwoWay);
+            tapCycleCodeBox = WidgetFactory.CreateTextBox();
+            tapCycleCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.TapCycleCode, DualBindingMode.TwoWay);
 
-            headerArea = new TextArea()
+            tapCycleBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150
             };
-            headerArea.TextBinding.BindDataContext((PostSettingsForm m) => m.TapCycleBlock, DualBindingMode.TwoWay);
+            tapCycleBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.TapCycleBlock, DualBindingMode.TwoWay);
 
-            footerArea = new TextArea()
+            rigidTapCycleBlockArea = new TextArea()
             {
                 SpellCheck = false,
                 Width = 200,
@@ -151,12 +149,12 @@ internal partial class SettingsForm : Form
             };
             // RigidTapCycleBlock has a template area but no separate cycle code field in this
             // section.
-            footerArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RigidTapCycleBlock, DualBindingMode.TwoWay);
+            rigidTapCycleBlockArea.TextBinding.BindDataContext((PostSettingsForm m) => m.RigidTapCycleBlock, DualBindingMode.TwoWay);
 
-            extraBox = WidgetFactory.CreateWideTextBox();
+            cycleSpindleOrientationBlockBox = WidgetFactory.CreateWideTextBox();
             // In the layout, the spindle orientation template is placed between the ream and tap
             // templates, not in the order it is created here.
-            extraBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleSpindleOrientationBlock, DualBindingMode.TwoWay);
+            cycleSpindleOrientationBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.CycleSpindleOrientationBlock, DualBindingMode.TwoWay);
 
             // The first group is AutoSized so it takes only the height it needs. The trailing null
             // row takes up the leftover space, which keeps both groups packed at the top. Row
@@ -182,15 +180,15 @@ internal partial class SettingsForm : Form
                             Spacing = new Size(5,5),
                             Rows =
                             {
-                                new TableRow(Strings.UserSettingsDialogCycleStopCodeTextBoxLabel, titleBox),
-                                new TableRow(Strings.UserSettingsDialogStartingPlaneRetractCodeTextBoxLabel, pathBox),
-                                new TableRow(Strings.UserSettingsDialogReferencePlaneRetractCodeTextBoxLabel, urlBox),
-                                new TableRow(Strings.UserSettingsDialogCycleDwellCoordinatePlacesNumericUpDownLabel, portBox),
-                                new TableRow(Strings.UserSettingsDialogCycleDwellTrailingZeroesCheckBoxLabel, enabledCheck),
-                                new TableRow(Strings.UserSettingsDialogDrillCycleCodeTextBoxLabel, tagBox),
-                                new TableRow(Strings.UserSettingsDialogPeckDrillCycleCodeTextBoxLabel, locationBox),
-                                new TableRow(Strings.UserSettingsDialogReamCycleCodeTextBoxLabel, sourceBox),
-                                new TableRow(Strings.UserSettingsDialogTapCycleCodeTextBoxLabel, aliasBox)
+                                new TableRow(Strings.UserSettingsDialogCycleStopCodeTextBoxLabel, cycleStopCodeBox),
+                                new TableRow(Strings.UserSettingsDialogStartingPlaneRetractCodeTextBoxLabel, startingPlaneRetractCodeBox),
+                                new TableRow(Strings.UserSettingsDialogReferencePlaneRetractCodeTextBoxLabel, referencePlaneRetractCodeBox),
+                                new TableRow(Strings.UserSettingsDialogCycleDwellCoordinatePlacesNumericUpDownLabel, cycleDwellCoordinatePlacesBox),
+                                new TableRow(Strings.UserSettingsDialogCycleDwellTrailingZeroesCheckBoxLabel, cycleDwellTrailingZeroesCheck),
+                                new TableRow(Strings.UserSettingsDialogDrillCycleCodeTextBoxLabel, drillCycleCodeBox),
+                                new TableRow(Strings.UserSettingsDialogPeckDrillCycleCodeTextBoxLabel, peckDrillCycleCodeBox),
+                                new TableRow(Strings.UserSettingsDialogReamCycleCodeTextBoxLabel, reamCycleCodeBox),
+                                new TableRow(Strings.UserSettingsDialogTapCycleCodeTextBoxLabel, tapCycleCodeBox)
                             }
                         }
                     }),
@@ -205,58 +203,58 @@ internal partial class SettingsForm : Form
                             {
                                 new Label { Text = Strings.UserSettingsDialogCycleStopBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.CycleStopBlock))},
-                                subtitleBox,
+                                cycleStopBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogNextCycleLocationBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.NextCycleLocationBlock))},
-                                descriptionArea,
+                                nextCycleLocationBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogLastCycleLocationBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.LastCycleLocationBlock))},
-                                notesArea,
+                                lastCycleLocationBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogCycleReferencePlaneBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.CycleReferencePlaneBlock))},
-                                userBox,
+                                cycleReferencePlaneBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogCycleDepthBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.CycleDepthBlock))},
-                                passwordBox,
+                                cycleDepthBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogCycleDwellBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.CycleDwellBlock))},
-                                hostBox,
+                                cycleDwellBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogDrillCycleBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.DrillCycleBlock))},
-                                summaryArea,
+                                drillCycleBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogPeckBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckBlock))},
-                                keyBox,
+                                peckBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogMinimumPeckBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.MinimumPeckBlock))},
-                                valueBox,
+                                minimumPeckBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogPeckReductionFactorBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckReductionFactorBlock))},
-                                ownerBox,
+                                peckReductionFactorBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogPeckApproachDistanceBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckApproachDistanceBlock))},
-                                regionBox,
+                                peckApproachDistanceBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogPeckRetractDistanceBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckRetractDistanceBlock))},
-                                codeBox,
+                                peckRetractDistanceBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogPeckExitCountBlockTextBoxLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckExitCountBlock))},
-                                labelBox,
+                                peckExitCountBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogPeckDrillCycleBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.PeckDrillCycleBlock))},
-                                remarksArea,
+                                peckDrillCycleBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogReamCycleBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.ReamCycleBlock))},
-                                bodyArea,
+                                reamCycleBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogCycleSpindleOrientationBlockLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.CycleSpindleOrientationBlock))},
-                                extraBox,
+                                cycleSpindleOrientationBlockBox,
                                 new Label { Text = Strings.UserSettingsDialogTapCycleBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.TapCycleBlock))},
-                                headerArea,
+                                tapCycleBlockArea,
                                 new Label { Text = Strings.UserSettingsDialogRigidTapCycleBlockTextAreaLabel,
                                             ToolTip = string.Concat(Strings.UserSettingsDialogNCBlockTextBoxTip,  string.Join(Strings.Comma, ArcHelpTexts.RigidTapCycleBlock))},
-                                footerArea
+                                rigidTapCycleBlockArea
                             }
                         }
                     },

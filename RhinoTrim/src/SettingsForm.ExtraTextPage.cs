@@ -11,14 +11,14 @@ internal partial class SettingsForm : Eto.Forms.Form
             // Set before the bindings below so they resolve against these settings.
             DataContext = settings;
 
-            firstTextArea = new Eto.Forms.TextArea
+            startOfToolpathArea = new Eto.Forms.TextArea
             {
                 SpellCheck = false,
                 Width = 200,
                 Height = 150,
             };
             // Two-way binding, so edits go straight into the settings without a save step.
-            firstTextArea.TextBinding.BindDataContext((PostSettingsForm m) => m.StartOfToolpath);
+            startOfToolpathArea.TextBinding.BindDataContext((PostSettingsForm m) => m.StartOfToolpath);
             endOfToolpathArea = new Eto.Forms.TextArea
             {
                 SpellCheck = false,
@@ -40,7 +40,7 @@ internal partial class SettingsForm : Eto.Forms.Form
                         Text = StringTable.Get(65310),
                         ToolTip = StringTable.Get(65321) + string.Join(StringTable.Get(65334), ArcHelpTexts.StartOfToolpathTokens)
                     },
-                    firstTextArea,
+                    startOfToolpathArea,
                     new Eto.Forms.Label
                     {
                         Text = StringTable.Get(65329),

@@ -209,7 +209,7 @@ partial class SettingsForm: Form
 	#region form to edit extra text
 	partial class ExtraTextPage: ScrollableSection
 	{
-		TextArea firstTextArea;
+		TextArea startOfToolpathArea;
 		TextArea endOfToolpathArea;
 	}
 	#endregion

@@ -13,27 +13,27 @@ internal partial class SettingsForm : Form
     /// once a PostSettingsForm is set as DataContext on it or an ancestor.
     /// </summary>
     internal MachineParametersPage(PostSettingsForm settings) : base(StringTable.gyy(65474), null){
-      firstNameBox = WidgetFactory.CreateTextBox();
-      firstNameBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleCodeCW);
+      spindleCodeCWBox = WidgetFactory.CreateTextBox();
+      spindleCodeCWBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleCodeCW);
 
-      secondNameBox = WidgetFactory.CreateTextBox();
-      secondNameBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleCodeCCW);
+      spindleCodeCCWBox = WidgetFactory.CreateTextBox();
+      spindleCodeCCWBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleCodeCCW);
 
       spindleOffBox = WidgetFactory.CreateTextBox();
       spindleOffBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleOff);
 
-      fourthNameBox = WidgetFactory.CreateWideTextBox();
-      fourthNameBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleOn);
+      spindleOnBox = WidgetFactory.CreateWideTextBox();
+      spindleOnBox.TextBinding.BindDataContext((PostSettingsForm m) => m.SpindleOn);
 
       // The integer inputs are bound through ValueBinding rather than TextBinding, so the settings
       // receive numbers and not the typed text.
-      firstCountBox = WidgetFactory.CreateIntegerInput(false, false);
-      firstCountBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.SpindleDecimalPlaces);
+      spindleDecimalPlacesBox = WidgetFactory.CreateIntegerInput(false, false);
+      spindleDecimalPlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.SpindleDecimalPlaces);
 
-      firstEnableCheck = WidgetFactory.CreateCheckBox();
+      spindleTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
       // Checked is a nullable bool, so the bool settings are cast to bool? for the binding to
       // type-check; the same cast is used on every check box on this page.
-      firstEnableCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.SpindleTrailingZeroes);
+      spindleTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.SpindleTrailingZeroes);
 
       orientSpindleCodeBox = WidgetFactory.CreateTextBox();
       orientSpindleCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.OrientSpindleCode);
@@ -44,7 +44,7 @@ internal partial class SettingsForm : Form
       orientSpindleDecimalPlacesBox = WidgetFactory.CreateIntegerInput(false, false);
       orientSpindleDecimalPlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.SpindleOrientationDecimalPlaces);
 
-      // This check box drives SpindleOrientationTrailingZeroes, in the same way firstEnableCheck
+      // This check box drives SpindleOrientationTrailingZeroes, in the same way spindleTrailingZeroesCheck
       // drives SpindleTrailingZeroes.
       orientSpindleTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
       orientSpindleTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.SpindleOrientationTrailingZeroes);
@@ -58,20 +58,20 @@ internal partial class SettingsForm : Form
       feedRateTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
       feedRateTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.FeedRateTrailingZeroes);
 
-      fourthEnableCheck = WidgetFactory.CreateCheckBox();
-      fourthEnableCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.IsFeedRateModal);
+      feedRateModalCheck = WidgetFactory.CreateCheckBox();
+      feedRateModalCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.IsFeedRateModal);
 
-      fifthLabelBox = WidgetFactory.CreateTextBox();
-      fifthLabelBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellCode);
+      machineDwellCodeBox = WidgetFactory.CreateTextBox();
+      machineDwellCodeBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellCode);
 
-      fifthDetailBox = WidgetFactory.CreateWideTextBox();
-      fifthDetailBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellBlock);
+      machineDwellBlockBox = WidgetFactory.CreateWideTextBox();
+      machineDwellBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellBlock);
 
-      fifthCountBox = WidgetFactory.CreateIntegerInput(false, false);
-      fifthCountBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellDecimalPlaces);
+      machineDwellDecimalPlacesBox = WidgetFactory.CreateIntegerInput(false, false);
+      machineDwellDecimalPlacesBox.ValueBinding.BindDataContext((PostSettingsForm m) => m.MachineDwellDecimalPlaces);
 
-      fifthEnableCheck = WidgetFactory.CreateCheckBox();
-      fifthEnableCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.MachineDwellTrailingZeroes);
+      machineDwellTrailingZeroesCheck = WidgetFactory.CreateCheckBox();
+      machineDwellTrailingZeroesCheck.BindDataContext(c => c.Checked, (PostSettingsForm m) => (bool?)m.MachineDwellTrailingZeroes);
 
       // Groups wrapped in TableLayout.AutoSized keep their natural height, while the unwrapped
       // groups holding a single wide block box share the leftover height. The trailing null row
@@ -90,11 +90,11 @@ internal partial class SettingsForm : Form
                     {
                       Spacing = new Size(5, 5),
                       Rows = {
-                        new TableRow(StringTable.gyy(65508), firstNameBox),
-                        new TableRow(StringTable.gyy(65526), secondNameBox),
+                        new TableRow(StringTable.gyy(65508), spindleCodeCWBox),
+                        new TableRow(StringTable.gyy(65526), spindleCodeCCWBox),
                         new TableRow(StringTable.gyy(65409), spindleOffBox),
-                        new TableRow(StringTable.gyy(65452), firstCountBox),
-                        new TableRow(StringTable.gyy(65466), firstEnableCheck),
+                        new TableRow(StringTable.gyy(65452), spindleDecimalPlacesBox),
+                        new TableRow(StringTable.gyy(65466), spindleTrailingZeroesCheck),
                         new TableRow(StringTable.gyy(64605), orientSpindleCodeBox),
                         new TableRow(StringTable.gyy(64619), orientSpindleDecimalPlacesBox),
                         new TableRow(StringTable.gyy(64520), orientSpindleTrailingZeroesCheck)
@@ -117,7 +117,7 @@ internal partial class SettingsForm : Form
                                             Text = StringTable.gyy(64571),
                                             ToolTip = string.Concat(StringTable.gyy(64712), string.Join(StringTable.gyy(64725), ArcHelpTexts.god))
                                         },
-                                fourthNameBox
+                                spindleOnBox
                               }
                     }
                   },
@@ -149,7 +149,7 @@ internal partial class SettingsForm : Form
                       Rows = {
                         new TableRow(StringTable.gyy(64641), feedRateDecimalPlacesBox),
                         new TableRow(StringTable.gyy(64684), feedRateTrailingZeroesCheck),
-                        new TableRow(StringTable.gyy(64698), fourthEnableCheck)
+                        new TableRow(StringTable.gyy(64698), feedRateModalCheck)
                       }
                     }
                   }),
@@ -179,9 +179,9 @@ internal partial class SettingsForm : Form
                     {
                       Spacing = new Size(5, 5),
                       Rows = {
-                        new TableRow(StringTable.gyy(64887), fifthLabelBox),
-                        new TableRow(StringTable.gyy(64796), fifthCountBox),
-                        new TableRow(StringTable.gyy(64811), fifthEnableCheck)
+                        new TableRow(StringTable.gyy(64887), machineDwellCodeBox),
+                        new TableRow(StringTable.gyy(64796), machineDwellDecimalPlacesBox),
+                        new TableRow(StringTable.gyy(64811), machineDwellTrailingZeroesCheck)
                       }
                     }
                   }),
@@ -199,7 +199,7 @@ internal partial class SettingsForm : Form
                                             Text = StringTable.gyy(64987),
                                             ToolTip = string.Concat(StringTable.gyy(64712), string.Join(StringTable.gyy(64725), ArcHelpTexts.got))
                                         },
-                                fifthDetailBox
+                                machineDwellBlockBox
                               }
                     }
                   },
@@ -214,28 +214,28 @@ internal partial class SettingsForm : Form
     /// <summary>
     /// These controls are declared for this page; the code here gives them no values or bindings.
     /// </summary>
-    private TextBox titleBox;
-    private CheckBox enabledCheck;
-    private TextArea noteTextArea;
-    private TextArea commentTextArea;
-    private TextBox nameBox;
-    private CheckBox flagCheck;
-    private TextArea descriptionTextArea;
-    private TextArea remarksTextArea;
-    private TextBox codeBox;
-    private TextBox valueBox;
-    private TextBox unitBox;
-    private CheckBox useLeadingZeroesCheck;
-    private CheckBox showUnitsCheck;
-    private CheckBox enableDecimalCheck;
-    private NumericMaskedTextBox<int> precisionBox;
-    private CheckBox optionCheckOne;
-    private TextBox limitBox;
-    private CheckBox optionCheckTwo;
-    private TextBox offsetBox;
-    private CheckBox optionCheckThree;
-    private NumericMaskedTextBox<int> countBox;
-    private CheckBox optionCheckFour;
-    private CheckBox optionCheckFive;
+    private TextBox linearMotionCodeBlockBox;
+    private CheckBox linearMotionCodeModalCheck;
+    private TextArea linearMotionArea;
+    private TextArea rotaryMotionArea;
+    private TextBox rapidMotionCodeBlockBox;
+    private CheckBox rapidMotionCodeModalCheck;
+    private TextArea linearRapidMotionArea;
+    private TextArea rotaryRapidMotionArea;
+    private TextBox xBlockBox;
+    private TextBox yBlockBox;
+    private TextBox zBlockBox;
+    private CheckBox xModalCheck;
+    private CheckBox yModalCheck;
+    private CheckBox zModalCheck;
+    private NumericMaskedTextBox<int> linearCoordinateDecimalPlacesBox;
+    private CheckBox linearCoordinateTrailingZeroesCheck;
+    private TextBox pBlockBox;
+    private CheckBox primaryRotaryAxisModalCheck;
+    private TextBox sBlockBox;
+    private CheckBox secondaryRotaryAxisModalCheck;
+    private NumericMaskedTextBox<int> rotaryCoordinateDecimalPlacesBox;
+    private CheckBox rotaryCoordinateTrailingZeroesCheck;
+    private CheckBox rapidMotionOnRotaryOnlyLinearMovesCheck;
   }
 }

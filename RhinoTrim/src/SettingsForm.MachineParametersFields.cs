@@ -5,12 +5,12 @@ internal partial class SettingsForm
         /// <summary>
         /// Fields are declared here; they are created and bound elsewhere in this partial class.
         /// </summary>
-        private Eto.Forms.TextBox firstNameBox;
-        private Eto.Forms.TextBox secondNameBox;
+        private Eto.Forms.TextBox spindleCodeCWBox;
+        private Eto.Forms.TextBox spindleCodeCCWBox;
         private Eto.Forms.TextBox spindleOffBox;
-        private Eto.Forms.TextBox fourthNameBox;
-        private Eto.Forms.NumericMaskedTextBox<int> firstCountBox;
-        private Eto.Forms.CheckBox firstEnableCheck;
+        private Eto.Forms.TextBox spindleOnBox;
+        private Eto.Forms.NumericMaskedTextBox<int> spindleDecimalPlacesBox;
+        private Eto.Forms.CheckBox spindleTrailingZeroesCheck;
 
         /// <summary>
         /// Orientation and feed-rate formatting each pair a decimal-places count with a
@@ -24,10 +24,10 @@ internal partial class SettingsForm
         private Eto.Forms.NumericMaskedTextBox<int> feedRateDecimalPlacesBox;
         private Eto.Forms.CheckBox feedRateTrailingZeroesCheck;
 
-        private Eto.Forms.CheckBox fourthEnableCheck;
-        private Eto.Forms.TextBox fifthLabelBox;
-        private Eto.Forms.TextBox fifthDetailBox;
-        private Eto.Forms.NumericMaskedTextBox<int> fifthCountBox;
-        private Eto.Forms.CheckBox fifthEnableCheck;
+        private Eto.Forms.CheckBox feedRateModalCheck;
+        private Eto.Forms.TextBox machineDwellCodeBox;
+        private Eto.Forms.TextBox machineDwellBlockBox;
+        private Eto.Forms.NumericMaskedTextBox<int> machineDwellDecimalPlacesBox;
+        private Eto.Forms.CheckBox machineDwellTrailingZeroesCheck;
     }
 }
