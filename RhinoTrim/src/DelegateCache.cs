@@ -12,8 +12,8 @@ using Rhino.Geometry;
 /// </summary>
 internal static class DelegateCache
 {
-    internal static readonly PanelTree Instance21 = new PanelTree();
-    internal static readonly HoleGrid Instance28 = new HoleGrid();
+    internal static readonly PanelTree PanelTreeDelegates = new PanelTree();
+    internal static readonly HoleGrid HoleGridDelegates = new HoleGrid();
 
     /// <summary>
     /// For the RhinoTrim panel's tree of GridTreeItem rows.
@@ -65,32 +65,33 @@ internal static class DelegateCache
         /// </summary>
         internal void RedrawViews(object sender, EventArgs e) => RhinoDoc.ActiveDoc?.Views.Redraw();
 
-        internal string FormatVector2(Vector3d axis) => string.Format(CultureInfo.InvariantCulture, "{0:F3}, {1:F3}, {2:F3}", axis.X, axis.Y, axis.Z);
+        internal string FormatVector(Vector3d axis) => string.Format(CultureInfo.InvariantCulture, "{0:F3}, {1:F3}, {2:F3}", axis.X, axis.Y, axis.Z);
     }
 }
 
 /// <summary>
-/// Cached converters of the lead settings page: dvf holds them, dvg..dvi cache them as delegates.
+/// Cached converters of the lead settings page: Instance holds them, and IsUnlockedConverter,
+/// IsRampAngleUsedConverter and IsRampAngleLeadOutUsedConverter cache them as delegates.
 /// </summary>
 internal sealed class CachedPredicates
 {
-    internal static readonly CachedPredicates dvf = new CachedPredicates();
-    internal static Func<bool, bool> dvg;
-    internal static Func<bool, bool> dvh;
-    internal static Func<bool, bool> dvi;
+    internal static readonly CachedPredicates Instance = new CachedPredicates();
+    internal static Func<bool, bool> IsUnlockedConverter;
+    internal static Func<bool, bool> IsRampAngleUsedConverter;
+    internal static Func<bool, bool> IsRampAngleLeadOutUsedConverter;
 
     /// <summary>
     /// The page is enabled while the toolpath is not locked.
     /// </summary>
-    internal bool dvj(bool isLocked) => !isLocked;
+    internal bool IsUnlocked(bool isLocked) => !isLocked;
 
     /// <summary>
     /// The lead-in ramp angle is used (and editable) while the ramp height is not.
     /// </summary>
-    internal bool dvk(bool useRampHeight) => !useRampHeight;
+    internal bool IsRampAngleUsed(bool useRampHeight) => !useRampHeight;
 
     /// <summary>
     /// The lead-out ramp angle is used while the lead-out ramp height is not.
     /// </summary>
-    internal bool dvl(bool useRampHeightLeadOut) => !useRampHeightLeadOut;
+    internal bool IsRampAngleLeadOutUsed(bool useRampHeightLeadOut) => !useRampHeightLeadOut;
 }

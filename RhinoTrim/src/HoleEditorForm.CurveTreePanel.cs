@@ -108,27 +108,27 @@ internal partial class HoleEditorForm : Form {
 	}
 
 	internal partial class CurveOptionsPanel : ScrollableSection {
-		private ComboBox modeComboBox;
-		private CheckBox enableCheckBox;
-		private CheckBox lockCheckBox;
-		private NumericMaskedTextBox<double> startXBox;
-		private NumericMaskedTextBox<double> startYBox;
-		private NumericMaskedTextBox<double> endXBox;
-		private NumericMaskedTextBox<double> endYBox;
-		private CheckBox flagCheckBox;
-		private Label hintLabel;
-		private GroupBox leftGroup;
-		private NumericMaskedTextBox<double> widthBox;
-		private NumericMaskedTextBox<double> heightBox;
+		private ComboBox operationComboBox;
+		private CheckBox outputCycleCheckBox;
+		private CheckBox diameterFilterCheckBox;
+		private NumericMaskedTextBox<double> dwellBox;
+		private NumericMaskedTextBox<double> clearanceBox;
+		private NumericMaskedTextBox<double> startDistanceBox;
 		private NumericMaskedTextBox<double> depthBox;
-		private NumericMaskedTextBox<double> offsetBox;
-		private NumericMaskedTextBox<double> radiusBox;
-		private NumericMaskedTextBox<int> countBox;
-		private GroupBox rightGroup;
-		private NumericMaskedTextBox<double> scaleBox;
-		private GroupBox optionsGroup;
-		private CheckBox previewCheckBox;
-		private NumericMaskedTextBox<double> marginBox;
+		private CheckBox relativeToHoleDepthCheckBox;
+		private Label depthLabel;
+		private GroupBox peckGroup;
+		private NumericMaskedTextBox<double> peckBox;
+		private NumericMaskedTextBox<double> peckReductionFactorBox;
+		private NumericMaskedTextBox<double> minimumPeckBox;
+		private NumericMaskedTextBox<double> peckRetractDistanceBox;
+		private NumericMaskedTextBox<double> peckApproachDistanceBox;
+		private NumericMaskedTextBox<int> jBox;
+		private GroupBox counterSinkGroup;
+		private NumericMaskedTextBox<double> counterSinkDiameterBox;
+		private GroupBox tapGroup;
+		private CheckBox rigidTappingCheckBox;
+		private NumericMaskedTextBox<double> spindleOrientationBox;
 		private ToolpathHoleForm optionsModel;
 	}
 }

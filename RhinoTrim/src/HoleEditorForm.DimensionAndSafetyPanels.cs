@@ -19,35 +19,35 @@ partial class HoleEditorForm : Form
             this.BindDataContext(c => c.Enabled, Binding.Property((ToolpathForm m) => m.IsLocked).Convert(l => !l), DualBindingMode.OneWay);
             // A height of -1 leaves the height to the layout and fixes only the width at 365.
             Size = new Size(365, -1);
-            directionList = WidgetFactory.CreateRadioList(Orientation.Horizontal);
-            directionList.Items.Add(WidgetFactory.CreateListItem("CCW", "CCW"));
-            directionList.Items.Add(WidgetFactory.CreateListItem("CW", "CW"));
+            spindleDirectionList = WidgetFactory.CreateRadioList(Orientation.Horizontal);
+            spindleDirectionList.Items.Add(WidgetFactory.CreateListItem("CCW", "CCW"));
+            spindleDirectionList.Items.Add(WidgetFactory.CreateListItem("CW", "CW"));
             // The radio keys are the strings "CCW" and "CW", and any key other than "CCW" converts
             // back to SpindleDirection.CW, so both directions must keep these exact keys.
-            directionList.SelectedKeyBinding.BindDataContext(Binding.Property((ToolpathForm m) => m.SpindleDir).Convert(
+            spindleDirectionList.SelectedKeyBinding.BindDataContext(Binding.Property((ToolpathForm m) => m.SpindleDir).Convert(
                      d => d == SpindleDirection.CCW ? "CCW" : "CW",
                      y => y == "CCW" ? SpindleDirection.CCW : SpindleDirection.CW), DualBindingMode.TwoWay);
-            firstValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            firstValueBox.ValueBinding.BindDataContext((ToolpathForm m) => m.SpindleRate, DualBindingMode.TwoWay);
+            spindleRateBox = WidgetFactory.CreateDecimalInput(true, false);
+            spindleRateBox.ValueBinding.BindDataContext((ToolpathForm m) => m.SpindleRate, DualBindingMode.TwoWay);
             cuttingRateBox = WidgetFactory.CreateDecimalInput(true, false);
             cuttingRateBox.ValueBinding.BindDataContext((ToolpathForm m) => m.CuttingRate, DualBindingMode.TwoWay);
             plungingRateBox = WidgetFactory.CreateDecimalInput(true, false);
             plungingRateBox.ValueBinding.BindDataContext((ToolpathForm m) => m.PlungingRate, DualBindingMode.TwoWay);
-            fourthValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            fourthValueBox.ValueBinding.BindDataContext((ToolpathForm m) => m.LeadsRate, DualBindingMode.TwoWay);
-            fifthValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            fifthValueBox.ValueBinding.BindDataContext((ToolpathForm m) => m.TransferRate, DualBindingMode.TwoWay);
+            leadsRateBox = WidgetFactory.CreateDecimalInput(true, false);
+            leadsRateBox.ValueBinding.BindDataContext((ToolpathForm m) => m.LeadsRate, DualBindingMode.TwoWay);
+            transferRateBox = WidgetFactory.CreateDecimalInput(true, false);
+            transferRateBox.ValueBinding.BindDataContext((ToolpathForm m) => m.TransferRate, DualBindingMode.TwoWay);
             // The transfer rate box and its label are disabled whenever RapidTransfer is true,
             // since rapid moves do not use a transfer feed; both bindings need the same condition
             // or they go out of step.
-            fifthValueBox.BindDataContext(c => c.Enabled, Binding.Property((ToolpathForm m) => m.RapidTransfer).Convert(r => !r), DualBindingMode.OneWay);
-            statusLabel = WidgetFactory.CreateLabel("TransferRate");
-            statusLabel.BindDataContext(c => c.Enabled, Binding.Property((ToolpathForm m) => m.RapidTransfer).Convert(r => !r), DualBindingMode.OneWay);
-            optionCheckBox = WidgetFactory.CreateCheckBox();
+            transferRateBox.BindDataContext(c => c.Enabled, Binding.Property((ToolpathForm m) => m.RapidTransfer).Convert(r => !r), DualBindingMode.OneWay);
+            transferRateLabel = WidgetFactory.CreateLabel("TransferRate");
+            transferRateLabel.BindDataContext(c => c.Enabled, Binding.Property((ToolpathForm m) => m.RapidTransfer).Convert(r => !r), DualBindingMode.OneWay);
+            rapidTransferCheckBox = WidgetFactory.CreateCheckBox();
             // RapidTransfer is cast to bool? to match CheckedBinding, which allows a third,
             // indeterminate state.
-            optionCheckBox.CheckedBinding.BindDataContext((ToolpathForm m) => (bool?)m.RapidTransfer, DualBindingMode.TwoWay);
-            optionCheckBox.ToolTip = "RapidTransferTip";
+            rapidTransferCheckBox.CheckedBinding.BindDataContext((ToolpathForm m) => (bool?)m.RapidTransfer, DualBindingMode.TwoWay);
+            rapidTransferCheckBox.ToolTip = "RapidTransferTip";
             var mainLayout = new TableLayout();
             mainLayout.Padding = new Padding(5);
             mainLayout.Spacing = new Size(5, 5);
@@ -62,13 +62,13 @@ partial class HoleEditorForm : Form
                     Spacing = new Size(2, 2),
                     Rows =
                     {
-                        new TableRow("SpindleDir", directionList),
-                        new TableRow("SpindleRate", firstValueBox),
+                        new TableRow("SpindleDir", spindleDirectionList),
+                        new TableRow("SpindleRate", spindleRateBox),
                         new TableRow("CuttingRate", cuttingRateBox),
                         new TableRow("PlungingRate", plungingRateBox),
-                        new TableRow("LeadsRate", fourthValueBox),
-                        new TableRow(statusLabel, fifthValueBox),
-                        new TableRow("Rapid", optionCheckBox),
+                        new TableRow("LeadsRate", leadsRateBox),
+                        new TableRow(transferRateLabel, transferRateBox),
+                        new TableRow("Rapid", rapidTransferCheckBox),
                     }
                 }
             }));

@@ -353,27 +353,27 @@ internal partial class HoleEditorForm : Form
 
     internal partial class LeadSettingsPanel : ScrollableSection
     {
-        private NumericMaskedTextBox<double> numberBox1;
-        private NumericMaskedTextBox<double> numberBox2;
-        private NumericMaskedTextBox<double> numberBox3;
-        private NumericMaskedTextBox<double> numberBox4;
-        private CheckBox checkBox1;
-        private NumericMaskedTextBox<double> numberBox5;
-        private NumericMaskedTextBox<double> numberBox6;
-        private NumericMaskedTextBox<double> numberBox7;
-        private NumericMaskedTextBox<double> numberBox8;
-        private NumericMaskedTextBox<double> numberBox9;
-        private NumericMaskedTextBox<double> numberBox10;
-        private CheckBox checkBox2;
-        private NumericMaskedTextBox<double> numberBox11;
-        private NumericMaskedTextBox<double> numberBox12;
-        private NumericMaskedTextBox<double> numberBox13;
+        private NumericMaskedTextBox<double> leadInExtendDistanceBox;
+        private NumericMaskedTextBox<double> leadInExtendAngleBox;
+        private NumericMaskedTextBox<double> leadInArcRadBox;
+        private NumericMaskedTextBox<double> leadInArcAngleBox;
+        private CheckBox useRampHeightCheckBox;
+        private NumericMaskedTextBox<double> rampHeightBox;
+        private NumericMaskedTextBox<double> rampAngleBox;
+        private NumericMaskedTextBox<double> leadOutExtendDistanceBox;
+        private NumericMaskedTextBox<double> leadOutExtendAngleBox;
+        private NumericMaskedTextBox<double> leadOutArcRadBox;
+        private NumericMaskedTextBox<double> leadOutArcAngleBox;
+        private CheckBox useRampHeightLeadOutCheckBox;
+        private NumericMaskedTextBox<double> rampHeightLeadOutBox;
+        private NumericMaskedTextBox<double> rampAngleLeadOutBox;
+        private NumericMaskedTextBox<double> overlapDistanceBox;
 
-        ImageView imageView1;
-        ImageView imageView2;
-        ImageView imageView3;
-        ImageView imageView4;
+        ImageView swapLeadsButton;
+        ImageView clearLeadsButton;
+        ImageView syncLeadsOnButton;
+        ImageView syncLeadsOffButton;
 
-        ProfileToolpathPanel data;
+        ProfileToolpathPanel toolpathPanel;
     }
 }

@@ -26,7 +26,7 @@ internal partial class HoleEditorForm : Form
             // every child control is disabled.
             this.BindDataContext(view => view.Enabled,
                                  Binding.Property((ToolpathForm dm) => dm.IsLocked)
-                                        .Convert(DelegateCache.Instance28.Negate),
+                                        .Convert(DelegateCache.HoleGridDelegates.Negate),
                                  DualBindingMode.OneWay);
 
             // A height of -1 leaves the height to the layout, so only the width is fixed at 365.
@@ -47,7 +47,7 @@ internal partial class HoleEditorForm : Form
                 Editable  = true,
                 Resizable = false,
                 Sortable  = false,
-                DataCell  = new CustomCell {CreateCell = DelegateCache.Instance28.CreateCellControl}
+                DataCell  = new CustomCell {CreateCell = DelegateCache.HoleGridDelegates.CreateCellControl}
             };
 
             // Multiple selection with empty selection allowed means SelectedHoles can hold zero,
@@ -67,19 +67,19 @@ internal partial class HoleEditorForm : Form
             // selection, and selecting in the grid writes back to the model.
             this.holeGrid.BindDataContext(tgv => tgv.SelectedItem,
                                           Binding.Property((ToolpathHoleForm dm) => dm.SelectedHole)
-                                                 .Convert(DelegateCache.Instance28.AsTreeItem,
-                                                          DelegateCache.Instance28.AsHoleItem),
+                                                 .Convert(DelegateCache.HoleGridDelegates.AsTreeItem,
+                                                          DelegateCache.HoleGridDelegates.AsHoleItem),
                                           DualBindingMode.TwoWay);
             this.holeGrid.BindDataContext(tgv => tgv.SelectedItems,
                                           Binding.Property((ToolpathHoleForm dm) => dm.SelectedHoles)
-                                                 .Convert(DelegateCache.Instance28.AsObjects,
-                                                          DelegateCache.Instance28.ToHoleArray),
+                                                 .Convert(DelegateCache.HoleGridDelegates.AsObjects,
+                                                          DelegateCache.HoleGridDelegates.ToHoleArray),
                                           DualBindingMode.TwoWay);
             this.holeGrid.BindDataContext(tgv => tgv.ContextMenu, (ToolpathHoleForm dm) => dm.ContextMenu,
                                           DualBindingMode.OneWay);
             // Any selection change redraws the viewports, so selected holes are highlighted in the
             // model view.
-            this.holeGrid.SelectedItemsChanged += DelegateCache.Instance28.RedrawViews;
+            this.holeGrid.SelectedItemsChanged += DelegateCache.HoleGridDelegates.RedrawViews;
             // Mouse down, move and up together drive the drag start. DragOver and DragDrop handle
             // the drop inside the same tree.
             this.holeGrid.MouseDown            += OnTreeMouseDown;
@@ -124,7 +124,7 @@ internal partial class HoleEditorForm : Form
             // The axis label's text is formatted from HoleAxis through a converter. Only the
             // model-to-label direction is shown.
             this.holeAxisLabel.TextBinding.BindDataContext(Binding.Property((ToolpathHoleForm dm) => dm.HoleAxis)
-                                                                .Convert(DelegateCache.Instance28.FormatVector2),
+                                                                .Convert(DelegateCache.HoleGridDelegates.FormatVector),
                                                          DualBindingMode.TwoWay);
             this.holeAxisLabel.BindDataContext(ctrl => ctrl.Enabled, (ToolpathHoleForm dm) => dm.UseSingleHoleAxis,
                                              DualBindingMode.OneWay);

@@ -5,15 +5,15 @@ partial class HoleEditorForm : Form
 {
     partial class LeadSettingsPanel
     {
-        void ClearLeadsButtonClick() => data.ClearLeads();
-        void SwapLeadInOutButtonClick() => data.SwapLeadInOut();
+        void ClearLeadsButtonClick() => toolpathPanel.ClearLeads();
+        void SwapLeadInOutButtonClick() => toolpathPanel.SwapLeadInOut();
 
         /// <summary>
         /// The flag passed to SyncLeads turns linking of lead-in and lead-out on (true) or off
         /// (false).
         /// </summary>
-        void OnSyncLeadsButtonClick() => data.SyncLeads(true);
-        void OffSyncLeadsButtonClick() => data.SyncLeads(false);
+        void OnSyncLeadsButtonClick() => toolpathPanel.SyncLeads(true);
+        void OffSyncLeadsButtonClick() => toolpathPanel.SyncLeads(false);
     }
 
     partial class CurveTreePanel : ScrollableSection

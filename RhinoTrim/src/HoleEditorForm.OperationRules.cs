@@ -18,9 +18,9 @@ partial class HoleEditorForm : Form
         private void OnOperationChanged(object obj, EventArgs o)
         {
             string key = (obj as ComboBox).SelectedKey;
-            // Copies the selected key rather than the display text, so the mode box receives the
+            // Copies the selected key rather than the display text, so the operation box receives the
             // key string.
-            modeComboBox.Text = key;
+            operationComboBox.Text = key;
         }
         #endregion // -- Functions --
 

@@ -177,14 +177,14 @@ internal partial class HoleEditorForm : Form
 
   internal partial class DimensionPanel : ScrollableSection
   {
-    private RadioButtonList directionList;
-    private MaskedTextBox<double> firstValueBox;
+    private RadioButtonList spindleDirectionList;
+    private MaskedTextBox<double> spindleRateBox;
     private MaskedTextBox<double> cuttingRateBox;
     private MaskedTextBox<double> plungingRateBox;
-    private MaskedTextBox<double> fourthValueBox;
-    private MaskedTextBox<double> fifthValueBox;
-    private Label statusLabel;
-    private CheckBox optionCheckBox;
+    private MaskedTextBox<double> leadsRateBox;
+    private MaskedTextBox<double> transferRateBox;
+    private Label transferRateLabel;
+    private CheckBox rapidTransferCheckBox;
     private ToolpathForm model;
   }
 }

@@ -48,13 +48,13 @@ namespace RhinoTrim.UI.Panels
             buttonBarPanel = new Panel();
             // The button bar height follows the row height through a converter. It updates only
             // from the model to the view.
-            buttonBarPanel.BindDataContext(p => p.Height, Binding.Property((RhinoTrimDocument m) => m.RhinoTrimPanelRowHeight).Convert<int>(DelegateCache.Instance21.OffsetByTen, null), DualBindingMode.OneWay);
+            buttonBarPanel.BindDataContext(p => p.Height, Binding.Property((RhinoTrimDocument m) => m.RhinoTrimPanelRowHeight).Convert<int>(DelegateCache.PanelTreeDelegates.OffsetByTen, null), DualBindingMode.OneWay);
             buttonBarPanel.BindDataContext(c => c.Content, (RhinoTrimDocument m) => m.ButtonBarContent, DualBindingMode.OneWay);
 
             treeColumn = new GridColumn { AutoSize = true, Editable = false, Resizable = false, Sortable = false, DataCell = new CustomCell
             {
-                CreateCell = DelegateCache.Instance21.CreateCellControl,
-                ConfigureCell = DelegateCache.Instance21.BindCellContext
+                CreateCell = DelegateCache.PanelTreeDelegates.CreateCellControl,
+                ConfigureCell = DelegateCache.PanelTreeDelegates.BindCellContext
             } };
 
             // Multiple selection is needed because a drag carries every selected item.
@@ -67,10 +67,10 @@ namespace RhinoTrim.UI.Panels
             treeView.BindDataContext(c => c.ContextMenu, (RhinoTrimDocument m) => m.ContextMenu, DualBindingMode.OneWay);
             // The selected item binds both ways. The converters map between tree grid items and
             // model items in each direction.
-            treeView.BindDataContext(c => c.SelectedItem, Binding.Property((RhinoTrimDocument m) => m.SelectedItem).Convert<ITreeGridItem>(DelegateCache.Instance21.ToTreeGridItem, DelegateCache.Instance21.ToDataItem), DualBindingMode.TwoWay);
+            treeView.BindDataContext(c => c.SelectedItem, Binding.Property((RhinoTrimDocument m) => m.SelectedItem).Convert<ITreeGridItem>(DelegateCache.PanelTreeDelegates.ToTreeGridItem, DelegateCache.PanelTreeDelegates.ToDataItem), DualBindingMode.TwoWay);
             // OneWayToSource means the view pushes the selection into the model, but model changes
             // do not reselect rows.
-            treeView.BindDataContext(c => c.SelectedItems, Binding.Property((RhinoTrimDocument m) => m.SelectedItems).Convert<IEnumerable<object>>(DelegateCache.Instance21.ToObjectEnumerable, DelegateCache.Instance21.ToDataArray), DualBindingMode.OneWayToSource);
+            treeView.BindDataContext(c => c.SelectedItems, Binding.Property((RhinoTrimDocument m) => m.SelectedItems).Convert<IEnumerable<object>>(DelegateCache.PanelTreeDelegates.ToObjectEnumerable, DelegateCache.PanelTreeDelegates.ToDataArray), DualBindingMode.OneWayToSource);
 
             treeView.MouseDown += OnTreeMouseDown;
             treeView.MouseUp += OnTreeMouseUp;
@@ -214,7 +214,7 @@ namespace RhinoTrim.UI.Panels
             {
                 // A right click adds the row under the pointer to the selection without clearing
                 // what is already selected, so the context menu acts on all of them.
-                RhinoTrimDocument.Instance.AddToSelection(treeView.GetCellAt(e.Location)?.Item as GridTreeItem);
+                RhinoTrimDocument.Instance.SelectOnly(treeView.GetCellAt(e.Location)?.Item as GridTreeItem);
             }
         }
 
@@ -267,7 +267,7 @@ namespace RhinoTrim.UI.Panels
             // first item in data object is used to constrain drops
             dt.SetData(Encoding.UTF8.GetBytes(filter.FilterText), "item_text");
             // second item in data object is a guid collection of what was dragged
-            dt.SetData(DocumentResourceFiles.SerializeGuids(RhinoTrimDocument.Instance.SelectedItems.Select<GridTreeItem, Guid>(DelegateCache.Instance21.GetItemId).ToArray()), "item_guids");
+            dt.SetData(DocumentResourceFiles.SerializeGuids(RhinoTrimDocument.Instance.SelectedItems.Select<GridTreeItem, Guid>(DelegateCache.PanelTreeDelegates.GetItemId).ToArray()), "item_guids");
 
             // dragStarted is set only after DoDragDrop returns. Until the next mouse down or mouse
             // up clears it, further moves in the same press do not start a second drag.
