@@ -43,22 +43,22 @@ internal class CurveOffsetPage : HoleEditorForm
     internal class CurveOffsetPanel : ScrollableSection
     {
         private OffsetOperation ViewModel;
-        private NumericMaskedTextBox<double> txtTolerance;
-        private NumericMaskedTextBox<double> offsetDistance;
-        private NumericMaskedTextBox<double> doubleMerge;
-        private NumericMaskedTextBox<double> projectionHeight;
-        private CheckBox chkOutputArcs;
-        private RadioButtonList rdoLinkTransition;
-        private NumericMaskedTextBox<double> numericMaskedTextBox1;
-        private NumericMaskedTextBox<int> numericMaskedTextBox2;
-        private NumericMaskedTextBox<double> numericMaskedTextBox3;
-        private CheckBox chkStepDown;
-        private NumericMaskedTextBox<double> numericMaskedTextBox4;
-        private NumericMaskedTextBox<int> numericMaskedTextBox5;
-        private NumericMaskedTextBox<double> numericMaskedTextBox6;
-        private CheckBox chkStepOver;
-        private Label lblThickness;
-        private GroupBox gbToolPath;
+        private NumericMaskedTextBox<double> toleranceBox;
+        private NumericMaskedTextBox<double> axialOffsetBox;
+        private NumericMaskedTextBox<double> thicknessBox;
+        private NumericMaskedTextBox<double> planarCutToleranceBox;
+        private CheckBox outputArcsCheckBox;
+        private RadioButtonList cornerStyleList;
+        private NumericMaskedTextBox<double> stepOverBox;
+        private NumericMaskedTextBox<int> stepOverCountBox;
+        private NumericMaskedTextBox<double> stepOverFinishBox;
+        private CheckBox straightStepDownCheckBox;
+        private NumericMaskedTextBox<double> stepDownBox;
+        private NumericMaskedTextBox<int> stepDownCountBox;
+        private NumericMaskedTextBox<double> stepDownFinishBox;
+        private CheckBox straightStepOverCheckBox;
+        private Label thicknessLabel;
+        private GroupBox toolPathGroup;
 
         internal CurveOffsetPanel(OffsetOperation viewModel) : base("Curve Offset", StringTable.Get(8166))
         {
@@ -77,36 +77,36 @@ internal class CurveOffsetPage : HoleEditorForm
             // The two flags passed to CreateDecimalInput differ between fields. Tolerance, planar
             // cut tolerance and the step fields use (true, false), while thickness and offset
             // distance use (true, true).
-            txtTolerance = WidgetFactory.CreateDecimalInput(true, false);
-            txtTolerance.ValueBinding.BindDataContext((OffsetOperation w) => w.Tolerance, DualBindingMode.TwoWay);
-            doubleMerge = WidgetFactory.CreateDecimalInput(true, true);
-            doubleMerge.ValueBinding.BindDataContext((OffsetOperation w) => w.Thickness, DualBindingMode.TwoWay);
+            toleranceBox = WidgetFactory.CreateDecimalInput(true, false);
+            toleranceBox.ValueBinding.BindDataContext((OffsetOperation w) => w.Tolerance, DualBindingMode.TwoWay);
+            thicknessBox = WidgetFactory.CreateDecimalInput(true, true);
+            thicknessBox.ValueBinding.BindDataContext((OffsetOperation w) => w.Thickness, DualBindingMode.TwoWay);
             // Thickness only applies when the tool is not driven along its center. The field and
             // its label are both disabled while DriveCenterOfTool is true, and the stored value is
             // kept.
-            doubleMerge.BindDataContext(c => c.Enabled,
+            thicknessBox.BindDataContext(c => c.Enabled,
                 Binding.Property((OffsetOperation w) => w.DriveCenterOfTool).Convert(driveCenter => !driveCenter),
                 DualBindingMode.OneWay, false, false);
-            lblThickness = WidgetFactory.CreateLabel("Thickness");
+            thicknessLabel = WidgetFactory.CreateLabel("Thickness");
             // Kept in step with the thickness field so the label greys out together with it.
-            lblThickness.BindDataContext(c => c.Enabled,
+            thicknessLabel.BindDataContext(c => c.Enabled,
                 Binding.Property((OffsetOperation w) => w.DriveCenterOfTool).Convert(driveCenter => !driveCenter),
                 DualBindingMode.OneWay, false, false);
-            chkOutputArcs = WidgetFactory.CreateCheckBox();
-            chkOutputArcs.CheckedBinding.BindDataContext((ProfileToolpathPanel w) => (bool?)w.OutputArcs, DualBindingMode.TwoWay);
-            offsetDistance = WidgetFactory.CreateDecimalInput(true, true);
-            offsetDistance.ValueBinding.BindDataContext((OffsetOperation w) => w.AxialOffset, DualBindingMode.TwoWay);
-            projectionHeight = WidgetFactory.CreateDecimalInput(true, false);
-            projectionHeight.ToolTip = "Minimum distance between cutter edge and cut in direction of projection";
-            projectionHeight.ValueBinding.BindDataContext((OffsetOperation w) => w.PlanarCutTolerance, DualBindingMode.TwoWay);
-            rdoLinkTransition = WidgetFactory.CreateRadioList(Orientation.Horizontal);
-            rdoLinkTransition.Items.Add(WidgetFactory.CreateListItem("Fillet", "Fillet"));
-            rdoLinkTransition.Items.Add(WidgetFactory.CreateListItem("Extend", "Extend"));
+            outputArcsCheckBox = WidgetFactory.CreateCheckBox();
+            outputArcsCheckBox.CheckedBinding.BindDataContext((ProfileToolpathPanel w) => (bool?)w.OutputArcs, DualBindingMode.TwoWay);
+            axialOffsetBox = WidgetFactory.CreateDecimalInput(true, true);
+            axialOffsetBox.ValueBinding.BindDataContext((OffsetOperation w) => w.AxialOffset, DualBindingMode.TwoWay);
+            planarCutToleranceBox = WidgetFactory.CreateDecimalInput(true, false);
+            planarCutToleranceBox.ToolTip = "Minimum distance between cutter edge and cut in direction of projection";
+            planarCutToleranceBox.ValueBinding.BindDataContext((OffsetOperation w) => w.PlanarCutTolerance, DualBindingMode.TwoWay);
+            cornerStyleList = WidgetFactory.CreateRadioList(Orientation.Horizontal);
+            cornerStyleList.Items.Add(WidgetFactory.CreateListItem("Fillet", "Fillet"));
+            cornerStyleList.Items.Add(WidgetFactory.CreateListItem("Extend", "Extend"));
             // Maps the corner style to the two radio items. Round shows as index 0 ("Fillet"), and
             // every other style shows as index 1 ("Extend"). Going back, index 0 stores Round and
             // any non-zero index stores Sharp. So picking "Extend" always writes Sharp, whatever
             // non-Round style was there before.
-            rdoLinkTransition.SelectedIndexBinding.BindDataContext(Binding
+            cornerStyleList.SelectedIndexBinding.BindDataContext(Binding
                 .Property((OffsetOperation w) => w.CornerStyle)
                 .Convert(
                     style => style != CurveOffsetCornerStyle.Round ? 1 : 0,
@@ -114,30 +114,30 @@ internal class CurveOffsetPage : HoleEditorForm
                 DualBindingMode.TwoWay, 0, 0);
             // Step-down distance, pass count and finish distance are bound as three separate
             // values. This page does not make them depend on each other.
-            numericMaskedTextBox4 = WidgetFactory.CreateDecimalInput(true, false);
-            numericMaskedTextBox4.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDown, DualBindingMode.TwoWay);
+            stepDownBox = WidgetFactory.CreateDecimalInput(true, false);
+            stepDownBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDown, DualBindingMode.TwoWay);
             // Pass counts are whole numbers, so they use the integer input instead of the decimal
             // one.
-            numericMaskedTextBox5 = WidgetFactory.CreateIntegerInput(false, false);
-            numericMaskedTextBox5.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDownCount, DualBindingMode.TwoWay);
-            numericMaskedTextBox6 = WidgetFactory.CreateDecimalInput(true, false);
-            numericMaskedTextBox6.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDownFinish, DualBindingMode.TwoWay);
-            chkStepDown = WidgetFactory.CreateCheckBox();
-            chkStepDown.CheckedBinding.BindDataContext((OffsetOperation w) => (bool?)w.UseStraightStepDownLinks, DualBindingMode.TwoWay);
+            stepDownCountBox = WidgetFactory.CreateIntegerInput(false, false);
+            stepDownCountBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDownCount, DualBindingMode.TwoWay);
+            stepDownFinishBox = WidgetFactory.CreateDecimalInput(true, false);
+            stepDownFinishBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepDownFinish, DualBindingMode.TwoWay);
+            straightStepDownCheckBox = WidgetFactory.CreateCheckBox();
+            straightStepDownCheckBox.CheckedBinding.BindDataContext((OffsetOperation w) => (bool?)w.UseStraightStepDownLinks, DualBindingMode.TwoWay);
             // Step-over fields mirror the step-down group: distance, integer count, finish
             // distance and a straight-link flag.
-            numericMaskedTextBox1 = WidgetFactory.CreateDecimalInput(true, false);
-            numericMaskedTextBox1.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOver, DualBindingMode.TwoWay);
+            stepOverBox = WidgetFactory.CreateDecimalInput(true, false);
+            stepOverBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOver, DualBindingMode.TwoWay);
             // Same as the step-down count: this is an integer input for a pass count.
-            numericMaskedTextBox2 = WidgetFactory.CreateIntegerInput(false, false);
-            numericMaskedTextBox2.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOverCount, DualBindingMode.TwoWay);
-            numericMaskedTextBox3 = WidgetFactory.CreateDecimalInput(true, false);
-            numericMaskedTextBox3.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOverFinish, DualBindingMode.TwoWay);
-            chkStepOver = WidgetFactory.CreateCheckBox();
-            chkStepOver.CheckedBinding.BindDataContext((OffsetOperation w) => (bool?)w.UseStraightStepOverLinks, DualBindingMode.TwoWay);
-            gbToolPath = new GroupBox { Text = "ToolPath" };
+            stepOverCountBox = WidgetFactory.CreateIntegerInput(false, false);
+            stepOverCountBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOverCount, DualBindingMode.TwoWay);
+            stepOverFinishBox = WidgetFactory.CreateDecimalInput(true, false);
+            stepOverFinishBox.ValueBinding.BindDataContext((OffsetOperation w) => w.StepOverFinish, DualBindingMode.TwoWay);
+            straightStepOverCheckBox = WidgetFactory.CreateCheckBox();
+            straightStepOverCheckBox.CheckedBinding.BindDataContext((OffsetOperation w) => (bool?)w.UseStraightStepOverLinks, DualBindingMode.TwoWay);
+            toolPathGroup = new GroupBox { Text = "ToolPath" };
             // Follows the same DriveCenterOfTool rule as the thickness field.
-            gbToolPath.BindDataContext(c => c.Enabled,
+            toolPathGroup.BindDataContext(c => c.Enabled,
                 Binding.Property((OffsetOperation w) => w.DriveCenterOfTool).Convert(driveCenter => !driveCenter),
                 DualBindingMode.OneWay, false, false);
             // The outer table stacks three group boxes: center cut path, step down and step over.
@@ -147,92 +147,92 @@ internal class CurveOffsetPage : HoleEditorForm
             layout.Spacing = new Size(5, 5);
             // This variable and sectionLayout are reused for each of the three groups. Each
             // group's Content is assigned before the variables are replaced.
-            GroupBox gbGroupBox1 = new GroupBox { Text = "Center Cut Path" };
-            gbGroupBox1.Padding = new Padding(5);
+            GroupBox sectionGroup = new GroupBox { Text = "Center Cut Path" };
+            sectionGroup.Padding = new Padding(5);
             TableLayout sectionLayout = new TableLayout();
             sectionLayout.Spacing = new Size(2, 2);
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Tolerance", TableLayout.AutoSized(txtTolerance)
+                "Tolerance", TableLayout.AutoSized(toleranceBox)
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                lblThickness,
-                TableLayout.AutoSized(doubleMerge)
+                thicknessLabel,
+                TableLayout.AutoSized(thicknessBox)
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Output Arc Moves", chkOutputArcs
+                "Output Arc Moves", outputArcsCheckBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Offset Distance",
-                TableLayout.AutoSized(offsetDistance)
+                TableLayout.AutoSized(axialOffsetBox)
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Planar Cut Tolerance",
-                TableLayout.AutoSized(projectionHeight)
+                TableLayout.AutoSized(planarCutToleranceBox)
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Link Transition",
-                TableLayout.AutoSized(rdoLinkTransition)
+                TableLayout.AutoSized(cornerStyleList)
             }));
-            // Content must be assigned before gbGroupBox1 is reassigned on the next group, or this
+            // Content must be assigned before sectionGroup is reassigned on the next group, or this
             // table is lost.
-            gbGroupBox1.Content = sectionLayout;
+            sectionGroup.Content = sectionLayout;
             // AutoSized keeps the group at its natural size instead of stretching with the
             // section.
-            layout.Rows.Add(TableLayout.AutoSized(gbGroupBox1));
-            gbGroupBox1 = new GroupBox { Text = "Step Down" };
-            gbGroupBox1.Padding = new Padding(5);
+            layout.Rows.Add(TableLayout.AutoSized(sectionGroup));
+            sectionGroup = new GroupBox { Text = "Step Down" };
+            sectionGroup.Padding = new Padding(5);
             sectionLayout = new TableLayout();
             sectionLayout.Spacing = new Size(2, 2);
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Step Down", numericMaskedTextBox4
+                "Step Down", stepDownBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Step Down Count", numericMaskedTextBox5
+                "Step Down Count", stepDownCountBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Finish Step Down Distance",
-                numericMaskedTextBox6
+                stepDownFinishBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Use Straight Step Down Links",
-                chkStepDown
+                straightStepDownCheckBox
             }));
-            gbGroupBox1.Content = sectionLayout;
-            layout.Rows.Add(TableLayout.AutoSized(gbGroupBox1));
-            gbGroupBox1 = new GroupBox { Text = "Step Over" };
-            gbGroupBox1.Padding = new Padding(5);
+            sectionGroup.Content = sectionLayout;
+            layout.Rows.Add(TableLayout.AutoSized(sectionGroup));
+            sectionGroup = new GroupBox { Text = "Step Over" };
+            sectionGroup.Padding = new Padding(5);
             sectionLayout = new TableLayout();
             sectionLayout.Spacing = new Size(2, 2);
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Step Over", numericMaskedTextBox1
+                "Step Over", stepOverBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
-                "Step Over Count", numericMaskedTextBox2
+                "Step Over Count", stepOverCountBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Finish Step Over Distance",
-                numericMaskedTextBox3
+                stepOverFinishBox
             }));
             sectionLayout.Rows.Add(new TableRow(new TableCell[]
             {
                 "Use Straight Step Over Links",
-                chkStepOver
+                straightStepOverCheckBox
             }));
-            gbGroupBox1.Content = sectionLayout;
-            layout.Rows.Add(TableLayout.AutoSized(gbGroupBox1));
+            sectionGroup.Content = sectionLayout;
+            layout.Rows.Add(TableLayout.AutoSized(sectionGroup));
             // A null row takes up the leftover height, so the three groups stay packed at the top.
             layout.Rows.Add(null);
             Content = layout;

@@ -37,7 +37,8 @@ class CurveOffsetPage2 : HoleEditorForm
   }
 
   /// <summary>
-  /// Options group for tolerance, gap, arc output, extra offset and corner style.
+  /// Options group for tolerance, thickness (labelled "gap"), arc output, extra offset and corner
+  /// style.
   /// </summary>
   internal class OffsetOptionsPanel : ScrollableSection
   {
@@ -54,37 +55,38 @@ class CurveOffsetPage2 : HoleEditorForm
       // Width is fixed at 365 while -1 leaves the height to the layout.
       Size = new Eto.Drawing.Size(365, -1);
 
-      // Tolerance and gap share the same decimal input factory; the second flag differs, so gap
-      // and offset are built with it set while tolerance is not.
-      tol = WidgetFactory.CreateDecimalInput(true, false);
-      tol.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.Tolerance);
+      // Tolerance and thickness share the same decimal input factory; the second flag differs, so
+      // thickness and offset are built with it set while tolerance is not.
+      toleranceBox = WidgetFactory.CreateDecimalInput(true, false);
+      toleranceBox.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.Tolerance);
 
-      gap = WidgetFactory.CreateDecimalInput(true, true);
-      gap.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.Thickness);
-      // The gap input and its label are disabled while the tool is driven on its center, since the
-      // gap value does not apply then; both use the same inverted binding so they stay in step.
-      gap.BindDataContext(r => r.Enabled, Binding.Property((CurveOffsetViewModel2 r) => r.DriveCenterOfTool).Convert(v => !v), DualBindingMode.OneWay);
+      thicknessBox = WidgetFactory.CreateDecimalInput(true, true);
+      thicknessBox.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.Thickness);
+      // The thickness input and its label are disabled while the tool is driven on its center, since
+      // the thickness value does not apply then; both use the same inverted binding so they stay in
+      // step.
+      thicknessBox.BindDataContext(r => r.Enabled, Binding.Property((CurveOffsetViewModel2 r) => r.DriveCenterOfTool).Convert(v => !v), DualBindingMode.OneWay);
 
-      gap_lbl = WidgetFactory.CreateLabel("gap");
-      gap_lbl.BindDataContext(r => r.Enabled, Binding.Property((CurveOffsetViewModel2 r) => r.DriveCenterOfTool).Convert(v => !v), DualBindingMode.OneWay);
+      thicknessLabel = WidgetFactory.CreateLabel("gap");
+      thicknessLabel.BindDataContext(r => r.Enabled, Binding.Property((CurveOffsetViewModel2 r) => r.DriveCenterOfTool).Convert(v => !v), DualBindingMode.OneWay);
 
-      output_arcs = WidgetFactory.CreateCheckBox();
-      output_arcs.CheckedBinding.BindDataContext((ProfileToolpathPanel r) => (bool?)r.OutputArcs);
+      outputArcsCheckBox = WidgetFactory.CreateCheckBox();
+      outputArcsCheckBox.CheckedBinding.BindDataContext((ProfileToolpathPanel r) => (bool?)r.OutputArcs);
 
-      offset = WidgetFactory.CreateDecimalInput(true, true);
-      offset.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.AxialOffset);
+      axialOffsetBox = WidgetFactory.CreateDecimalInput(true, true);
+      axialOffsetBox.ValueBinding.BindDataContext((CurveOffsetViewModel2 r) => r.AxialOffset);
 
       // The icon button opens the offset preview through the view model; it is placed both beside
       // the offset input and in its own row, and each layout holds its own control instance.
-      overlays_btn = WidgetFactory.IconButton.CreateIconButtonSeven(null, ShowOffset, 24);
+      showOffsetButton = WidgetFactory.IconButton.CreateIconButtonSeven(null, ShowOffset, 24);
 
-      corner_select = WidgetFactory.CreateRadioList(Orientation.Horizontal);
-      corner_select.Items.Add(WidgetFactory.CreateListItem("Arc", "Arc"));
-      corner_select.Items.Add(WidgetFactory.CreateListItem("Extend", "Extend"));
+      cornerStyleList = WidgetFactory.CreateRadioList(Orientation.Horizontal);
+      cornerStyleList.Items.Add(WidgetFactory.CreateListItem("Arc", "Arc"));
+      cornerStyleList.Items.Add(WidgetFactory.CreateListItem("Extend", "Extend"));
       // Maps the two-item radio list to the corner style: index 0 is Round ("Arc"); any other
       // index, including -1 for no selection, converts back to Sharp. Any style other than Round
       // shows as "Extend".
-      corner_select.SelectedIndexBinding.BindDataContext(
+      cornerStyleList.SelectedIndexBinding.BindDataContext(
         Binding.Property((CurveOffsetViewModel2 r) => r.CornerStyle).Convert(
           v => v == CurveOffsetCornerStyle.Round ? 0 : 1,
           index => index == 0 ? CurveOffsetCornerStyle.Round : CurveOffsetCornerStyle.Sharp),
@@ -104,19 +106,19 @@ class CurveOffsetPage2 : HoleEditorForm
             {
               Spacing = new Eto.Drawing.Size(2, 2), Rows =
               {
-                new TableRow( "Tolerance", TableLayout.AutoSized(tol)),
-                new TableRow( gap_lbl, TableLayout.AutoSized(gap)),
-                new TableRow( "", output_arcs),
+                new TableRow( "Tolerance", TableLayout.AutoSized(toleranceBox)),
+                new TableRow( thicknessLabel, TableLayout.AutoSized(thicknessBox)),
+                new TableRow( "", outputArcsCheckBox),
                 new TableRow( "Add Offset", TableLayout.AutoSized(new StackLayout
                 {
                   Spacing = 2, Orientation = Orientation.Horizontal, VerticalContentAlignment = VerticalAlignment.Center,
                   Items =
                   {
-                    offset, overlays_btn, null
+                    axialOffsetBox, showOffsetButton, null
                   }
                 })),
                 new TableRow( TableLayout.AutoSized(WidgetFactory.IconButton.CreateIconButtonSeven(null, ShowOffset, 24)), null),
-                new TableRow( "Corner Options", corner_select)
+                new TableRow( "Corner Options", cornerStyleList)
               }
             }
           }),
@@ -131,13 +133,13 @@ class CurveOffsetPage2 : HoleEditorForm
     }
 
     CurveOffsetViewModel2 viewModel;
-    NumericMaskedTextBox<double> tol;
-    NumericMaskedTextBox<double> gap;
-    NumericMaskedTextBox<double> offset;
-    CheckBox output_arcs;
-    ImageView overlays_btn;
-    RadioButtonList corner_select;
-    Label gap_lbl;
+    NumericMaskedTextBox<double> toleranceBox;
+    NumericMaskedTextBox<double> thicknessBox;
+    NumericMaskedTextBox<double> axialOffsetBox;
+    CheckBox outputArcsCheckBox;
+    ImageView showOffsetButton;
+    RadioButtonList cornerStyleList;
+    Label thicknessLabel;
   }
 
   /// <summary>
@@ -205,7 +207,7 @@ class CurveOffsetPage2 : HoleEditorForm
     static CurveOffsetViewModel2 m_viewmodel;
     ImageView reverse;
     ImageView toggle;
-    ImageView set;
+    ImageView setStartPoint;
     ImageView remove;
     ImageView findDuplicates;
     ImageView orientation;
@@ -222,8 +224,8 @@ class CurveOffsetPage2 : HoleEditorForm
       this.reverse = new WidgetFactory.IconButton("flip.ico", "Flip", "Reverses the direction of the curve", () => m_viewmodel.ReverseCurve(), CurveTreePanel.ColumnWidthOffset - 4);
       this.reverse.BindDataContext(c => c.Enabled, (ProfileToolpathPanel r) => r.IsReverseCurveEnabled, DualBindingMode.OneWay);
 
-      this.set = new WidgetFactory.IconButton("view.png", "Select Point", "Set start point", () => m_viewmodel.SetStartPointInteractively(), CurveTreePanel.ColumnWidthOffset - 4);
-      this.set.BindDataContext(c => c.Enabled, (ProfileToolpathPanel r) => r.IsSetStartPointEnabled, DualBindingMode.OneWay);
+      this.setStartPoint = new WidgetFactory.IconButton("view.png", "Select Point", "Set start point", () => m_viewmodel.SetStartPointInteractively(), CurveTreePanel.ColumnWidthOffset - 4);
+      this.setStartPoint.BindDataContext(c => c.Enabled, (ProfileToolpathPanel r) => r.IsSetStartPointEnabled, DualBindingMode.OneWay);
 
       this.findDuplicates = new WidgetFactory.IconButton("surface.png", "From Surface", "Create curve from surface UV curve", () => m_viewmodel.FindDuplicateCurves(), CurveTreePanel.ColumnWidthOffset - 4);
       this.findDuplicates.BindDataContext(c => c.Enabled, (ProfileToolpathPanel r) => r.IsFindDuplicatesEnabled, DualBindingMode.OneWay);
@@ -237,7 +239,7 @@ class CurveOffsetPage2 : HoleEditorForm
       {
         Spacing = 3, Orientation = Orientation.Horizontal,
         VerticalContentAlignment = VerticalAlignment.Center,
-        Items = { remove, reverse, toggle, set, findDuplicates, orientation, addToDocument, null }
+        Items = { remove, reverse, toggle, setStartPoint, findDuplicates, orientation, addToDocument, null }
       };
     }
 

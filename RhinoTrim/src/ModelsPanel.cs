@@ -7,8 +7,8 @@ using System;
 class ModelsPanel : ScrollableSection
 {
     private CheckBox previewCheckBox;
-    private Button showButton;
-    private Button hideButton;
+    private Button addModelsButton;
+    private Button clearModelsButton;
     private readonly ThreeAxisMachineEditor editor;
 
     internal ModelsPanel(ThreeAxisMachineEditor machineEditor) : base("Models in Batch", null)
@@ -18,11 +18,11 @@ class ModelsPanel : ScrollableSection
         previewCheckBox = WidgetFactory.CreateCheckBox();
         previewCheckBox.BindDataContext(c => c.Checked, (ThreeAxisMachineEditor e) => (bool?)e.PreviewModels, DualBindingMode.TwoWay, default(bool?), default(bool?));
         // Show and Hide call the editor directly, so they need no separate click handlers.
-        showButton = WidgetFactory.CreateButton("Show", new Action(editor.AddModels));
-        hideButton = WidgetFactory.CreateButton("Hide", new Action(editor.ClearModels));
+        addModelsButton = WidgetFactory.CreateButton("Show", new Action(editor.AddModels));
+        clearModelsButton = WidgetFactory.CreateButton("Hide", new Action(editor.ClearModels));
         // Hide is enabled only while ModelCount is above zero. Unlike the Preview box in the
         // machine panel, Preview here is never disabled.
-        hideButton.BindDataContext(b => b.Enabled, Binding.Property((ThreeAxisMachineEditor e) => e.ModelCount).Convert(count => count > 0, null), DualBindingMode.TwoWay, false, false);
+        clearModelsButton.BindDataContext(b => b.Enabled, Binding.Property((ThreeAxisMachineEditor e) => e.ModelCount).Convert(count => count > 0, null), DualBindingMode.TwoWay, false, false);
         TableLayout tableLayout = new TableLayout();
         tableLayout.Padding = new Eto.Drawing.Padding(5);
         tableLayout.Spacing = new Eto.Drawing.Size(5, 5);
@@ -36,8 +36,8 @@ class ModelsPanel : ScrollableSection
             Rows = {
 				new TableRow(new TableCell[]
 				{
-				  showButton,
-				  hideButton
+				  addModelsButton,
+				  clearModelsButton
 				}),
 				new TableRow(new TableCell[]
 				{

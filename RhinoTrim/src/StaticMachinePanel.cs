@@ -7,7 +7,7 @@ using System;
 class StaticMachinePanel : ScrollableSection
 {
     private Button showButton;
-    private Button hideButton;
+    private Button clearStaticGeometryButton;
     private CheckBox previewCheckBox;
     private readonly MachineEditor editor;
 
@@ -18,11 +18,11 @@ class StaticMachinePanel : ScrollableSection
         DataContext = editor;
         showButton = WidgetFactory.CreateButton("Show");
         showButton.Click += new EventHandler<EventArgs>(ShowButtonClick);
-        hideButton = WidgetFactory.CreateButton("Hide");
-        hideButton.Click += new EventHandler<EventArgs>(HideButtonClick);
+        clearStaticGeometryButton = WidgetFactory.CreateButton("Hide");
+        clearStaticGeometryButton.Click += new EventHandler<EventArgs>(HideButtonClick);
         // Hide is enabled only while StaticMachineCount is above zero; one way, so the button
         // never writes back.
-        hideButton.BindDataContext(b => b.Enabled, Binding.Property((MachineEditor e) => e.StaticMachineCount).Convert(count => count > 0, null), DualBindingMode.OneWay, false, false);
+        clearStaticGeometryButton.BindDataContext(b => b.Enabled, Binding.Property((MachineEditor e) => e.StaticMachineCount).Convert(count => count > 0, null), DualBindingMode.OneWay, false, false);
         previewCheckBox = WidgetFactory.CreateCheckBox();
         // Two way: ticking the box sets PreviewStaticMachine, and changes made in the editor, such
         // as in OnHide, update the box.
@@ -49,7 +49,7 @@ class StaticMachinePanel : ScrollableSection
 								Spacing = 2,
 								Items = {
 									showButton,
-									hideButton,
+									clearStaticGeometryButton,
 									null
 								}
 							},
