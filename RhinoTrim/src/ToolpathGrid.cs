@@ -243,7 +243,7 @@ internal class ToolpathGrid : ChildItemStore
     {
         foreach (RhinoTrim.Models.Toolpath toolpath in toolpaths)
         {
-            this.items.Add((GridTreeItem)new ToolpathCell(toolpath, this));
+            this.items.Add(new ToolpathCell(toolpath, this));
         }
         RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
         this.OnPropertyChanged(StringTable.Get(42517));
@@ -280,7 +280,7 @@ internal class ToolpathGrid : ChildItemStore
             // either.
             if (toolpath != null && !allTokens.Any(TP => TP.Id == toolpath.Id))
             {
-                this.items.Add((GridTreeItem)new ToolpathCell(toolpath, this));
+                this.items.Add(new ToolpathCell(toolpath, this));
                 toolpathList.Add(toolpath);
             }
             else
@@ -290,7 +290,7 @@ internal class ToolpathGrid : ChildItemStore
                 {
                     ToolpathFolderCell folderCell = new ToolpathFolderCell(toolpathCol);
                     folderCell.Expanded = toolpathCol.IsActive;
-                    this.items.Add((GridTreeItem)folderCell);
+                    this.items.Add(folderCell);
                     // All toolpaths of a newly added folder are returned, together with any loose
                     // toolpaths added above.
                     toolpathList.AddRange((IEnumerable<RhinoTrim.Models.Toolpath>)toolpathCol.Toolpaths);
@@ -438,7 +438,7 @@ internal class ToolpathGrid : ChildItemStore
             return;
         }
         ToolpathCell tokenCell = new ToolpathCell(tp, this);
-        this.items.Add((GridTreeItem)tokenCell);
+        this.items.Add(tokenCell);
         // The new cell opens straight into its editor form. While that form is set as the current
         // executor, edit, export, delete-all and related actions stay disabled.
         this._currentExecutor = ToolpathForm.CreateForm(tokenCell);
@@ -458,8 +458,8 @@ internal class ToolpathGrid : ChildItemStore
         List<GridTreeItem> selectedItems = this._selectedItems;
         // First() throws on an empty list. Callers rely on the enablement flags to ensure a
         // selection exists. A toolpath added here goes into the first selected folder only.
-        ToolpathFolderCell aq1 = (selectedItems != null ? selectedItems.First() : null) as ToolpathFolderCell;
-        if (aq1 == null)
+        ToolpathFolderCell folder = (selectedItems != null ? selectedItems.First() : null) as ToolpathFolderCell;
+        if (folder == null)
             return;
         Toolpath toolpath = new ToolpathPickerDialog().ShowModal();
         if (toolpath == null)
@@ -471,8 +471,8 @@ internal class ToolpathGrid : ChildItemStore
         }
         // The cell is parented to the folder, not to the grid, so later moves and deletes treat it
         // as a folder member.
-        ToolpathCell newToken = new ToolpathCell(toolpath, aq1);
-        aq1.AttachCell(newToken, true);
+        ToolpathCell newToken = new ToolpathCell(toolpath, folder);
+        folder.AttachCell(newToken, true);
         this._currentExecutor = ToolpathForm.CreateForm(newToken);
         this.OnPropertyChanged(StringTable.Get(42179));
         this.OnPropertyChanged(StringTable.Get(42217));
@@ -486,7 +486,7 @@ internal class ToolpathGrid : ChildItemStore
     internal void AddFolder()
     {
         ToolpathFolderCell folder = new ToolpathFolderCell(new RhinoTrim.Models.ToolpathFolder());
-        this.items.Add((GridTreeItem)folder);
+        this.items.Add(folder);
         this.Expanded = true;
         RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
         RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(folder);
@@ -525,9 +525,9 @@ internal class ToolpathGrid : ChildItemStore
     {
         foreach (GridTreeItem tpChild in this.items)
         {
-            ToolpathCell at1;
-            if ((at1 = tpChild as ToolpathCell) != null)
-                at1.Visible = true;
+            ToolpathCell cell;
+            if ((cell = tpChild as ToolpathCell) != null)
+                cell.Visible = true;
             else
                 (tpChild as ToolpathFolderCell)?.ShowToolpaths();
         }
@@ -537,9 +537,9 @@ internal class ToolpathGrid : ChildItemStore
     {
         foreach (GridTreeItem tpChild in this.items)
         {
-            ToolpathCell at1;
-            if ((at1 = tpChild as ToolpathCell) != null)
-                at1.Visible = false;
+            ToolpathCell cell;
+            if ((cell = tpChild as ToolpathCell) != null)
+                cell.Visible = false;
             else
                 (tpChild as ToolpathFolderCell)?.HideToolpaths();
         }
@@ -547,10 +547,10 @@ internal class ToolpathGrid : ChildItemStore
 
     internal void OpenToolpath()
     {
-        Uri result;
+        Uri directory;
         // If the default location is not an absolute URI, the dialog keeps its own starting
         // directory.
-        bool result1 = Uri.TryCreate(RhinoTrim.RhinoTrim.DefaultToolpathLocation, UriKind.Absolute, out result);
+        bool hasDirectory = Uri.TryCreate(RhinoTrim.RhinoTrim.DefaultToolpathLocation, UriKind.Absolute, out directory);
         OpenFileDialog dialog = new OpenFileDialog();
         dialog.Title = StringTable.Get(42355);
         dialog.Filters.Add(new FileFilter(StringTable.Get(42266), new string[2]
@@ -559,9 +559,9 @@ internal class ToolpathGrid : ChildItemStore
     StringTable.Get(42273)
         }));
         dialog.CheckFileExists = true;
-        if (result1)
-            dialog.Directory = result;
-        if (dialog.ShowDialog((Control)RhinoTrim.UI.Panels.RhinoTrimPanel.Instance) != DialogResult.Ok)
+        if (hasDirectory)
+            dialog.Directory = directory;
+        if (dialog.ShowDialog(RhinoTrim.UI.Panels.RhinoTrimPanel.Instance) != DialogResult.Ok)
             return;
         string fileName = dialog.FileName;
         RhinoTrim.Models.Toolpath toolpath = DocumentResourceFiles.ReadFile<RhinoTrim.Models.Toolpath>(fileName, true);
@@ -599,7 +599,7 @@ internal class ToolpathGrid : ChildItemStore
             toolpath.ToolId = Guid.Empty;
         }
         ToolpathCell tokenCell = new ToolpathCell(toolpath, this);
-        this.items.Add((GridTreeItem)tokenCell);
+        this.items.Add(tokenCell);
         // Pending moves are applied only after the cell is in the grid.
         toolpath.ApplyPendingMoves();
         this.OnPropertyChanged(StringTable.Get(42428));
@@ -614,9 +614,9 @@ internal class ToolpathGrid : ChildItemStore
             List<GridTreeItem> selectedItems = this._selectedItems;
             // With no selection the selected item stays null. Contains(null) is then false, so the
             // action is enabled whenever no editor form is open.
-            bool flag = selectedItems != null && selectedItems.Any();
+            bool hasSelection = selectedItems != null && selectedItems.Any();
             GridTreeItem treeGridSelectedItem = null;
-            if (flag)
+            if (hasSelection)
                 treeGridSelectedItem = this._selectedItems.First();
             if (this._currentExecutor != null)
                 return false;
@@ -629,9 +629,9 @@ internal class ToolpathGrid : ChildItemStore
         get
         {
             List<GridTreeItem> selectedItems = this._selectedItems;
-            bool flag = selectedItems != null && selectedItems.Any();
+            bool hasSelection = selectedItems != null && selectedItems.Any();
             GridTreeItem treeGridSelectedItem = null;
-            if (flag)
+            if (hasSelection)
                 treeGridSelectedItem = this._selectedItems.First();
             if (this._currentExecutor != null)
                 return false;
@@ -694,27 +694,27 @@ internal class ToolpathGrid : ChildItemStore
         get
         {
             List<GridTreeItem> selectedItems = this._selectedItems;
-            bool flag = selectedItems != null && selectedItems.Any();
-            ToolpathCell at = null;
-            if (flag)
-                at = this._selectedItems.First() as ToolpathCell;
+            bool hasSelection = selectedItems != null && selectedItems.Any();
+            ToolpathCell cell = null;
+            if (hasSelection)
+                cell = this._selectedItems.First() as ToolpathCell;
             // Only a single toolpath with generated output can be simulated. Folders are rejected.
-            return at != null && at.Toolpath.HasPreview;
+            return cell != null && cell.Toolpath.HasPreview;
         }
     }
 
     internal void SimulateToolpath()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathCell at1 = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
-        if (at1 == null)
+        ToolpathCell cell = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
+        if (cell == null)
             return;
-        if (!this.CheckCompatibility(at1.Toolpath))
+        if (!this.CheckCompatibility(cell.Toolpath))
         {
             MessageBox.Show(StringTable.Get(43584), MessageBoxType.Information);
             return;
         }
-        this._currentExecutor = ToolpathForm.CreateForm(at1);
+        this._currentExecutor = ToolpathForm.CreateForm(cell);
         this.OnPropertyChanged(StringTable.Get(43533));
         this.OnPropertyChanged(StringTable.Get(43547));
         this.OnPropertyChanged(StringTable.Get(43555));
@@ -741,38 +741,38 @@ internal class ToolpathGrid : ChildItemStore
     {
         // The selection must be non-null here. Folders are removed first. Cells whose folder is
         // also selected are then skipped, because removing the folder already took them.
-        List<ToolpathFolderCell> list1 = this._selectedItems.Where(o => o is ToolpathFolderCell).Cast<ToolpathFolderCell>().ToList();
-        List<ToolpathCell> list2 = this._selectedItems.Where(o => o is ToolpathCell).Cast<ToolpathCell>().ToList();
-        foreach (ToolpathFolderCell aq in list1)
+        List<ToolpathFolderCell> folders = this._selectedItems.Where(o => o is ToolpathFolderCell).Cast<ToolpathFolderCell>().ToList();
+        List<ToolpathCell> cells = this._selectedItems.Where(o => o is ToolpathCell).Cast<ToolpathCell>().ToList();
+        foreach (ToolpathFolderCell folder in folders)
         {
             // The preview is shut down whenever its source leaves the grid, so the conduit and
             // preview never point at a deleted cell.
-            if (this._activePreview != null && aq.ToolpathCells.Contains(this._activePreview.Source))
+            if (this._activePreview != null && folder.ToolpathCells.Contains(this._activePreview.Source))
             {
                 this._activePreview.Shutdown();
                 this._activePreview = null;
             }
-            this.items.Remove((GridTreeItem)aq);
+            this.items.Remove(folder);
         }
-        foreach (ToolpathCell at in list2)
+        foreach (ToolpathCell cell in cells)
         {
-            if (at.Parent == this)
+            if (cell.Parent == this)
             {
-                if (this._activePreview != null && this._activePreview.Source == at)
+                if (this._activePreview != null && this._activePreview.Source == cell)
                 {
                     this._activePreview.Shutdown();
                     this._activePreview = null;
                 }
-                this.items.Remove((GridTreeItem)at);
+                this.items.Remove(cell);
             }
-            else if (!((IEnumerable<Eto.Forms.ITreeGridItem>)list1).Contains(at.Parent))
+            else if (!((IEnumerable<Eto.Forms.ITreeGridItem>)folders).Contains(cell.Parent))
             {
-                if (this._activePreview != null && this._activePreview.Source == at)
+                if (this._activePreview != null && this._activePreview.Source == cell)
                 {
                     this._activePreview.Shutdown();
                     this._activePreview = null;
                 }
-                (at.Parent as ToolpathFolderCell).RemoveCell(at, true);
+                (cell.Parent as ToolpathFolderCell).RemoveCell(cell, true);
             }
         }
         this.Expanded = true;
@@ -785,21 +785,21 @@ internal class ToolpathGrid : ChildItemStore
         // Duplicated folders are appended at the top level under the same name. Their cells are
         // copied in order. Loose cells are duplicated next to their own parent unless that parent
         // was duplicated as a whole.
-        List<ToolpathFolderCell> doc = this._selectedItems.Where(o => o is ToolpathFolderCell).Cast<ToolpathFolderCell>().ToList();
-        List<ToolpathCell> list = this._selectedItems.Where(o => o is ToolpathCell).Cast<ToolpathCell>().ToList();
-        foreach (ToolpathFolderCell aq1 in doc)
+        List<ToolpathFolderCell> folders = this._selectedItems.Where(o => o is ToolpathFolderCell).Cast<ToolpathFolderCell>().ToList();
+        List<ToolpathCell> cells = this._selectedItems.Where(o => o is ToolpathCell).Cast<ToolpathCell>().ToList();
+        foreach (ToolpathFolderCell folder in folders)
         {
-            ToolpathFolderCell aq2 = new ToolpathFolderCell(new RhinoTrim.Models.ToolpathFolder(aq1.Name));
-            this.items.Add((GridTreeItem)aq2);
-            foreach (ToolpathCell at in aq1.ToolpathCells)
-                aq2.AttachCell(new ToolpathCell(at.Toolpath.Duplicate(true, true), aq2), false);
+            ToolpathFolderCell copy = new ToolpathFolderCell(new RhinoTrim.Models.ToolpathFolder(folder.Name));
+            this.items.Add(copy);
+            foreach (ToolpathCell cell in folder.ToolpathCells)
+                copy.AttachCell(new ToolpathCell(cell.Toolpath.Duplicate(true, true), copy), false);
         }
-        foreach (ToolpathCell at in list)
+        foreach (ToolpathCell cell in cells)
         {
-            if (at.Parent == this)
-                this.items.Add((GridTreeItem)new ToolpathCell(at.Toolpath.Duplicate(true, true), this));
-            else if (!((IEnumerable<Eto.Forms.ITreeGridItem>)doc).Contains(at.Parent))
-                (at.Parent as ToolpathFolderCell).AttachCell(new ToolpathCell(at.Toolpath.Duplicate(true, true), at.Parent as ChildItemStore), false);
+            if (cell.Parent == this)
+                this.items.Add(new ToolpathCell(cell.Toolpath.Duplicate(true, true), this));
+            else if (!((IEnumerable<Eto.Forms.ITreeGridItem>)folders).Contains(cell.Parent))
+                (cell.Parent as ToolpathFolderCell).AttachCell(new ToolpathCell(cell.Toolpath.Duplicate(true, true), cell.Parent as ChildItemStore), false);
         }
         this.Expanded = true;
         RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
@@ -809,52 +809,51 @@ internal class ToolpathGrid : ChildItemStore
     internal void PreviewToolpath()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathCell at1 = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
-        if (at1 == null)
+        ToolpathCell cell = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
+        if (cell == null)
             return;
         // Only one preview exists at a time, so the previous one is shut down before the new one
         // replaces it.
         this._activePreview?.Shutdown();
-        this._activePreview = new SimulationController(at1);
+        this._activePreview = new SimulationController(cell);
         this.OnPropertyChanged(StringTable.Get(43835));
     }
 
     internal void ExportToolpath()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathCell at1 = (selectedItems != null ? selectedItems.FirstOrDefault() : null) as ToolpathCell;
-        if (at1 == null)
+        ToolpathCell cell = (selectedItems != null ? selectedItems.FirstOrDefault() : null) as ToolpathCell;
+        if (cell == null)
             return;
-        Uri result;
-        bool result1 = Uri.TryCreate(RhinoTrim.RhinoTrim.DefaultToolpathLocation, UriKind.Absolute, out result);
-        string name = DocumentResourceFiles.SanitizeFileName(at1.Toolpath.Name);
-        SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+        Uri directory;
+        bool hasDirectory = Uri.TryCreate(RhinoTrim.RhinoTrim.DefaultToolpathLocation, UriKind.Absolute, out directory);
+        string name = DocumentResourceFiles.SanitizeFileName(cell.Toolpath.Name);
+        SaveFileDialog saveFileDialog = new SaveFileDialog();
         // When the sanitized name is empty a fixed default file name is used. Otherwise the
         // extension string is appended to the name.
-        saveFileDialog1.FileName = string.IsNullOrEmpty(name) ? StringTable.Get(43993) : name + StringTable.Get(43997);
-        saveFileDialog1.Filters.Add(new FileFilter(StringTable.Get(44013), new string[2]
+        saveFileDialog.FileName = string.IsNullOrEmpty(name) ? StringTable.Get(43993) : name + StringTable.Get(43997);
+        saveFileDialog.Filters.Add(new FileFilter(StringTable.Get(44013), new string[2]
         {
     StringTable.Get(44024),
     StringTable.Get(43997)
         }));
-        SaveFileDialog saveFileDialog = saveFileDialog1;
-        if (result1)
-            saveFileDialog.Directory = result;
-        if (saveFileDialog.ShowDialog((Control)RhinoTrim.UI.Panels.RhinoTrimPanel.Instance) != DialogResult.Ok)
+        if (hasDirectory)
+            saveFileDialog.Directory = directory;
+        if (saveFileDialog.ShowDialog(RhinoTrim.UI.Panels.RhinoTrimPanel.Instance) != DialogResult.Ok)
             return;
         // Trim removes leading and trailing whitespace from the chosen path before the file is
         // written.
-        DocumentResourceFiles.WriteFile<RhinoTrim.Models.Toolpath>(saveFileDialog.FileName.Trim(), at1.Toolpath, true);
+        DocumentResourceFiles.WriteFile<RhinoTrim.Models.Toolpath>(saveFileDialog.FileName.Trim(), cell.Toolpath, true);
     }
 
     internal void SendToolpathToSimulator()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathCell at1 = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
-        if (at1 == null)
+        ToolpathCell cell = (selectedItems != null ? selectedItems.First() : null) as ToolpathCell;
+        if (cell == null)
             return;
         // The simulator receives a duplicate, so later edits in the grid do not reach it.
-        RhinoTrim.RhinoTrim.AddCustomToolpath(at1.Toolpath.Duplicate(true, false));
+        RhinoTrim.RhinoTrim.AddCustomToolpath(cell.Toolpath.Duplicate(true, false));
     }
 
     internal bool IsCreateProgramEnabled
@@ -862,26 +861,26 @@ internal class ToolpathGrid : ChildItemStore
         get
         {
             List<GridTreeItem> selectedItems = this._selectedItems;
-            bool flag = selectedItems != null && selectedItems.Any();
-            ToolpathFolderCell aq = null;
-            if (flag)
-                aq = this._selectedItems.First() as ToolpathFolderCell;
+            bool hasSelection = selectedItems != null && selectedItems.Any();
+            ToolpathFolderCell folder = null;
+            if (hasSelection)
+                folder = this._selectedItems.First() as ToolpathFolderCell;
             // The first selected item must be a non-empty folder whose toolpaths all have
             // generated output.
-            return aq != null && aq.Count > 0 && !aq.ToolpathCells.Any(o => !o.Toolpath.HasPreview);
+            return folder != null && folder.Count > 0 && !folder.ToolpathCells.Any(o => !o.Toolpath.HasPreview);
         }
     }
 
     internal void CreateProgram()
     {
         List<GridTreeItem> selectedItems = this._selectedItems;
-        ToolpathFolderCell col = (selectedItems != null ? selectedItems.First() : null) as ToolpathFolderCell;
-        if (col == null)
+        ToolpathFolderCell folder = (selectedItems != null ? selectedItems.First() : null) as ToolpathFolderCell;
+        if (folder == null)
             return;
-        RhinoTrim.Models.Toolpath[] array = col.ToolpathCells.Select(o => o.Toolpath).ToArray();
+        RhinoTrim.Models.Toolpath[] array = folder.ToolpathCells.Select(o => o.Toolpath).ToArray();
         ProgramToolpath[] programToolpathArray = new ProgramToolpath[array.Length];
         Guid guid = Guid.Empty;
-        bool flag = false;
+        bool machineMismatch = false;
         // Toolpaths with an empty ToolId are accepted. All others must share one id. For example,
         // ids A, empty, A pass, and A, B stops at B. If none is set, the machine is looked up with
         // Guid.Empty.
@@ -894,20 +893,20 @@ internal class ToolpathGrid : ChildItemStore
                     guid = toolpath.ToolId;
                 else if (toolpath.ToolId != guid)
                 {
-                    flag = true;
+                    machineMismatch = true;
                     break;
                 }
             }
             programToolpathArray[index] = toolpath.ToProgram();
         }
         // On a mismatch no program is created and the partial array is discarded.
-        if (flag)
+        if (machineMismatch)
         {
             MessageBox.Show(StringTable.Get(44020), MessageBoxType.Information);
         }
         else
         {
-            RhinoTrim.Models.Program content = new RhinoTrim.Models.Program(col.Name, programToolpathArray, RhinoTrimDocument.Machines.FindMachine(guid));
+            RhinoTrim.Models.Program content = new RhinoTrim.Models.Program(folder.Name, programToolpathArray, RhinoTrimDocument.Machines.FindMachine(guid));
             RhinoTrimDocument.Programs.AddProgram(content);
         }
     }
@@ -941,7 +940,7 @@ internal class ToolpathGrid : ChildItemStore
         // Each insert goes in at the same position, and the loop runs backwards, so the moved
         // folders keep the order they had in the grid.
         for (int index = folders.Length - 1; index > -1; index--)
-            this.items.Insert(position, (GridTreeItem)folders[index]);
+            this.items.Insert(position, folders[index]);
         RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
     }
 
@@ -962,7 +961,7 @@ internal class ToolpathGrid : ChildItemStore
                 if (guids.Contains(allToken.Id))
                 {
                     if (allToken.Parent == this)
-                        this.items.Remove((GridTreeItem)allToken);
+                        this.items.Remove(allToken);
                     else
                         (allToken.Parent as ToolpathFolderCell).RemoveCell(allToken, false);
                     list.Add(allToken);
@@ -984,9 +983,9 @@ internal class ToolpathGrid : ChildItemStore
                     {
                         // The index is read before the cell is removed. Only top-level cells above
                         // the drop position shift it up by one.
-                        if (this.items.IndexOf((GridTreeItem)allToken) < position)
+                        if (this.items.IndexOf(allToken) < position)
                             --position;
-                        this.items.Remove((GridTreeItem)allToken);
+                        this.items.Remove(allToken);
                         allTokenList.Add(allToken);
                     }
                     else
@@ -1004,7 +1003,7 @@ internal class ToolpathGrid : ChildItemStore
                 ToolpathCell item = allTokenList[index];
                 item.Level = 2;
                 item.Parent = this;
-                this.items.Insert(position, (GridTreeItem)item);
+                this.items.Insert(position, item);
             }
             RhinoTrim.UI.Panels.RhinoTrimPanel.Instance?.RefreshItem(this);
         }
@@ -1020,7 +1019,7 @@ internal class ToolpathGrid : ChildItemStore
                 {
                     if (allToken.Parent == this)
                     {
-                        this.items.Remove((GridTreeItem)allToken);
+                        this.items.Remove(allToken);
                         movedCells.Add(allToken);
                     }
                     else
