@@ -25,24 +25,21 @@ internal class FiveAxisPath : MoveHolder
     /// </summary>
     internal static FiveAxisPath CreateFromMovePoints(Point3d[] points, Vector3d[] directions, Vector3d[] axes)
     {
-        MovePoint[] movePointArray1;
+        MovePoint[] movePoints;
         int index;
-        MovePoint[] movePointArray2;
-        movePointArray1 = new MovePoint[points.Length];
+        movePoints = new MovePoint[points.Length];
         index = 0;
         while (index < points.Length)
         {
-            movePointArray1[index] = new MovePoint(points[index], directions[index]);
+            movePoints[index] = new MovePoint(points[index], directions[index]);
             ++index;
         }
-        movePointArray2 = movePointArray1;
-        FiveAxisCut fiveAxisCut1 = new FiveAxisCut();
-        fiveAxisCut1.Points = movePointArray2;
-        FiveAxisCut fiveAxisCut2 = fiveAxisCut1;
+        FiveAxisCut cut = new FiveAxisCut();
+        cut.Points = movePoints;
         return new FiveAxisPath()
         {
             OrientationAxes = axes,
-            Move = fiveAxisCut2
+            Move = cut
         };
     }
 
@@ -57,22 +54,22 @@ internal class FiveAxisPath : MoveHolder
       Vector3d endDirection,
       Safety safety)
     {
-        List<Point3d> point3dList = new List<Point3d>();
-        List<Vector3d> vector3dList = new List<Vector3d>();
+        List<Point3d> points = new List<Point3d>();
+        List<Vector3d> directions = new List<Vector3d>();
         SafetyGeometry type = safety.Type;
         Curve curve;
         if (type == SafetyGeometry.Sphere)
         {
             NurbsSurface nurbsSurface = NurbsSurface.CreateFromSphere(new Sphere(safety.SphereCenter, safety.SphereRadius));
-            double rs;
-            double t0;
+            double startU;
+            double startV;
             // Start and end are projected to sphere (u,v) parameters so the shortest path runs
             // over the safety surface, not through it.
-            nurbsSurface.ClosestPoint(start, out rs, out t0);
-            double rs2;
-            double t1;
-            nurbsSurface.ClosestPoint(end, out rs2, out t1);
-            curve = nurbsSurface.ShortPath(new Point2d(rs, t0), new Point2d(rs2, t1), UnitConverter.ConvertToMillimeters(0.005));
+            nurbsSurface.ClosestPoint(start, out startU, out startV);
+            double endU;
+            double endV;
+            nurbsSurface.ClosestPoint(end, out endU, out endV);
+            curve = nurbsSurface.ShortPath(new Point2d(startU, startV), new Point2d(endU, endV), UnitConverter.ConvertToMillimeters(0.005));
         }
         else
         {
@@ -80,30 +77,29 @@ internal class FiveAxisPath : MoveHolder
         }
         Polyline polyline = CurveGeometryHelpers.PolylineAlongCurveSegments(curve, UnitConverter.ConvertToMillimeters(0.01), 0.2);
         // A zero-length polyline, when start equals end, takes its fraction from the vertex index instead.
-        double num1 = polyline.Length;
-        double num2 = 0.0;
+        double length = polyline.Length;
+        double walked = 0.0;
         // Seeding with the first vertex makes the first step add zero distance.
-        Point3d point3d = polyline[0];
+        Point3d previous = polyline[0];
         foreach (Point3d point in polyline)
         {
-            point3dList.Add(point);
+            points.Add(point);
             // Cumulative length walked so far; dividing by the full polyline length gives the
             // blend fraction, from 0 at the first point to 1 at the last, so the tool direction
             // starts at startDirection and ends at endDirection.
-            num2 += point3d.DistanceTo(point);
-            point3d = point;
-            vector3dList.Add(CurveGeometryHelpers.RotateTowardWithDocTolerance(startDirection, endDirection, num1 > 0.0 ? num2 / num1 : (polyline.Count > 1 ? (point3dList.Count - 1) / (double)(polyline.Count - 1) : 1.0)));
+            walked += previous.DistanceTo(point);
+            previous = point;
+            directions.Add(CurveGeometryHelpers.RotateTowardWithDocTolerance(startDirection, endDirection, length > 0.0 ? walked / length : (polyline.Count > 1 ? (points.Count - 1) / (double)(polyline.Count - 1) : 1.0)));
         }
-        MovePoint[] movePointArray1 = new MovePoint[point3dList.Count];
-        for (int index = 0; index < point3dList.Count; ++index)
-            movePointArray1[index] = new MovePoint(point3dList[index], vector3dList[index]);
-        FiveAxisTransfer fiveAxisTransfer1 = new FiveAxisTransfer();
-        fiveAxisTransfer1.Points = movePointArray1;
-        FiveAxisTransfer fiveAxisTransfer2 = fiveAxisTransfer1;
+        MovePoint[] movePoints = new MovePoint[points.Count];
+        for (int index = 0; index < points.Count; ++index)
+            movePoints[index] = new MovePoint(points[index], directions[index]);
+        FiveAxisTransfer transfer = new FiveAxisTransfer();
+        transfer.Points = movePoints;
         return new FiveAxisPath()
         {
             OrientationAxes = null,
-            Move = fiveAxisTransfer2
+            Move = transfer
         };
     }
 }

@@ -105,91 +105,91 @@ internal class MoveFactory : MoveHolder
   /// </summary>
   internal static MoveFactory CreateDrillHole(Point3d point, double depth, DrillTapParameters parameters, PeckDrillParameters peckParameters, TapParameters tapParameters)
   {
-    List<MovePoint> list = new List<MovePoint>();
-    List<DrillFeedRate> list2 = new List<DrillFeedRate>();
+    List<MovePoint> points = new List<MovePoint>();
+    List<DrillFeedRate> rates = new List<DrillFeedRate>();
     double clearance = parameters.Clearance;
     if (clearance > 0.0)
     {
-      list.Add(new MovePoint(point + parameters.Clearance * Vector3d.ZAxis, Vector3d.ZAxis));
-      list.Add(new MovePoint(point, Vector3d.ZAxis));
-      list2.Add(DrillFeedRate.Rapid);
+      points.Add(new MovePoint(point + parameters.Clearance * Vector3d.ZAxis, Vector3d.ZAxis));
+      points.Add(new MovePoint(point, Vector3d.ZAxis));
+      rates.Add(DrillFeedRate.Rapid);
     }
     else
     {
-      list.Add(new MovePoint(point, Vector3d.ZAxis));
+      points.Add(new MovePoint(point, Vector3d.ZAxis));
     }
     switch (parameters.OperationType)
     {
       case DrillTapOperation.PeckDrill:
         {
-          double num3 = 0.0;
-          int num4 = 0;
-          Point3d point3d = point;
+          double drilled = 0.0;
+          int pecks = 0;
+          Point3d current = point;
           while (true)
           {
             // The peck length starts at Peck and shrinks by the reduction factor once per earlier
             // peck, only when the factor lies strictly between 0 and 1. It never drops below
             // MinimumPeck and never passes the full depth. With Peck 2, factor 0.5 and minimum
             // 0.6, the pecks are 2, 1 and 0.6.
-            double num5 = peckParameters.Peck;
+            double peck = peckParameters.Peck;
             if (peckParameters.PeckReductionFactor > 0.0 && peckParameters.PeckReductionFactor < 1.0)
             {
-              for (int j = 0; j < num4; j++)
+              for (int j = 0; j < pecks; j++)
               {
-                num5 *= peckParameters.PeckReductionFactor;
+                peck *= peckParameters.PeckReductionFactor;
               }
             }
-            if (num5 < peckParameters.MinimumPeck)
+            if (peck < peckParameters.MinimumPeck)
             {
-              num5 = peckParameters.MinimumPeck;
+              peck = peckParameters.MinimumPeck;
             }
             // Once a reduced peck no longer advances the depth, the hole is finished.
-            if (num3 + num5 <= num3)
+            if (drilled + peck <= drilled)
             {
-              num5 = depth - num3;
+              peck = depth - drilled;
             }
-            if (depth - num3 < num5)
+            if (depth - drilled < peck)
             {
-              num5 = depth - num3;
+              peck = depth - drilled;
             }
-            Point3d point3d2 = point3d - num5 * Vector3d.ZAxis;
-            list.Add(new MovePoint(point3d2, Vector3d.ZAxis));
-            list2.Add(DrillFeedRate.Cutting);
-            num4++;
-            point3d = point3d2;
-            num3 += num5;
+            Point3d peckEnd = current - peck * Vector3d.ZAxis;
+            points.Add(new MovePoint(peckEnd, Vector3d.ZAxis));
+            rates.Add(DrillFeedRate.Cutting);
+            pecks++;
+            current = peckEnd;
+            drilled += peck;
             // Stops as soon as the accumulated depth reaches the full depth, so no retract follows
             // the last peck.
-            if (!(num3 < depth))
+            if (!(drilled < depth))
             {
               break;
             }
             // Every PeckCount pecks the tool goes fully back to the surface; otherwise it makes a
             // partial retract if that is above the approach distance. Either way it comes back
             // down rapidly to just above the current bottom.
-            if (peckParameters.PeckCount > 0 && num4 % peckParameters.PeckCount == 0)
+            if (peckParameters.PeckCount > 0 && pecks % peckParameters.PeckCount == 0)
             {
-              list.Add(new MovePoint(point, Vector3d.ZAxis));
-              list2.Add(DrillFeedRate.Rapid);
+              points.Add(new MovePoint(point, Vector3d.ZAxis));
+              rates.Add(DrillFeedRate.Rapid);
             }
             else if (peckParameters.RetractDistance > peckParameters.PeckApproachDistance)
             {
-              list.Add(new MovePoint(point3d + peckParameters.RetractDistance * Vector3d.ZAxis, Vector3d.ZAxis));
-              list2.Add(DrillFeedRate.Rapid);
+              points.Add(new MovePoint(current + peckParameters.RetractDistance * Vector3d.ZAxis, Vector3d.ZAxis));
+              rates.Add(DrillFeedRate.Rapid);
             }
-            list.Add(new MovePoint(point3d + peckParameters.PeckApproachDistance * Vector3d.ZAxis, Vector3d.ZAxis));
-            list2.Add(DrillFeedRate.Rapid);
+            points.Add(new MovePoint(current + peckParameters.PeckApproachDistance * Vector3d.ZAxis, Vector3d.ZAxis));
+            rates.Add(DrillFeedRate.Rapid);
           }
           // A dwell repeats the bottom point, giving a segment of zero length.
           if (parameters.Dwell > 0.0)
           {
-            list.Add(new MovePoint(point3d, Vector3d.ZAxis));
-            list2.Add(DrillFeedRate.Dwell);
+            points.Add(new MovePoint(current, Vector3d.ZAxis));
+            rates.Add(DrillFeedRate.Dwell);
           }
           // This retract uses parameters.Clearance with no check, so a zero clearance ends at the
           // surface.
-          list.Add(new MovePoint(point + parameters.Clearance * Vector3d.ZAxis, Vector3d.ZAxis));
-          list2.Add(DrillFeedRate.Rapid);
+          points.Add(new MovePoint(point + parameters.Clearance * Vector3d.ZAxis, Vector3d.ZAxis));
+          rates.Add(DrillFeedRate.Rapid);
           break;
         }
       case DrillTapOperation.Drill:
@@ -197,26 +197,26 @@ internal class MoveFactory : MoveHolder
       case DrillTapOperation.Ream:
       case DrillTapOperation.Tap:
         {
-          list.Add(new MovePoint(point - depth * Vector3d.ZAxis, Vector3d.ZAxis));
-          list2.Add(DrillFeedRate.Cutting);
+          points.Add(new MovePoint(point - depth * Vector3d.ZAxis, Vector3d.ZAxis));
+          rates.Add(DrillFeedRate.Cutting);
           if (parameters.Dwell > 0.0)
           {
-            list.Add(new MovePoint(point - depth * Vector3d.ZAxis, Vector3d.ZAxis));
-            list2.Add(DrillFeedRate.Dwell);
+            points.Add(new MovePoint(point - depth * Vector3d.ZAxis, Vector3d.ZAxis));
+            rates.Add(DrillFeedRate.Dwell);
           }
-          list.Add(new MovePoint(point + clearance * Vector3d.ZAxis, Vector3d.ZAxis));
+          points.Add(new MovePoint(point + clearance * Vector3d.ZAxis, Vector3d.ZAxis));
           // The feed rate for the way out depends on the operation: reaming cuts on the way out,
           // tapping reverses out, and the other cycles leave at rapid.
           switch (parameters.OperationType)
           {
             case DrillTapOperation.Ream:
-              list2.Add(DrillFeedRate.Cutting);
+              rates.Add(DrillFeedRate.Cutting);
               break;
             case DrillTapOperation.Tap:
-              list2.Add(DrillFeedRate.ReverseCutting);
+              rates.Add(DrillFeedRate.ReverseCutting);
               break;
             default:
-              list2.Add(DrillFeedRate.Rapid);
+              rates.Add(DrillFeedRate.Rapid);
               break;
           }
           break;
@@ -226,8 +226,8 @@ internal class MoveFactory : MoveHolder
     {
       Move = new DrillHole
       {
-        Points = list.ToArray(),
-        FeedRates = list2.ToArray(),
+        Points = points.ToArray(),
+        FeedRates = rates.ToArray(),
         Dwell = parameters.Dwell,
         StartPoint = point
       }
@@ -241,94 +241,93 @@ internal class MoveFactory : MoveHolder
   /// </summary>
   internal static MoveFactory CreateLeadIn(LeadInOut lio, Point3d start, Vector3d pathDirection, CurveSide curveSide, double tolerance, bool direction)
   {
-    Point3d point3d = Point3d.Unset;
+    Point3d extensionEnd = Point3d.Unset;
     if (lio.LeadInExtendDistance > 0.0)
     {
-      point3d = start - lio.LeadInExtendDistance * pathDirection;
+      extensionEnd = start - lio.LeadInExtendDistance * pathDirection;
       if (lio.LeadInExtendAngle != 0.0)
       {
-        point3d.Transform(Transform.Rotation(RhinoMath.ToRadians(lio.LeadInExtendAngle), (curveSide == CurveSide.Right) ? Vector3d.ZAxis : (-Vector3d.ZAxis), start));
-        pathDirection = start - point3d;
+        extensionEnd.Transform(Transform.Rotation(RhinoMath.ToRadians(lio.LeadInExtendAngle), (curveSide == CurveSide.Right) ? Vector3d.ZAxis : (-Vector3d.ZAxis), start));
+        pathDirection = start - extensionEnd;
         pathDirection.Unitize();
       }
     }
     Arc arc = Arc.Unset;
     if (lio.LeadInArcRad > 0.0 && lio.LeadInArcAngle > 0.0)
     {
-      Point3d point3d2 = (point3d == Point3d.Unset) ? start : point3d;
+      Point3d arcEnd = (extensionEnd == Point3d.Unset) ? start : extensionEnd;
       Vector3d forward = CurveGeometryHelpers.CrossOnSide(pathDirection, Vector3d.ZAxis, curveSide, 1.0);
       double radius = lio.LeadInArcRad;
       // Puts the arc on the side given by curveSide, tangent to pathDirection. The arc is reversed
       // so it ends where the extension or start is.
-      Point3d point3d3 = point3d2 + radius * (forward - pathDirection);
-      Circle circle = new Circle(point3d2, -pathDirection, point3d3);
+      Point3d arcPoint = arcEnd + radius * (forward - pathDirection);
+      Circle circle = new Circle(arcEnd, -pathDirection, arcPoint);
       arc = new Arc(circle, RhinoMath.ToRadians(lio.LeadInArcAngle));
       arc.Reverse();
     }
-    List<MovePoint> list = new List<MovePoint>();
+    List<MovePoint> points = new List<MovePoint>();
     // The ramp rise per unit of path length comes either from RampHeight spread over the whole
     // lead length, or from the tangent of RampAngle. With a height of 2, an extension of 5 and a
     // quarter arc of radius 3, the lead length is about 9.71 and the slope about 0.206.
-    bool flag = lio.UseRampHeight ? (lio.RampHeight > 0.0) : (lio.RampAngle > 0.0);
-    double num = lio.LeadInExtendDistance + RhinoMath.ToRadians(lio.LeadInArcAngle) * lio.LeadInArcRad;
-    double num2 = lio.UseRampHeight ? (lio.RampHeight / num) : Math.Tan(RhinoMath.ToRadians(lio.RampAngle));
+    bool ramps = lio.UseRampHeight ? (lio.RampHeight > 0.0) : (lio.RampAngle > 0.0);
+    double leadLength = lio.LeadInExtendDistance + RhinoMath.ToRadians(lio.LeadInArcAngle) * lio.LeadInArcRad;
+    double slope = lio.UseRampHeight ? (lio.RampHeight / leadLength) : Math.Tan(RhinoMath.ToRadians(lio.RampAngle));
     if (arc != Arc.Unset)
     {
       // A true arc move is kept only without a ramp, with direction set, and for an axis-aligned
       // arc. Otherwise the arc is approximated by points within tolerance.
-      if (!flag && direction && CurveGeometryHelpers.IsArcAxisAligned(arc))
+      if (!ramps && direction && CurveGeometryHelpers.IsArcAxisAligned(arc))
       {
-        list.Add(new MovePoint(arc, true, Vector3d.ZAxis));
-        list.Add(new MovePoint(arc, false, Vector3d.ZAxis));
+        points.Add(new MovePoint(arc, true, Vector3d.ZAxis));
+        points.Add(new MovePoint(arc, false, Vector3d.ZAxis));
       }
       else
       {
-        Point3d[] array = CurveGeometryHelpers.ApproximateArcPoints(arc, tolerance);
-        if (flag)
+        Point3d[] arcPoints = CurveGeometryHelpers.ApproximateArcPoints(arc, tolerance);
+        if (ramps)
         {
           if (lio.LeadInExtendDistance > 0.0)
           {
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < arcPoints.Length; i++)
             {
-              array[i] = array[i] + lio.LeadInExtendDistance * num2 * Vector3d.ZAxis;
+              arcPoints[i] = arcPoints[i] + lio.LeadInExtendDistance * slope * Vector3d.ZAxis;
             }
           }
           // Raises each arc point by the arc length still left to start, plus the extension lift
           // above. The last point keeps only the extension lift, so it joins the extension
           // smoothly.
-          for (int num3 = array.Length - 2; num3 >= 0; num3--)
+          for (int index = arcPoints.Length - 2; index >= 0; index--)
           {
-            double depth = RhinoMath.ToRadians((array.Length - (num3 + 1)) * (lio.LeadInArcAngle / (double)array.Length)) * lio.LeadInArcRad;
-            array[num3] = array[num3] + depth * num2 * Vector3d.ZAxis;
+            double arcLength = RhinoMath.ToRadians((arcPoints.Length - (index + 1)) * (lio.LeadInArcAngle / (double)arcPoints.Length)) * lio.LeadInArcRad;
+            arcPoints[index] = arcPoints[index] + arcLength * slope * Vector3d.ZAxis;
           }
         }
-        Point3d[] array2 = array;
-        foreach (Point3d point in array2)
+        foreach (Point3d point in arcPoints)
         {
-          list.Add(new MovePoint(point, Vector3d.ZAxis));
+          points.Add(new MovePoint(point, Vector3d.ZAxis));
         }
       }
     }
-    if (point3d != Point3d.Unset)
+    if (extensionEnd != Point3d.Unset)
     {
       if (arc == Arc.Unset)
       {
-        if (flag)
+        if (ramps)
         {
-          list.Add(new MovePoint(point3d + lio.LeadInExtendDistance * num2 * Vector3d.ZAxis, Vector3d.ZAxis));
+          points.Add(new MovePoint(extensionEnd + lio.LeadInExtendDistance * slope * Vector3d.ZAxis, Vector3d.ZAxis));
         }
         else
         {
-          list.Add(new MovePoint(point3d, Vector3d.ZAxis));
+          points.Add(new MovePoint(extensionEnd, Vector3d.ZAxis));
         }
       }
-      list.Add(new MovePoint(start, Vector3d.ZAxis));
+      points.Add(new MovePoint(start, Vector3d.ZAxis));
     }
     return new MoveFactory
     {
       Move = new LeadIn
       {
-        Points = list.ToArray()
+        Points = points.ToArray()
       }
     };
   }
@@ -339,93 +338,92 @@ internal class MoveFactory : MoveHolder
   /// </summary>
   internal static MoveFactory CreateLeadOut(LeadInOut lio, Point3d start, Vector3d pathDirection, CurveSide curveSide, double tolerance, bool direction)
   {
-    Point3d point3d = Point3d.Unset;
+    Point3d extensionEnd = Point3d.Unset;
     if (lio.LeadOutExtendDistance > 0.0)
     {
-      point3d = start + lio.LeadOutExtendDistance * pathDirection;
+      extensionEnd = start + lio.LeadOutExtendDistance * pathDirection;
       if (lio.LeadOutExtendAngle != 0.0)
       {
-        point3d.Transform(Transform.Rotation(RhinoMath.ToRadians(lio.LeadOutExtendAngle), (curveSide == CurveSide.Left) ? Vector3d.ZAxis : (-Vector3d.ZAxis), start));
-        pathDirection = point3d - start;
+        extensionEnd.Transform(Transform.Rotation(RhinoMath.ToRadians(lio.LeadOutExtendAngle), (curveSide == CurveSide.Left) ? Vector3d.ZAxis : (-Vector3d.ZAxis), start));
+        pathDirection = extensionEnd - start;
         pathDirection.Unitize();
       }
     }
     Arc arc = Arc.Unset;
     if (lio.LeadOutArcRad > 0.0 && lio.LeadOutArcAngle > 0.0)
     {
-      Point3d point3d2 = (point3d == Point3d.Unset) ? start : point3d;
+      Point3d arcEnd = (extensionEnd == Point3d.Unset) ? start : extensionEnd;
       Vector3d forward = CurveGeometryHelpers.CrossOnSide(pathDirection, Vector3d.ZAxis, curveSide, 1.0);
       double radius = lio.LeadOutArcRad;
-      Point3d point3d3 = point3d2 + radius * (forward + pathDirection);
-      Circle circle = new Circle(point3d2, pathDirection, point3d3);
+      Point3d arcPoint = arcEnd + radius * (forward + pathDirection);
+      Circle circle = new Circle(arcEnd, pathDirection, arcPoint);
       arc = new Arc(circle, RhinoMath.ToRadians(lio.LeadOutArcAngle));
     }
-    List<MovePoint> list = new List<MovePoint>();
-    bool flag = lio.UseRampHeightLeadOut ? (lio.RampHeightLeadOut > 0.0) : (lio.RampAngleLeadOut > 0.0);
-    double num = lio.LeadOutExtendDistance + RhinoMath.ToRadians(lio.LeadOutArcAngle) * lio.LeadOutArcRad;
-    double num2 = lio.UseRampHeightLeadOut ? (lio.RampHeightLeadOut / num) : Math.Tan(RhinoMath.ToRadians(lio.RampAngleLeadOut));
-    if (point3d != Point3d.Unset)
+    List<MovePoint> points = new List<MovePoint>();
+    bool ramps = lio.UseRampHeightLeadOut ? (lio.RampHeightLeadOut > 0.0) : (lio.RampAngleLeadOut > 0.0);
+    double leadLength = lio.LeadOutExtendDistance + RhinoMath.ToRadians(lio.LeadOutArcAngle) * lio.LeadOutArcRad;
+    double slope = lio.UseRampHeightLeadOut ? (lio.RampHeightLeadOut / leadLength) : Math.Tan(RhinoMath.ToRadians(lio.RampAngleLeadOut));
+    if (extensionEnd != Point3d.Unset)
     {
       // When an arc follows, no separate extension-end point is added, because the arc begins at
       // that point.
       if (arc != Arc.Unset)
       {
-        list.Add(new MovePoint(start, Vector3d.ZAxis));
+        points.Add(new MovePoint(start, Vector3d.ZAxis));
       }
-      else if (flag)
+      else if (ramps)
       {
-        list.Add(new MovePoint(start, Vector3d.ZAxis));
-        list.Add(new MovePoint(point3d + lio.LeadOutExtendDistance * num2 * Vector3d.ZAxis, Vector3d.ZAxis));
+        points.Add(new MovePoint(start, Vector3d.ZAxis));
+        points.Add(new MovePoint(extensionEnd + lio.LeadOutExtendDistance * slope * Vector3d.ZAxis, Vector3d.ZAxis));
       }
       else
       {
-        list.Add(new MovePoint(start, Vector3d.ZAxis));
-        list.Add(new MovePoint(point3d, Vector3d.ZAxis));
+        points.Add(new MovePoint(start, Vector3d.ZAxis));
+        points.Add(new MovePoint(extensionEnd, Vector3d.ZAxis));
       }
     }
     if (arc != Arc.Unset)
     {
-      if (!flag && direction && CurveGeometryHelpers.IsArcAxisAligned(arc))
+      if (!ramps && direction && CurveGeometryHelpers.IsArcAxisAligned(arc))
       {
-        list.Add(new MovePoint(arc, true, Vector3d.ZAxis));
-        list.Add(new MovePoint(arc, false, Vector3d.ZAxis));
+        points.Add(new MovePoint(arc, true, Vector3d.ZAxis));
+        points.Add(new MovePoint(arc, false, Vector3d.ZAxis));
         return new MoveFactory
         {
           Move = new LeadOut
           {
-            Points = list.ToArray()
+            Points = points.ToArray()
           }
         };
       }
-      Point3d[] array = CurveGeometryHelpers.ApproximateArcPoints(arc, tolerance);
-      if (flag)
+      Point3d[] arcPoints = CurveGeometryHelpers.ApproximateArcPoints(arc, tolerance);
+      if (ramps)
       {
         if (lio.LeadOutExtendDistance > 0.0)
         {
-          for (int i = 0; i < array.Length; i++)
+          for (int i = 0; i < arcPoints.Length; i++)
           {
-            array[i] = array[i] + lio.LeadOutExtendDistance * num2 * Vector3d.ZAxis;
+            arcPoints[i] = arcPoints[i] + lio.LeadOutExtendDistance * slope * Vector3d.ZAxis;
           }
         }
         // The first arc point is left at the extension height, and later points rise with the arc
         // length travelled from it.
-        for (int j = 1; j < array.Length; j++)
+        for (int j = 1; j < arcPoints.Length; j++)
         {
-          double depth = RhinoMath.ToRadians((double)j * (lio.LeadOutArcAngle / (double)array.Length)) * lio.LeadOutArcRad;
-          array[j] = array[j] + depth * num2 * Vector3d.ZAxis;
+          double arcLength = RhinoMath.ToRadians((double)j * (lio.LeadOutArcAngle / (double)arcPoints.Length)) * lio.LeadOutArcRad;
+          arcPoints[j] = arcPoints[j] + arcLength * slope * Vector3d.ZAxis;
         }
       }
-      Point3d[] array2 = array;
-      foreach (Point3d point in array2)
+      foreach (Point3d point in arcPoints)
       {
-        list.Add(new MovePoint(point, Vector3d.ZAxis));
+        points.Add(new MovePoint(point, Vector3d.ZAxis));
       }
     }
     return new MoveFactory
     {
       Move = new LeadOut
       {
-        Points = list.ToArray()
+        Points = points.ToArray()
       }
     };
   }

@@ -133,13 +133,13 @@ internal static class ProgramPoster
 
         // Grab this program settings
         settings = DocumentResourceFiles.ReadFile<PostSettings>(activeProgram.Notes, true);
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
         ArcHelpTexts post = new ArcHelpTexts(settings);
 
         // The program always starts the same
-        fingle.Append(post.Begin(activeProgram));
+        code.Append(post.Begin(activeProgram));
         // Modal settings cover every toolpath and are written once, before any tool is enabled.
-        fingle.Append(post.ModalSettings(activeProgram.Toolpaths));
+        code.Append(post.ModalSettings(activeProgram.Toolpaths));
 
         // This loop iterates through each toolpath, and each move in each toolpath
         for (int i = 0; i < activeProgram.Toolpaths.Length; i++)
@@ -151,38 +151,38 @@ internal static class ProgramPoster
             if (i == 0)
             {
                 // This is the first toolset, activate it immediately
-                fingle.Append(post.MachineEnable());
+                code.Append(post.MachineEnable());
             }
             else if (activeProgram.Toolpaths[i - 1].CuttingTool.Number != toolpath.CuttingTool.Number)
             {
                 // This toolpath specifies a different tool from the previous one,
                 // so change the tool
-                fingle.Append(post.MachineTool(toolpath.CuttingTool.Number));
+                code.Append(post.MachineTool(toolpath.CuttingTool.Number));
             }
 
             // This will switch tool offsets, if necessary
-            fingle.Append(post.ActivateToolpath(toolpath));
+            code.Append(post.ActivateToolpath(toolpath));
 
             // Call the appropriate function for each toolpath type
             switch (toolpath.Kind)
             {
                 case ToolpathType.TwoAxisDrilling:
                 case ToolpathType.ThreeAxisDrilling:
-                    fingle.Append(PostDrilling(post));
+                    code.Append(PostDrilling(post));
                     break;
 
                 case ToolpathType.TwoAxisProfile:
-                    fingle.Append(PostTwoAxisProfile(post));
+                    code.Append(PostTwoAxisProfile(post));
                     break;
 
                 case ToolpathType.ThreeAxisProfile:
                 case ToolpathType.DiscProfile:
-                    fingle.Append(PostThreeAxisProfile(post));
+                    code.Append(PostThreeAxisProfile(post));
                     break;
 
                 case ToolpathType.FiveAxisProfile:
                 case ToolpathType.MultiAxisDrilling:
-                    fingle.Append(PostFiveAxis(post));
+                    code.Append(PostFiveAxis(post));
                     break;
 
                 default:
@@ -191,21 +191,21 @@ internal static class ProgramPoster
                     throw new UnsupportedToolpathException(toolpath.Kind);
             }
 
-            fingle.Append(post.DeactivateToolpath());
+            code.Append(post.DeactivateToolpath());
         }
 
         // Finish the program, and return the text
-        fingle.Append(post.End());
+        code.Append(post.End());
 
         // Allow the settings to rework the final post as necessary
         if (settings.UseLineNumbers)
         {
             // Line numbering rewrites the finished text as a whole, so it must run after End has
             // been appended.
-            return post.Translate(fingle.ToString());
+            return post.Translate(code.ToString());
         }
 
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>
@@ -213,7 +213,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostTwoAxisProfile(ArcHelpTexts post)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
 
         foreach (Move move in post.ActiveToolpath.Moves)
         {
@@ -223,7 +223,7 @@ internal static class ProgramPoster
                 case TwoAxisCut _:
                 case LeadIn _:
                 case LeadOut _:
-                    fingle.Append(PostCut(post, move));
+                    code.Append(PostCut(post, move));
                     break;
 
                 // The transfer just moves somewhere safe, it isn't a cut
@@ -231,34 +231,34 @@ internal static class ProgramPoster
                     // Only the transfer's last point is posted. Any intermediate points are
                     // dropped, and the machine rapids straight there.
                     Point3d xb = tr.Points.Last().Point;
-                    fingle.Append(post.OpWayPointRapid(xb[0], xb[1], xb[2]));
+                    code.Append(post.OpWayPointRapid(xb[0], xb[1], xb[2]));
                     break;
 
                 // The retract is either a full retract, or to the starting
                 // plunging height
                 case Retract r:
                     Point3d xp = r.LastPoint;
-                    fingle.Append(post.OpWayPointRapid(xp[0], xp[1], xp[2]));
+                    code.Append(post.OpWayPointRapid(xp[0], xp[1], xp[2]));
                     break;
 
                 // Approach is a place for the posts to do something special
                 // before starting the cut.
                 case Approach appr:
-                    fingle.Append(PostApproach(post, appr));
+                    code.Append(PostApproach(post, appr));
                     break;
 
                 // Straight Link is a cut to the point given in the move
                 case StraightLink sl:
                     // The link is cut at the cutting rate to its last point only.
                     var pl = sl.LastPoint;
-                    fingle.Append(post.OpWayPointCut(pl[0], pl[1], pl[2], post.CuttingRate));
+                    code.Append(post.OpWayPointCut(pl[0], pl[1], pl[2], post.CuttingRate));
                     break;
 
                 default:
                     throw new UnsupportedMoveException(move, post.ActiveToolpath);
             }
         }
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>
@@ -266,7 +266,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostDrilling(ArcHelpTexts post)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
         Move[] moves = post.ActiveToolpath.Moves;
         DrillingProgramToolpath toolpath = post.ActiveToolpath as DrillingProgramToolpath;
         // Here "first" is true while a canned cycle is open. The first cycle hole writes the full
@@ -278,7 +278,7 @@ internal static class ProgramPoster
             switch (move)
             {
                 case Approach approach:
-                    fingle.Append(PostApproach(post, approach));
+                    code.Append(PostApproach(post, approach));
                     break;
 
                 // The retract and transfers are rapids, but each
@@ -290,7 +290,7 @@ internal static class ProgramPoster
                     // controller, then posts its rapids.
                     if (move is Retract && first)
                     {
-                        fingle.Append(post.MachineControllerRetract());
+                        code.Append(post.MachineControllerRetract());
                         first = false;
                     }
 
@@ -299,7 +299,7 @@ internal static class ProgramPoster
                     for (int i = 1; i < move.Count; i++)
                     {
                         var w = move[i].Point;
-                        fingle.Append(post.OpWayPointRapid(w.X, w.Y, w.Z));
+                        code.Append(post.OpWayPointRapid(w.X, w.Y, w.Z));
                     }
                     break;
 
@@ -361,9 +361,9 @@ internal static class ProgramPoster
                             // Retract, only the approach is written, because the Retract will
                             // close the cycle.
                             if (moves[index + 1] is Retract)
-                                fingle.Append(post.MachineDrillCycleApproach(xcoord, ycoord));
+                                code.Append(post.MachineDrillCycleApproach(xcoord, ycoord));
                             else
-                                fingle.Append(post.MachineDrillCycleApproachAndMove(xcoord, ycoord));
+                                code.Append(post.MachineDrillCycleApproachAndMove(xcoord, ycoord));
                         }
                         else
                         {
@@ -373,24 +373,24 @@ internal static class ProgramPoster
                             {
                                 case DrillTapOperation.Drill:
                                 case DrillTapOperation.CounterSink:
-                                    fingle.Append(post.MachineDrill(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell));
+                                    code.Append(post.MachineDrill(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell));
                                     break;
                                 case DrillTapOperation.PeckDrill:
                                     var peck = toolpath.PeckSettings;
-                                    fingle.Append(post.MachinePeck(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
+                                    code.Append(post.MachinePeck(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
                                                 peck.Peck, peck.MinimumPeck, peck.PeckReductionFactor, peck.RetractDistance,
                                                 peck.PeckApproachDistance));
                                     break;
                                 case DrillTapOperation.Ream:
-                                    fingle.Append(post.MachineReaming(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell));
+                                    code.Append(post.MachineReaming(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell));
                                     break;
                                 case DrillTapOperation.Tap:
                                     var tap = toolpath.TapSettings;
                                     if (tap.RigidTapping)
-                                        fingle.Append(post.MachineRigidTapping(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
+                                        code.Append(post.MachineRigidTapping(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
                                                 toolpath.TapSettings.SpindleOrientation));
                                     else
-                                        fingle.Append(post.MachineTapping(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
+                                        code.Append(post.MachineTapping(coordinates, clearance, xcoord, ycoord, holedepth, dh.Dwell,
                                                 toolpath.TapSettings.SpindleOrientation));
                                     break;
                             }
@@ -403,21 +403,21 @@ internal static class ProgramPoster
                     {
                         // Without a cycle, the Retract and transfer handling above never sees
                         // "first" set, so no controller retract is emitted.
-                        fingle.Append(PostDrillCycle(post, dh, toolpath.DrillTapSettings, toolpath.TapSettings));
+                        code.Append(PostDrillCycle(post, dh, toolpath.DrillTapSettings, toolpath.TapSettings));
                     }
                     break;
 
                 // This move re-aligns the machine for a particular approach for the
                 // drilling cycle
                 case Reconfigure config:
-                    fingle.Append(PostReconfigure(post, config));
+                    code.Append(PostReconfigure(post, config));
                     break;
 
                 default:
                     throw new UnsupportedMoveException(move, post.ActiveToolpath);
             }
         }
-        return fingle.ToString();
+        return code.ToString();
     }
 
 
@@ -427,7 +427,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostDrillCycle(ArcHelpTexts post, DrillHole move, DrillTapParameters tParams, TapParameters tapParams)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
         switch (tParams.OperationType)
         {
             case DrillTapOperation.Drill:
@@ -448,14 +448,14 @@ internal static class ProgramPoster
                     {
                         // "Cut" in this context means a plunging cut
                         case DrillFeedRate.Cutting:
-                            fingle.Append(post.OpWayPointCut(point.X, point.Y, point.Z, post.CuttingRate));
+                            code.Append(post.OpWayPointCut(point.X, point.Y, point.Z, post.CuttingRate));
                             break;
 
                         // Rapid here could mean moving laterally, but  more likely
                         // rapid is for the first point (positioning over the hole  )
                         // and the second point (retracting to the clearance plane)
                         case DrillFeedRate.Rapid:
-                            fingle.Append(post.OpWayPointRapid(point.X, point.Y, point.Z));
+                            code.Append(post.OpWayPointRapid(point.X, point.Y, point.Z));
                             break;
 
                         // Dwell is in between cuts for the final drilled hole location
@@ -464,7 +464,7 @@ internal static class ProgramPoster
                             // does not move the tool.
                             if (move.Dwell > 0)
                             {
-                                fingle.Append(post.MachineDwell(move.Dwell));
+                                code.Append(post.MachineDwell(move.Dwell));
                             }
                             break;
                     }
@@ -483,29 +483,29 @@ internal static class ProgramPoster
                 {
                     // Rigid tapping orients the spindle and re-enables it before the feed in. The
                     // other path relies on the spindle state already set.
-                    fingle.Append(post.OpSpindleOrient(tapParams.SpindleOrientation));
-                    fingle.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, cspindleRate));
-                    fingle.Append(post.OpWayPointCut(point1.X, point1.Y, point1.Z, post.CuttingRate));
+                    code.Append(post.OpSpindleOrient(tapParams.SpindleOrientation));
+                    code.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, cspindleRate));
+                    code.Append(post.OpWayPointCut(point1.X, point1.Y, point1.Z, post.CuttingRate));
                 }
                 else
                 {
-                    fingle.Append(post.OpWayPointCut(point1.X, point1.Y, point1.Z, post.CuttingRate));
+                    code.Append(post.OpWayPointCut(point1.X, point1.Y, point1.Z, post.CuttingRate));
                 }
                 if (move.Dwell > 0)
                 {
-                    fingle.Append(post.MachineDwell(move.Dwell));
+                    code.Append(post.MachineDwell(move.Dwell));
                 }
                 // The spindle is reversed before feeding back out, so the tap backs out along its
                 // thread.
-                fingle.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, cspindleRate == SpindleDirection.CCW ? SpindleDirection.CW : SpindleDirection.CCW));
-                fingle.Append(post.OpWayPointCut(point2.X, point2.Y, point2.Z, post.CuttingRate));
+                code.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, cspindleRate == SpindleDirection.CCW ? SpindleDirection.CW : SpindleDirection.CCW));
+                code.Append(post.OpWayPointCut(point2.X, point2.Y, point2.Z, post.CuttingRate));
                 // The toolpath's own direction is restored, so the following moves run with the
                 // normal spindle state.
-                fingle.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, post.ToolpathSpindleDirection));
-                fingle.AppendLine();
+                code.Append(post.OpSpindleEnable(post.ToolpathSpindleRate, post.ToolpathSpindleDirection));
+                code.AppendLine();
                 break;
         }
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>
@@ -513,7 +513,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostThreeAxisProfile(ArcHelpTexts post)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
         foreach (Move move in post.ActiveToolpath.Moves)
         {
             switch (move)
@@ -521,14 +521,14 @@ internal static class ProgramPoster
                 // Approach is like the 2x5 approach, but here there may be five
                 // points to move through for approach and/or retract
                 case Approach approach:
-                    fingle.Append(PostApproach(post, approach));
+                    code.Append(PostApproach(post, approach));
                     break;
 
                 // Cutting moves, leads in or leads out
                 case ThreeAxisCut _:
                 case LeadIn _:
                 case LeadOut _:
-                    fingle.Append(PostCut(post, move));
+                    code.Append(PostCut(post, move));
                     break;
 
                 // The transfer just moves somewhere safe, it isn't a cut
@@ -539,27 +539,27 @@ internal static class ProgramPoster
                     var points = from q in move.Points select q.Point;
                     foreach (Point3d p in points)
                     {
-                        fingle.Append(post.OpWayPointRapid(p[0], p[1], p[2]));
+                        code.Append(post.OpWayPointRapid(p[0], p[1], p[2]));
                     }
                     break;
 
                 // A reconfiguration allows move the machine to a specific axis
                 // position, in preparation for a cut or lead in
                 case Reconfigure config:
-                    fingle.Append(PostReconfigure(post, config));
+                    code.Append(PostReconfigure(post, config));
                     break;
 
                 // Straight Link is a cut to the point given in the move
                 case StraightLink sl:
                     var pl = sl.LastPoint;
-                    fingle.Append(post.OpWayPointCut(pl[0], pl[1], pl[2], post.CuttingRate));
+                    code.Append(post.OpWayPointCut(pl[0], pl[1], pl[2], post.CuttingRate));
                     break;
 
                 default:
                     throw new UnsupportedMoveException(move, post.ActiveToolpath);
             }
         }
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>
@@ -567,7 +567,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostFiveAxis(ArcHelpTexts post)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
         // The cast gives null for toolpaths that are not drilling toolpaths. It is dereferenced
         // only for DrillHole moves.
         DrillingProgramToolpath toolpath = post.ActiveToolpath as DrillingProgramToolpath;
@@ -589,7 +589,7 @@ internal static class ProgramPoster
                             // Each point must carry a FiveAxisMachineSolution. Any other solution
                             // type gives null here and fails on the angle lookup.
                             var solution = point.Solution as FiveAxisMachineSolution;
-                            fingle.Append(post.Op5axisRapid(p[0], p[1], p[2],
+                            code.Append(post.Op5axisRapid(p[0], p[1], p[2],
                                 solution.PrimaryAxisAngles[0],
                                 solution.SecondaryAxisAngle));
                         }
@@ -598,7 +598,7 @@ internal static class ProgramPoster
                             // names.
                             Point3d p = move.LastPoint;
                             var solution = move.LastMachineSolution as FiveAxisMachineSolution;
-                            fingle.Append(post.Op5axisCut(p[0], p[1], p[2],
+                            code.Append(post.Op5axisCut(p[0], p[1], p[2],
                                 solution.PrimaryAxisAngles[0],
                                 solution.SecondaryAxisAngle,
                                 post.PlungingRate));
@@ -613,7 +613,7 @@ internal static class ProgramPoster
                             MovePoint point = move[i];
                             Point3d p = point.Point;
                             var solution = point.Solution as FiveAxisMachineSolution;
-                            fingle.Append(post.Op5axisRapid(p[0], p[1], p[2],
+                            code.Append(post.Op5axisRapid(p[0], p[1], p[2],
                                 solution.PrimaryAxisAngles[0],
                                 solution.SecondaryAxisAngle));
                         }
@@ -623,7 +623,7 @@ internal static class ProgramPoster
                 case FiveAxisCut _:
                 case LeadIn _:
                 case LeadOut _:
-                    fingle.Append(PostFiveAxisCut(post, move));
+                    code.Append(PostFiveAxisCut(post, move));
                     break;
 
                 // Transfer or retract is always a series of rapids along the move points
@@ -636,7 +636,7 @@ internal static class ProgramPoster
                         MovePoint point = move[i];
                         Point3d p = point.Point;
                         var solution = point.Solution as FiveAxisMachineSolution;
-                        fingle.Append(post.Op5axisRapid(p[0], p[1], p[2],
+                        code.Append(post.Op5axisRapid(p[0], p[1], p[2],
                             solution.PrimaryAxisAngles[0],
                             solution.SecondaryAxisAngle));
                     }
@@ -644,12 +644,12 @@ internal static class ProgramPoster
 
                 // Reconfiguration only happens for axial drilling toolpaths.
                 case Reconfigure config:
-                    fingle.Append(PostReconfigure(post, config));
+                    code.Append(PostReconfigure(post, config));
                     break;
 
                 // Drill hole happens for 5x3 and 5x5 radial toolpaths
                 case DrillHole dh:
-                    fingle.Append(PostDrillCycle(post, dh, toolpath.DrillTapSettings, toolpath.TapSettings));
+                    code.Append(PostDrillCycle(post, dh, toolpath.DrillTapSettings, toolpath.TapSettings));
                     break;
 
                 // We don't know how to handle any other move type
@@ -658,7 +658,7 @@ internal static class ProgramPoster
             }
         }
 
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>
@@ -666,7 +666,7 @@ internal static class ProgramPoster
     /// </summary>
     private static string PostApproach(ArcHelpTexts post, Approach approach)
     {
-        StringBuilder fingle = new StringBuilder();
+        StringBuilder code = new StringBuilder();
 
         // With plunge enabled, a single-point approach becomes one plunge cut with no rapids.
         if (approach.PlungeEnabled)
@@ -675,21 +675,21 @@ internal static class ProgramPoster
             for (int i = 0; i < approach.Count - 1; i++)
             {
                 var point = approach.Points[i].Point;
-                fingle.Append(post.OpWayPointRapid(point[0], point[1], point[2]));
+                code.Append(post.OpWayPointRapid(point[0], point[1], point[2]));
             }
             // last point is cut at plungin rate
             var backPoint = approach.LastPoint;
-            fingle.Append(post.OpWayPointCut(backPoint[0], backPoint[1], backPoint[2], post.PlungingRate));
+            code.Append(post.OpWayPointCut(backPoint[0], backPoint[1], backPoint[2], post.PlungingRate));
         }
         else
         {
             // Approach is just lots of moving
             foreach (Point3d point in from q in approach.Points select q.Point)
             {
-                fingle.Append(post.OpWayPointRapid(point[0], point[1], point[2]));
+                code.Append(post.OpWayPointRapid(point[0], point[1], point[2]));
             }
         }
-        return fingle.ToString();
+        return code.ToString();
     }
 
     /// <summary>

@@ -691,24 +691,24 @@ internal static class ToolPathCollision
         {
             // The counter starts at -1 so the first increment hands out sample 0; each increment
             // gives one sample to exactly one worker, so no two workers solve the same sample.
-            int num2 = Interlocked.Increment(ref context.sampleCounter);
-            int num = 0;
-            while (num2 < context.sampler.sampleCount)
+            int sample = Interlocked.Increment(ref context.sampleCounter);
+            int solvedSinceReport = 0;
+            while (sample < context.sampler.sampleCount)
             {
-                SolveSample(workerIndex, num2, context.sampler);
-                num = num + 1;
-                num2 = Interlocked.Increment(ref context.sampleCounter);
+                SolveSample(workerIndex, sample, context.sampler);
+                solvedSinceReport = solvedSinceReport + 1;
+                sample = Interlocked.Increment(ref context.sampleCounter);
                 // Cancellation, progress and drawing are only handled every 20 samples, so a
                 // cancelled run can still finish up to 20 more samples per worker.
-                if (num != 20)
+                if (solvedSinceReport != 20)
                 {
                     continue;
                 }
                 if (context.cancellation.IsCancellationRequested) return;
                 // Progress reflects the next sample handed out across all workers, not this
                 // worker's own count, so reports from different workers can arrive out of order.
-                context.progress.Report(100 * (double)num2 / context.sampler.sampleCount);
-                num = 0;
+                context.progress.Report(100 * (double)sample / context.sampler.sampleCount);
+                solvedSinceReport = 0;
                 if (_draw)
                 {
                     AddWorkerGeometry(workerIndex);

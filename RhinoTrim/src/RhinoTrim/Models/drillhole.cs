@@ -67,9 +67,9 @@ namespace RhinoTrim.Models
             Depth = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21803));
             SerializedFeedRates = null;
             FeedRates = new DrillFeedRate[Count - 2];
-            for (int num = 0; num < FeedRates.Length; num++)
+            for (int i = 0; i < FeedRates.Length; i++)
             {
-                FeedRates[num] = (num % 2 == 0) ? DrillFeedRate.Cutting : DrillFeedRate.Rapid;
+                FeedRates[i] = (i % 2 == 0) ? DrillFeedRate.Cutting : DrillFeedRate.Rapid;
             }
         }
 
@@ -157,34 +157,34 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int upTo, double size, bool showTool, bool showAxes)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
-            Point3d point3d = FirstPoint;
-            // Segment num runs from Points[num - 1] to Points[num] and uses FeedRates[num - 1];
-            // upTo must stay below Count.
-            int num = 1;
-            while (num <= upTo)
+            Point3d from = FirstPoint;
+            // Segment i runs from Points[i - 1] to Points[i] and uses FeedRates[i - 1];
+            // location must stay below Count.
+            int i = 1;
+            while (i <= location)
             {
-                Point3d point3d2 = Points[num].Point;
-                DrillFeedRate drillFeedRate = FeedRates[num - 1];
+                Point3d to = Points[i].Point;
+                DrillFeedRate drillFeedRate = FeedRates[i - 1];
                 switch (drillFeedRate)
                 {
                     case DrillFeedRate.ReverseCutting:
-                        pipeline.DrawLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.DrillColor);
+                        pipeline.DrawLine(new Line(from, to), RhinoTrimDocument.Instance.DrillColor);
                         break;
                     case DrillFeedRate.Cutting:
-                        pipeline.DrawLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.DrillColor);
-                        pipeline.DrawPoint(point3d2, RhinoTrimDocument.Instance.DrillPointColor);
+                        pipeline.DrawLine(new Line(from, to), RhinoTrimDocument.Instance.DrillColor);
+                        pipeline.DrawPoint(to, RhinoTrimDocument.Instance.DrillPointColor);
                         break;
                     // Dwell segments start and end at the same point, so no case draws them.
                     case DrillFeedRate.Rapid:
-                        pipeline.DrawDottedLine(new Line(point3d, point3d2), RhinoTrimDocument.Instance.TransferColor);
+                        pipeline.DrawDottedLine(new Line(from, to), RhinoTrimDocument.Instance.TransferColor);
                         break;
                 }
-                point3d = point3d2;
-                num++;
+                from = to;
+                i++;
             }
-            base.DrawAxesUpTo(pipeline, upTo, size, showTool, showAxes);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
 
         internal override void TranslatePoints(Vector3d offset)
