@@ -610,9 +610,8 @@ internal abstract class ProfileToolpathPanel : ToolpathForm
     }
 
     /// <summary>
-    /// Each property setter reads leadInOut live. The lead-in fields are read after they have been
-    /// overwritten, so the lead-out side ends up equal to the old lead-out values instead of the
-    /// old lead-in.
+    /// LeadInOut is a struct, so leadInOut is a copy that keeps the old values while each property
+    /// setter writes the toolpath's own; the lead-out side receives the old lead-in values.
     /// </summary>
     internal void SwapLeadInOut()
     {

@@ -938,11 +938,10 @@ internal class RhinoTrimDocument : ChildItemStore
     }
     
     /// <summary>
-    /// Despite the name, this replaces the selection with just this item rather than adding to it.
-    /// Null is ignored. An item that is already part of the selection is also ignored, so a
+    /// Replaces the selection with just this item. Null is ignored. An item that is already part of the selection is also ignored, so a
     /// multi-selection that contains it stays as it is.
     /// </summary>
-    internal void AddToSelection(GridTreeItem item)
+    internal void SelectOnly(GridTreeItem item)
     {
         if (item == null)
             return;

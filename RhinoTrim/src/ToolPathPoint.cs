@@ -24,11 +24,7 @@ internal struct ToolPathPoint
     private double pointParam;
     private bool isPointAtMovePoint;
     private Vector3d toolAxis;
-    /// <summary>
-    /// The field name is spelled differently from the property; the property OrientationAxis is the
-    /// public name.
-    /// </summary>
-    private Vector3d ortientationAxis;
+    private Vector3d orientationAxis;
     private MachineSolution machineSolution;
     /// <summary>
     /// Reconfiguration points are inserted points; Index does not count them, so Index is not the
@@ -110,8 +106,8 @@ internal struct ToolPathPoint
     /// </summary>
     internal Vector3d OrientationAxis
     {
-        get { return ortientationAxis; }
-        set { ortientationAxis = value; }
+        get { return orientationAxis; }
+        set { orientationAxis = value; }
     }
 
     /// <summary>

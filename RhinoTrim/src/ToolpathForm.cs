@@ -457,7 +457,7 @@ internal abstract class ToolpathForm : PropertyNotifier
 							// The height of the preview plane follows the frame's Z of the cursor.
 							// The surface is built flat at that height and then carried back by
 							// InverseTransform, so it tilts with the frame.
-							Rhino.Geometry.Point3d zValue = RFrame.ToWorld(e.CurrentPoint);
+							Rhino.Geometry.Point3d zValue = RFrame.ToLocal(e.CurrentPoint);
 
 							double height = zValue[2];
 
@@ -481,10 +481,10 @@ internal abstract class ToolpathForm : PropertyNotifier
 					}
 
 					Rhino.Geometry.Point3d point = getPoint.Point();
-					// The picked world point is passed through the chosen frame's ToWorld, and its
+					// The picked world point is passed through the chosen frame's ToLocal, and its
 					// Z is stored as the height. The conduit later draws that height back through
 					// InverseTransform.
-					Rhino.Geometry.Point3d localPoint = (UseRFrameForTransferHeight ? RFrame : RhinoTrim.Models.RFrame.World).ToWorld(point);
+					Rhino.Geometry.Point3d localPoint = (UseRFrameForTransferHeight ? RFrame : RhinoTrim.Models.RFrame.World).ToLocal(point);
 					TransferPlaneHeight = localPoint[2];
 					break;
 				}

@@ -93,7 +93,7 @@ namespace RhinoTrim.Tests
 
 			// A right click on a row of another kind selects that row alone and shows its menu.
 			tree.SelectedItem = (ITreeGridItem)tools[0];
-			document.AddToSelection(machines[0]);
+			document.SelectOnly(machines[0]);
 			Assert.Equal("MachineMenu", document.ContextMenu?.GetType().Name);
 		}
 

@@ -52,7 +52,7 @@ namespace RhinoTrim.Tests
 			var folder = (ToolpathFolderCell)RhinoTrimDocument.Toolpaths[0];
 			var toolpath = CalculatedToolpath(tool, frame, RhinoTrimDocument.Machines.GetMachines().Single());
 			folder.AttachCell(new ToolpathCell(toolpath, folder), true);
-			RhinoTrimDocument.Instance.AddToSelection(folder);
+			RhinoTrimDocument.Instance.SelectOnly(folder);
 			RhinoTrimDocument.Toolpaths.CreateProgram();
 
 			RhinoTrimDocument.Instance.RhinoTrimPanelRowHeight = 30;

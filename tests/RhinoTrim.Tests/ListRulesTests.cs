@@ -101,7 +101,7 @@ namespace RhinoTrim.Tests
 			RhinoTrimDocument.Toolpaths.AddToolpaths(new Toolpath[] { toolpath });
 
 			// A calculated toolpath uses the machine: the user is asked, and cancelling keeps both.
-			RhinoTrimDocument.Instance.AddToSelection(RhinoTrimDocument.Machines[0]);
+			RhinoTrimDocument.Instance.SelectOnly(RhinoTrimDocument.Machines[0]);
 			var asked = AnswerConfirm("Cancel");
 			RhinoTrimDocument.Machines.DeleteMachines();
 			Assert.True(asked());
@@ -109,7 +109,7 @@ namespace RhinoTrim.Tests
 			Assert.Equal((machine.Id, true), (toolpath.ToolId, toolpath.HasPreview));
 
 			// Accepting deletes the frame and clears the toolpath's frame and its moves.
-			RhinoTrimDocument.Instance.AddToSelection(RhinoTrimDocument.RFrames[0]);
+			RhinoTrimDocument.Instance.SelectOnly(RhinoTrimDocument.RFrames[0]);
 			asked = AnswerConfirm("Accept");
 			RhinoTrimDocument.RFrames.DeleteFrames();
 			Assert.True(asked());
@@ -120,7 +120,7 @@ namespace RhinoTrim.Tests
 
 			// Without moves nothing is asked (an unanswered dialog would cancel): the tool goes and
 			// the reference is cleared.
-			RhinoTrimDocument.Instance.AddToSelection(RhinoTrimDocument.Tools[0]);
+			RhinoTrimDocument.Instance.SelectOnly(RhinoTrimDocument.Tools[0]);
 			RhinoTrimDocument.Tools.DeleteSelectedTools();
 			Assert.Empty(RhinoTrimDocument.Tools.GetTools());
 			Assert.Equal(Guid.Empty, toolpath.StartId);
@@ -132,7 +132,7 @@ namespace RhinoTrim.Tests
 			TestHost.Start();
 			TestHost.OpenPanel();
 			RhinoTrimDocument.Programs.AddPrograms(new[] { new Program("P", new ProgramToolpath[0], null) });
-			RhinoTrimDocument.Instance.AddToSelection(RhinoTrimDocument.Programs[0]);
+			RhinoTrimDocument.Instance.SelectOnly(RhinoTrimDocument.Programs[0]);
 
 			RhinoTrimDocument.Programs.EditProgram();
 			Assert.False(RhinoTrimDocument.Programs.IsEditProgramEnabled);

@@ -87,20 +87,20 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
             var list = new List<Point3d>();
             // Once start reaches the last point, the dotted polyline still stops at the plunge
             // start, so the plunge is never drawn dotted.
-            int last = PlungeEnabled && start == Count - 1 ? Count - 2 : start;
+            int last = PlungeEnabled && location == Count - 1 ? Count - 2 : location;
             for (int i = 0; i <= last; i++)
                 list.Add(Points[i].Point);
 
             // The partial dotted segment is skipped on the plunge segment when plunge is on,
             // because that segment is drawn as a plunge line below.
-            if (start < Count - 1 && fraction != double.MinValue && (start < Count - 2 || !PlungeEnabled))
+            if (location < Count - 1 && parameter != double.MinValue && (location < Count - 2 || !PlungeEnabled))
             {
-                var pt = new LineCurve(Points[start].Point, Points[start + 1].Point).PointAt(fraction);
+                var pt = new LineCurve(Points[location].Point, Points[location + 1].Point).PointAt(parameter);
                 if (pt != Point3d.Unset)
                     list.Add(pt);
             }
@@ -109,20 +109,20 @@ namespace RhinoTrim.Models
             {
                 // Partway along the plunge, the line is drawn from the plunge start to the
                 // interpolated point.
-                if (start == Count - 2 && fraction != double.MinValue)
+                if (location == Count - 2 && parameter != double.MinValue)
                 {
                     var start_pt = Points[Count - 2].Point;
-                    var end_pt = new LineCurve(start_pt, LastPoint).PointAt(fraction);
+                    var end_pt = new LineCurve(start_pt, LastPoint).PointAt(parameter);
                     if (end_pt != Point3d.Unset)
                         pipeline.DrawLine(new Line(start_pt, end_pt), RhinoTrimDocument.Instance.PlungeColor);
                 }
-                else if (start == Count - 1)
+                else if (location == Count - 1)
                     pipeline.DrawLine(new Line(Points[Count - 2].Point, LastPoint), RhinoTrimDocument.Instance.PlungeColor);
             }
 
             pipeline.DrawDottedPolyline(list, RhinoTrimDocument.Instance.TransferColor, false);
 
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
 
     }

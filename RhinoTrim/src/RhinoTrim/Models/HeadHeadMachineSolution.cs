@@ -248,8 +248,8 @@ namespace RhinoTrim.Models
                 return new[] { solution };
             }
 
-            // The constant is 180/π, so start_angle is the machine axis tilt from Z in degrees.
-            double start_angle = 57.29577951308232 * Vector3d.VectorAngle(Vector3d.ZAxis, machine.Axis);
+            // start_angle is the machine axis tilt from Z in degrees.
+            double start_angle = RhinoMath.ToDegrees(Vector3d.VectorAngle(Vector3d.ZAxis, machine.Axis));
             // The two mirror-image tilts reach the same part angle. For example, with HeadLength
             // 0, a part at 30° and an axis at 0°, the tilts are +30 and -30.
             double degree_tilt_one = machine.HeadLength + (angle - start_angle);

@@ -44,10 +44,10 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
-            pipeline.DrawCurve(GetPartialCurve(start, fraction), RhinoTrimDocument.Instance.LeadOutColor);
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            pipeline.DrawCurve(GetPartialCurve(location, parameter), RhinoTrimDocument.Instance.LeadOutColor);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
 
 

@@ -173,11 +173,10 @@ namespace RhinoTrim.Models
         #region RFrame space mapping
 
         /// <summary>
-        /// BasisTransform maps into this frame's coordinates, so the parameter names do not match
-        /// what each mapping does.
+        /// BasisTransform maps into this frame's coordinates.
         /// </summary>
-        internal Point3d ToWorld(Point3d wPt) => BasisTransform * wPt;
-        internal Point3d ToLocal(Point3d lPt) => InverseTransform * lPt;
+        internal Point3d ToLocal(Point3d wPt) => BasisTransform * wPt;
+        internal Point3d ToWorld(Point3d lPt) => InverseTransform * lPt;
 
         /// <summary>
         /// Maps the point into frame coordinates, replaces its local Z with the given height, and
@@ -289,7 +288,7 @@ namespace RhinoTrim.Models
                     Point3d[] cpts = gBBox.GetCorners();
                     Point3d[] mapCpts_mm_zeromm = new Point3d[8];
                     for (int i = 0; i < 8; i++)
-                        mapCpts_mm_zeromm[i] = ToWorld(cpts[i]);
+                        mapCpts_mm_zeromm[i] = ToLocal(cpts[i]);
                     //return maximum Z-coord
                     double currMaxZ = mapCpts_mm_zeromm[0][2];
                     foreach (Point3d mappedPt in mapCpts_mm_zeromm)
@@ -302,7 +301,7 @@ namespace RhinoTrim.Models
                     // Flat and linear boxes check all eight corners.
                     Point3d[] other_mapCpts_mm_zeromm = new Point3d[8];
                     for (int i = 0; i < 8; i++)
-                        other_mapCpts_mm_zeromm[i] = ToWorld(other_cpts[i]);
+                        other_mapCpts_mm_zeromm[i] = ToLocal(other_cpts[i]);
                     //return maximum Z-coord
                     double other_currMaxZ = other_mapCpts_mm_zeromm[0][2];
                     foreach (Point3d other_mappedPt in other_mapCpts_mm_zeromm)
@@ -310,7 +309,7 @@ namespace RhinoTrim.Models
                     return other_currMaxZ;
                 case 3:
                     //single point bbox
-                    Point3d mapMaxPt_mm_zeromm = ToWorld(gBBox.Max);
+                    Point3d mapMaxPt_mm_zeromm = ToLocal(gBBox.Max);
                     return mapMaxPt_mm_zeromm[2];
                 default:
                     // Any other result, such as an invalid box, gives 0.

@@ -51,11 +51,11 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
             // Only a marker at the first point is drawn, whatever start and fraction are.
             pipeline.DrawPoint(FirstPoint, RhinoTrimDocument.Instance.ReconfigureColor);
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
     }
 }

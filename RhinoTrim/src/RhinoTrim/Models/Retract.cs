@@ -50,18 +50,18 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
             var list = new List<Point3d>();
             // Points up to and including start are drawn in full; this needs start < Count.
-            for (int i = 0; i <= start; i++)
+            for (int i = 0; i <= location; i++)
                 list.Add(Points[i].Point);
 
             // The loop runs at most once; double.MinValue as fraction means no partial segment is
             // drawn.
-            for (int i = start; i < Count - 1 && fraction != double.MinValue; i++)
+            for (int i = location; i < Count - 1 && parameter != double.MinValue; i++)
             {
-                var pt = new LineCurve(Points[i].Point, Points[i + 1].Point).PointAt(fraction);
+                var pt = new LineCurve(Points[i].Point, Points[i + 1].Point).PointAt(parameter);
                 // An Unset point ends the partial segment without adding anything.
                 if (pt == Point3d.Unset)
                     break;
@@ -71,7 +71,7 @@ namespace RhinoTrim.Models
             }
             pipeline.DrawDottedPolyline(list, RhinoTrimDocument.Instance.TransferColor, false);
 
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
     }
 }

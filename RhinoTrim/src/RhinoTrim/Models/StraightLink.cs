@@ -54,7 +54,7 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
             // The whole link line is drawn no matter what start and fraction are; only the base
             // class draws partial progress.
@@ -62,7 +62,7 @@ namespace RhinoTrim.Models
                 new LineCurve(FirstPoint, LastPoint),
                 RhinoTrimDocument.Instance.LinkColor);
 
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
     }
 }

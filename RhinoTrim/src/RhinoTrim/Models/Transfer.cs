@@ -37,17 +37,17 @@ namespace RhinoTrim.Models
             };
         }
 
-        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int start, double fraction, bool draw_solutions, bool draw_machine)
+        internal override void DrawAxesUpTo(DisplayPipeline pipeline, int location, double parameter, bool showLinkLines, bool showOrientationLines)
         {
             var list = new List<Point3d>();
-            for (int i = 0; i <= start; i++)
+            for (int i = 0; i <= location; i++)
                 list.Add(Points[i].Point);
 
-            // This loop runs at most once and only adds the point partway along segment start, at
-            // the given fraction.
-            for (int i = start; i < Count - 1 && fraction != double.MinValue; i++)
+            // This loop runs at most once and only adds the point partway along segment location, at
+            // the given line parameter.
+            for (int i = location; i < Count - 1 && parameter != double.MinValue; i++)
             {
-                var pt = new LineCurve(Points[i].Point, Points[i + 1].Point).PointAt(fraction);
+                var pt = new LineCurve(Points[i].Point, Points[i + 1].Point).PointAt(parameter);
                 if (pt == Point3d.Unset)
                     break;
 
@@ -56,7 +56,7 @@ namespace RhinoTrim.Models
             }
             pipeline.DrawDottedPolyline(list, RhinoTrimDocument.Instance.TransferColor, false);
 
-            base.DrawAxesUpTo(pipeline, start, fraction, draw_solutions, draw_machine);
+            base.DrawAxesUpTo(pipeline, location, parameter, showLinkLines, showOrientationLines);
         }
     }
 }

@@ -27,9 +27,9 @@ namespace RhinoTrim.UI.Panels
         {
             private static PostProcessorToolbar _Instance;
 
-            private ImageView ButtonApiToken;
-            private ImageView ButtonDelete;
-            private ImageView ButtonNew;
+            private ImageView ButtonNewPostProcessor;
+            private ImageView ButtonOpenPostProcessor;
+            private ImageView ButtonClearAll;
 
             private PostProcessorToolbar()
             {
@@ -42,20 +42,18 @@ namespace RhinoTrim.UI.Panels
 
                 // Clears every child of the program model. Enabled only while
                 // IsDeleteAllProgramsEnabled is true.
-                ButtonNew = WidgetFactory.IconButton.CreateIconButtonTwo(StringResources.Image_New, () => RhinoTrimDocument.Programs.ClearChildren(), imageSize);
-                ButtonNew.BindDataContext<ImageView, PostProcessorNode, Boolean>(
+                ButtonClearAll = WidgetFactory.IconButton.CreateIconButtonTwo(StringResources.Image_New, () => RhinoTrimDocument.Programs.ClearChildren(), imageSize);
+                ButtonClearAll.BindDataContext<ImageView, PostProcessorNode, Boolean>(
                     r => r.Enabled,
                     (PostProcessorNode m) => m.IsDeleteAllProgramsEnabled);
-                // Despite its field name, this icon opens the post-processor. It is gated by
-                // IsEditPostProcessorEnabled.
-                ButtonDelete = WidgetFactory.IconButton.CreateIconButtonFour(StringResources.Image_Delete, () => RhinoTrimDocument.Programs.OpenPostProcessor(), imageSize);
-                ButtonDelete.BindDataContext<ImageView, PostProcessorNode, Boolean>(
+                // Gated by IsEditPostProcessorEnabled.
+                ButtonOpenPostProcessor = WidgetFactory.IconButton.CreateIconButtonFour(StringResources.Image_Delete, () => RhinoTrimDocument.Programs.OpenPostProcessor(), imageSize);
+                ButtonOpenPostProcessor.BindDataContext<ImageView, PostProcessorNode, Boolean>(
                     r => r.Enabled,
                     (PostProcessorNode m) => m.IsEditPostProcessorEnabled);
-                // Despite its field name, this icon creates a post-processor. It is gated by
-                // IsNewPostProcessorEnabled.
-                ButtonApiToken = WidgetFactory.IconButton.CreateIconButtonOne(StringResources.Image_Setup, () => RhinoTrimDocument.Programs.CreatePostProcessor(), imageSize);
-                ButtonApiToken.BindDataContext<ImageView, PostProcessorNode, Boolean>(
+                // Gated by IsNewPostProcessorEnabled.
+                ButtonNewPostProcessor = WidgetFactory.IconButton.CreateIconButtonOne(StringResources.Image_Setup, () => RhinoTrimDocument.Programs.CreatePostProcessor(), imageSize);
+                ButtonNewPostProcessor.BindDataContext<ImageView, PostProcessorNode, Boolean>(
                     r => r.Enabled,
                     (PostProcessorNode m) => m.IsNewPostProcessorEnabled);
 
@@ -70,9 +68,9 @@ namespace RhinoTrim.UI.Panels
                     VerticalContentAlignment = VerticalAlignment.Center,
                     Items =
                     {
-                        ButtonApiToken,
-                        ButtonDelete,
-                        ButtonNew,
+                        ButtonNewPostProcessor,
+                        ButtonOpenPostProcessor,
+                        ButtonClearAll,
                         null,
                     },
                 };
