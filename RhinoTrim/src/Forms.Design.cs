@@ -79,96 +79,96 @@ internal partial class HoleEditorForm : Form
             treeGrid.DragOver += OnTreeDragOver;
             treeGrid.DragDrop += OnTreeDragDrop;
 
-            // mainPanel uses ColumnWidthOffset as its height and optionsPanel as its width: one
+            // itemButtonBar uses ColumnWidthOffset as its height and treeButtonBar as its width: one
             // bar sits above the tree, the other beside it.
-            mainPanel = new Panel
+            itemButtonBar = new Panel
             {
                 Padding = 2,
                 Height = ColumnWidthOffset
             };
-            mainPanel.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.ItemButtonBarContent, DualBindingMode.OneWay, null, null);
+            itemButtonBar.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.ItemButtonBarContent, DualBindingMode.OneWay, null, null);
 
-            optionsPanel = new Panel
+            treeButtonBar = new Panel
             {
                 Padding = 2,
                 Width = ColumnWidthOffset
             };
-            optionsPanel.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.TreeButtonBarContent, DualBindingMode.OneWay, null, null);
+            treeButtonBar.BindDataContext(ctl => ctl.Content, (ProfileToolpathPanel d) => d.TreeButtonBarContent, DualBindingMode.OneWay, null, null);
 
-            firstCheck = WidgetFactory.CreateCheckBox();
-            firstCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.DriveCenterOfTool, DualBindingMode.TwoWay);
-            secondCheck = WidgetFactory.CreateCheckBox(dm.SpecifyTrimCurveSideText);
-            secondCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyCurveSide, DualBindingMode.TwoWay);
+            driveCenterOfToolCheck = WidgetFactory.CreateCheckBox();
+            driveCenterOfToolCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.DriveCenterOfTool, DualBindingMode.TwoWay);
+            specifyCurveSideCheck = WidgetFactory.CreateCheckBox(dm.SpecifyTrimCurveSideText);
+            specifyCurveSideCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyCurveSide, DualBindingMode.TwoWay);
             // When IsSpecifySideEnabled is false, or no context is set, the checkbox is disabled.
-            secondCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifySideEnabled, DualBindingMode.TwoWay, false, false);
+            specifyCurveSideCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifySideEnabled, DualBindingMode.TwoWay, false, false);
 
-            firstChoiceList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
-            firstChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.SideLeftText, dm.SideLeftText));
-            firstChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.SideRightText, dm.SideRightText));
+            sideList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
+            sideList.Items.Add(WidgetFactory.CreateListItem(dm.SideLeftText, dm.SideLeftText));
+            sideList.Items.Add(WidgetFactory.CreateListItem(dm.SideRightText, dm.SideRightText));
             // Side maps to the radio index by its enum value, so item order must match: Left is 0,
             // Right is 1. An unset context falls back to index 0.
-            firstChoiceList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.Side).Convert((CurveSide side) => (int)side, (int id) => (CurveSide)id), DualBindingMode.TwoWay, 0, 0);
-            firstChoiceList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSideListEnabled, DualBindingMode.TwoWay, false, false);
+            sideList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.Side).Convert((CurveSide side) => (int)side, (int id) => (CurveSide)id), DualBindingMode.TwoWay, 0, 0);
+            sideList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSideListEnabled, DualBindingMode.TwoWay, false, false);
 
-            thirdCheck = WidgetFactory.CreateCheckBox(dm.SpecifyClosedCurveSideText);
-            thirdCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyClosedCurveSide, DualBindingMode.TwoWay);
-            thirdCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifyClosedSideEnabled, DualBindingMode.TwoWay, false, false);
+            specifyClosedCurveSideCheck = WidgetFactory.CreateCheckBox(dm.SpecifyClosedCurveSideText);
+            specifyClosedCurveSideCheck.BindDataContext(ctl => ctl.Checked, (ProfileToolpathPanel d) => (bool?)d.SpecifyClosedCurveSide, DualBindingMode.TwoWay);
+            specifyClosedCurveSideCheck.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsSpecifyClosedSideEnabled, DualBindingMode.TwoWay, false, false);
 
-            secondChoiceList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
-            secondChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideOutSideText, dm.ClosedSideOutSideText));
-            secondChoiceList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideInSideText, dm.ClosedSideInSideText));
+            closedSideList = WidgetFactory.CreateRadioList(Eto.Forms.Orientation.Horizontal);
+            closedSideList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideOutSideText, dm.ClosedSideOutSideText));
+            closedSideList.Items.Add(WidgetFactory.CreateListItem(dm.ClosedSideInSideText, dm.ClosedSideInSideText));
             // The same index mapping applies here: outside is 0 and inside is 1, matching the
             // order the items were added.
-            secondChoiceList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.ClosedSide).Convert((ClosedCurveSide side) => (int)side, (int id) => (ClosedCurveSide)id), DualBindingMode.TwoWay, 0, 0);
-            secondChoiceList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsClosedSideListEnabled, DualBindingMode.TwoWay, false, false);
+            closedSideList.SelectedIndexBinding.BindDataContext(Binding.Property((ProfileToolpathPanel d) => d.ClosedSide).Convert((ClosedCurveSide side) => (int)side, (int id) => (ClosedCurveSide)id), DualBindingMode.TwoWay, 0, 0);
+            closedSideList.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.IsClosedSideListEnabled, DualBindingMode.TwoWay, false, false);
 
-            fourthCheck = WidgetFactory.CreateCheckBox(dm.StartAtBestPointText);
+            enforceCutDirectionCheck = WidgetFactory.CreateCheckBox(dm.StartAtBestPointText);
             // This checkbox, labelled for the start point, is bound to
             // EnforceCutDirectionEveryPass.
-            fourthCheck.CheckedBinding.BindDataContext((ProfileToolpathPanel d) => (bool?)d.EnforceCutDirectionEveryPass, DualBindingMode.TwoWay);
+            enforceCutDirectionCheck.CheckedBinding.BindDataContext((ProfileToolpathPanel d) => (bool?)d.EnforceCutDirectionEveryPass, DualBindingMode.TwoWay);
             // Uses an exact type match, so a subclass of FiveAxisProfileViewModel keeps the
             // checkbox enabled. The value is set once and not re-evaluated.
-            fourthCheck.Enabled = (cModel.GetType() != typeof(FiveAxisProfileViewModel));
+            enforceCutDirectionCheck.Enabled = (cModel.GetType() != typeof(FiveAxisProfileViewModel));
 
-            firstValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            firstValueBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabLength, DualBindingMode.TwoWay);
-            secondValueBox = WidgetFactory.CreateDecimalInput(true, false);
-            secondValueBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabHeight, DualBindingMode.TwoWay);
+            tabLengthBox = WidgetFactory.CreateDecimalInput(true, false);
+            tabLengthBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabLength, DualBindingMode.TwoWay);
+            tabHeightBox = WidgetFactory.CreateDecimalInput(true, false);
+            tabHeightBox.ValueBinding.BindDataContext((ProfileToolpathPanel d) => d.TabHeight, DualBindingMode.TwoWay);
 
-            firstGroup = new GroupBox {
+            sideOptionsGroup = new GroupBox {
                 Text = dm.Object2DSectionText
             };
             // Side options are disabled while DriveCenterOfTool is checked, since the tool centre
             // follows the curve and no side applies.
-            firstGroup.BindDataContext(ctl => ctl.Enabled, Binding.Property((ProfileToolpathPanel d) => d.DriveCenterOfTool).Convert((bool b) => !b), DualBindingMode.OneWay, false, false);
+            sideOptionsGroup.BindDataContext(ctl => ctl.Enabled, Binding.Property((ProfileToolpathPanel d) => d.DriveCenterOfTool).Convert((bool b) => !b), DualBindingMode.OneWay, false, false);
 
-            secondGroup = new GroupBox
+            tabSizeGroup = new GroupBox
             {
                 Text = dm.SpecifyCurveSideText,
             };
             // The tab size group is enabled only when AreTabsEnabled is true.
-            secondGroup.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.AreTabsEnabled, DualBindingMode.OneWay, false, false);
+            tabSizeGroup.BindDataContext(ctl => ctl.Enabled, (ProfileToolpathPanel d) => d.AreTabsEnabled, DualBindingMode.OneWay, false, false);
 
-            firstGroup.Content = new TableLayout()
+            sideOptionsGroup.Content = new TableLayout()
             {
                 Spacing = new Size(2, 2),
                 Padding = 5,
                 Rows = {
-                    secondCheck,
-                    firstChoiceList,
-                    thirdCheck,
-                    secondChoiceList,
-                    fourthCheck
+                    specifyCurveSideCheck,
+                    sideList,
+                    specifyClosedCurveSideCheck,
+                    closedSideList,
+                    enforceCutDirectionCheck
                 }
             };
 
-            secondGroup.Content = new TableLayout
+            tabSizeGroup.Content = new TableLayout
             {
                 Spacing = new Size(2, 2),
                 Padding = 5,
                 Rows = {
-                    new TableRow(dm.DimensionHeightText, secondValueBox),
-                    new TableRow(dm.DimensionWidthText, firstValueBox)
+                    new TableRow(dm.DimensionHeightText, tabHeightBox),
+                    new TableRow(dm.DimensionWidthText, tabLengthBox)
                 }
             };
             Content = new TableLayout
@@ -177,25 +177,25 @@ internal partial class HoleEditorForm : Form
                 Spacing = new Size(5, 5),
                 Rows = {
                     {
-                        mainPanel
+                        itemButtonBar
                     },
                     {
                         new TableRow {
                         // Only the tree row scales vertically, so extra dialog height goes to the
                         // tree and not to the option groups.
                         ScaleHeight = true, Cells = { new StackLayout { Orientation = Orientation.Horizontal, VerticalContentAlignment = VerticalAlignment.Stretch, Spacing = 5,
-                                    Items = { optionsPanel, treeGrid } } }
+                                    Items = { treeButtonBar, treeGrid } } }
                         }
                     },
                     new StackLayout { Orientation = Orientation.Horizontal, VerticalContentAlignment = VerticalAlignment.Center, Spacing = 5,
-                Items = { dm.ObjectsText, firstCheck, null } },
+                Items = { dm.ObjectsText, driveCenterOfToolCheck, null } },
                     { 
                         new TableLayout {
                             // Both groups are auto-sized, so they sit side by side at their
                             // natural widths.
                             Spacing = new Size(5, 5),
                                 Rows = {
-                                   { new TableRow((TableCell)TableLayout.AutoSized(firstGroup), (TableCell)TableLayout.AutoSized(secondGroup)) }
+                                   { new TableRow((TableCell)TableLayout.AutoSized(sideOptionsGroup), (TableCell)TableLayout.AutoSized(tabSizeGroup)) }
                                 }
                             }
                         }

@@ -20,20 +20,20 @@ partial class HoleEditorForm : Form
     {
         PointF? dragStartPoint;
         bool isDragging;
-        Panel mainPanel;
-        Panel optionsPanel;
+        Panel itemButtonBar;
+        Panel treeButtonBar;
         TreeGridView treeGrid;
         GridColumn nameColumn;
-        CheckBox firstCheck;
-        CheckBox secondCheck;
-        RadioButtonList firstChoiceList;
-        CheckBox thirdCheck;
-        RadioButtonList secondChoiceList;
-        CheckBox fourthCheck;
-        NumericMaskedTextBox<double> firstValueBox;
-        NumericMaskedTextBox<double> secondValueBox;
-        GroupBox firstGroup;
-        GroupBox secondGroup;
+        CheckBox driveCenterOfToolCheck;
+        CheckBox specifyCurveSideCheck;
+        RadioButtonList sideList;
+        CheckBox specifyClosedCurveSideCheck;
+        RadioButtonList closedSideList;
+        CheckBox enforceCutDirectionCheck;
+        NumericMaskedTextBox<double> tabLengthBox;
+        NumericMaskedTextBox<double> tabHeightBox;
+        GroupBox sideOptionsGroup;
+        GroupBox tabSizeGroup;
         ProfileToolpathPanel curveModel;
 
         internal static CurveTreePanel Instance { get; set; }

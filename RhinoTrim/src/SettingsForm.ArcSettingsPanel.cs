@@ -9,37 +9,37 @@ partial class SettingsForm : Form
         /// layout code assigns it. The generic argument fixes the parsed type: double here, int for
         /// the two integer boxes.
         /// </summary>
-        NumericMaskedTextBox<double> DoubleValueBox;
-        TextArea   NotesArea;
-        TextBox    LabelBox;
-        Eto.Forms.CheckBox EnabledCheck;
-        TextBox    FirstTextBox;
-        TextBox    SecondTextBox;
-        TextBox    ThirdTextBox;
-        TextBox    FourthTextBox;
-        TextBox    FifthTextBox;
-        Eto.Forms.CheckBox FlagCheck;
-        TextBox    SixthTextBox;
+        NumericMaskedTextBox<double> ArcMinAngleBox;
+        TextArea   ArcMotionArea;
+        TextBox    ArcMotionCodeBlockBox;
+        Eto.Forms.CheckBox ArcCodeModalCheck;
+        TextBox    ArcCodeCWBox;
+        TextBox    ArcCodeCCWBox;
+        TextBox    ArcXYPlaneCodeBox;
+        TextBox    ArcZXPlaneCodeBox;
+        TextBox    ArcYZPlaneCodeBox;
+        Eto.Forms.CheckBox ArcPlaneModalCheck;
+        TextBox    ArcPlaneBlockBox;
         /// <summary>
-        /// ChoiceList and ModeList are separate RadioButtonList instances, so each keeps its own
+        /// ArcCenterFormatList and ArcRadiusNegativeOrientationList are separate RadioButtonList instances, so each keeps its own
         /// single selection.
         /// </summary>
-        RadioButtonList ChoiceList;
-        Eto.Forms.CheckBox OptionCheck;
+        RadioButtonList ArcCenterFormatList;
+        Eto.Forms.CheckBox ArcCenterModalCheck;
 
-        NumericMaskedTextBox<int> IntValueBox;
-        Eto.Forms.CheckBox ActiveCheck;
+        NumericMaskedTextBox<int> ArcCenterDecimalPlacesBox;
+        Eto.Forms.CheckBox ArcCenterTrailingZeroesCheck;
 
-        TextBox SeventhTextBox;
-        TextBox EighthTextBox;
-        TextBox NinthTextBox;
+        TextBox IBlockBox;
+        TextBox JBlockBox;
+        TextBox KBlockBox;
 
-        NumericMaskedTextBox<int> CountValueBox;
-        Eto.Forms.CheckBox VisibleCheck;
+        NumericMaskedTextBox<int> ArcRadiusDecimalPlacesBox;
+        Eto.Forms.CheckBox ArcRadiusTrailingZeroesCheck;
 
-        Eto.Forms.CheckBox LockedCheck;
-        RadioButtonList ModeList;
-        Eto.Forms.CheckBox ReadOnlyCheck;
-        TextBox TailTextBox;
+        Eto.Forms.CheckBox ArcRadiusSignedCheck;
+        RadioButtonList ArcRadiusNegativeOrientationList;
+        Eto.Forms.CheckBox ArcRadiusModalCheck;
+        TextBox RBlockBox;
     }
 }

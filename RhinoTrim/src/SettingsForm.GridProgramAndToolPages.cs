@@ -15,10 +15,10 @@ partial class SettingsForm: Form
 			// All BindDataContext calls below resolve against this object, so they read and write
 			// the PostSettingsForm passed to the constructor.
 			this.DataContext = @as;
-			optionCheckBox = WidgetFactory.CreateCheckBox();
+			printLineNumbersBox = WidgetFactory.CreateCheckBox();
 			// This is a two-way binding. Ticking the box sets PrintLineNumbers, and that in turn
 			// enables or disables the four controls bound to it below.
-			optionCheckBox.BindDataContext((CheckBox m) => m.Checked, (PostSettingsForm m) => m.PrintLineNumbers);
+			printLineNumbersBox.BindDataContext((CheckBox m) => m.Checked, (PostSettingsForm m) => m.PrintLineNumbers);
 			lineNumberBlockBox = WidgetFactory.CreateTextBox();
 			lineNumberBlockBox.TextBinding.BindDataContext((PostSettingsForm m) => m.LineNumberBlock);
 			// Only Enabled follows PrintLineNumbers, and only one way. The pattern text is kept
@@ -57,7 +57,7 @@ partial class SettingsForm: Form
 							                                          Spacing = new Size(3, 3),
 							                                          Rows =
 							                                          {
-								                                          new TableRow("Print Line Numbers:", optionCheckBox),
+								                                          new TableRow("Print Line Numbers:", printLineNumbersBox),
 								                                          new TableRow("First Line Number:",  firstLineNumberBox),
 								                                          new TableRow("Increment:",          lineNumberIncrementBox),
 								                                          new TableRow("Digits:",             lineNumberDigitsBox),

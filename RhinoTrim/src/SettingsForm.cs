@@ -244,7 +244,7 @@ internal partial class SettingsForm : Form
 
 	private partial class GridPage : ScrollableSection
 	{
-		private CheckBox optionCheckBox;
+		private CheckBox printLineNumbersBox;
 		private TextBox lineNumberBlockBox;
 		private NumericMaskedTextBox<int> firstLineNumberBox;
 		private NumericMaskedTextBox<int> lineNumberIncrementBox;

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 class StaticMachinePanel : ScrollableSection
 {
-    private Button showButton;
+    private Button addStaticGeometryButton;
     private Button clearStaticGeometryButton;
     private CheckBox previewCheckBox;
     private readonly MachineEditor editor;
@@ -16,10 +16,10 @@ class StaticMachinePanel : ScrollableSection
         editor = machineEditor;
         // Set before the bindings below, which all read from MachineEditor.
         DataContext = editor;
-        showButton = WidgetFactory.CreateButton("Show");
-        showButton.Click += new EventHandler<EventArgs>(ShowButtonClick);
+        addStaticGeometryButton = WidgetFactory.CreateButton("Show");
+        addStaticGeometryButton.Click += new EventHandler<EventArgs>(OnAddStaticGeometryClick);
         clearStaticGeometryButton = WidgetFactory.CreateButton("Hide");
-        clearStaticGeometryButton.Click += new EventHandler<EventArgs>(HideButtonClick);
+        clearStaticGeometryButton.Click += new EventHandler<EventArgs>(OnClearStaticGeometryClick);
         // Hide is enabled only while StaticMachineCount is above zero; one way, so the button
         // never writes back.
         clearStaticGeometryButton.BindDataContext(b => b.Enabled, Binding.Property((MachineEditor e) => e.StaticMachineCount).Convert(count => count > 0, null), DualBindingMode.OneWay, false, false);
@@ -48,7 +48,7 @@ class StaticMachinePanel : ScrollableSection
 								VerticalContentAlignment = VerticalAlignment.Center,
 								Spacing = 2,
 								Items = {
-									showButton,
+									addStaticGeometryButton,
 									clearStaticGeometryButton,
 									null
 								}
@@ -79,12 +79,12 @@ class StaticMachinePanel : ScrollableSection
         editor.PreviewStaticMachine = false;
     }
 
-    private void ShowButtonClick(object sender, EventArgs e)
+    private void OnAddStaticGeometryClick(object sender, EventArgs e)
     {
         editor.AddStaticGeometry();
     }
 
-    private void HideButtonClick(object sender, EventArgs e)
+    private void OnClearStaticGeometryClick(object sender, EventArgs e)
     {
         editor.ClearStaticGeometry();
     }

@@ -125,7 +125,7 @@ namespace RhinoTrim.Tests
 			var box = TestHost.Doc.Objects.Add(Brep.TryConvertBrep(new PlaneSurface(Plane.WorldXY, new Interval(0, 10), new Interval(0, 20))));
 			RhinoApp.RunScript($"0,0,50 {box} Enter {box} Enter", false);
 			Field<Button>(Section<ToolAttachmentPanel>(form), "ToolAttachButton").PerformClick();
-			Field<Button>(Section<StaticMachinePanel>(form), "showButton").PerformClick();
+			Field<Button>(Section<StaticMachinePanel>(form), "addStaticGeometryButton").PerformClick();
 			var primary = Section<AxisSettingsDialog>(form);
 			Field<Button>(primary, "fabPlanAddPrimaryAxisModelsButton").PerformClick();
 			Field<NumericMaskedTextBox<double>>(primary, "primaryAxisMaxAngleTextBox").Value = 270;

@@ -22,11 +22,11 @@ namespace RhinoTrim.Tests
 			var editor = NewProfile("_new2axisToolpath", new EndMill { Diameter = 6, Height = 30 }, null,
 				new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0) }));
 			var section = ShowCurveSection(editor);
-			((CheckBox)Field(section, "thirdCheck")).Checked = true;
+			((CheckBox)Field(section, "specifyClosedCurveSideCheck")).Checked = true;
 			AssertBox(Cuts(Calculate(editor)), -3, -3, 103, 53);
 
 			editor.Unlock();
-			((RadioButtonList)Field(section, "secondChoiceList")).Children.OfType<RadioButton>().Last().Checked = true;
+			((RadioButtonList)Field(section, "closedSideList")).Children.OfType<RadioButton>().Last().Checked = true;
 			Assert.Equal(ClosedCurveSide.Inside, editor.ClosedSide);
 			AssertBox(Cuts(Calculate(editor)), 3, 3, 97, 47);
 
