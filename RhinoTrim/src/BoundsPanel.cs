@@ -37,9 +37,7 @@ class BoundsPanel : ScrollableSection
         TableLayout tableLayout = new TableLayout();
         tableLayout.Spacing = new Eto.Drawing.Size(5, 5);
         tableLayout.Padding = new Eto.Drawing.Padding(5);
-        // Each axis group is appended through this alias; it and tableLayout are one object, so
-        // rows land in order X, Y, Z.
-        TableLayout tableLayout2 = tableLayout;
+        // Rows land in order X, Y, Z.
         GroupBox groupBox = new GroupBox();
         groupBox.Text = "X length";
         groupBox.Padding = new Eto.Drawing.Padding(3);
@@ -58,8 +56,7 @@ class BoundsPanel : ScrollableSection
 			}
         };
         // AutoSized keeps the group at its natural size instead of stretching to fill the panel.
-        tableLayout2.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
-        tableLayout2 = tableLayout;
+        tableLayout.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
         groupBox = new GroupBox();
         groupBox.Text = "Y length";
         groupBox.Padding = new Eto.Drawing.Padding(3);
@@ -77,8 +74,7 @@ class BoundsPanel : ScrollableSection
 				})
 			}
         };
-        tableLayout2.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
-        tableLayout2 = tableLayout;
+        tableLayout.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
         groupBox = new GroupBox();
         groupBox.Text = "Z length";
         groupBox.Padding = new Eto.Drawing.Padding(3);
@@ -96,7 +92,7 @@ class BoundsPanel : ScrollableSection
 				})
 			}
         };
-        tableLayout2.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
+        tableLayout.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
         // A trailing null row takes up the spare height, so the groups stay pinned to the top.
         tableLayout.Rows.Add(null);
         base.Content = tableLayout;

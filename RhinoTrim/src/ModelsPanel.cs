@@ -26,7 +26,6 @@ class ModelsPanel : ScrollableSection
         TableLayout tableLayout = new TableLayout();
         tableLayout.Padding = new Eto.Drawing.Padding(5);
         tableLayout.Spacing = new Eto.Drawing.Size(5, 5);
-        TableLayout tableLayout2 = tableLayout;
         GroupBox groupBox = new GroupBox();
         groupBox.Text = "Models in Batch";
         groupBox.Padding = new Eto.Drawing.Padding(5);
@@ -46,7 +45,7 @@ class ModelsPanel : ScrollableSection
 				})
 			}
         };
-        tableLayout2.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
+        tableLayout.Rows.Add(TableLayout.AutoSized(groupBox, null, false));
         // A trailing null row takes up the spare height, so the group stays at the top.
         tableLayout.Rows.Add(null);
         base.Content = tableLayout;

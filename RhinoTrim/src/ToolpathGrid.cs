@@ -61,10 +61,9 @@ internal class ToolpathGrid : ChildItemStore
             Image = WidgetFactory.LoadIcon(StringTable.Get(41212)),
             Size = new Eto.Drawing.Size(rowHeight - 4, rowHeight - 4)
         };
-        Label label1 = new Label();
-        label1.Font = RhinoTrimDocument.Instance.RhinoTrimCategoryFont;
-        label1.Text = StringTable.Get(41206);
-        Label label2 = label1;
+        Label label = new Label();
+        label.Font = RhinoTrimDocument.Instance.RhinoTrimCategoryFont;
+        label.Text = StringTable.Get(41206);
         this.contentControl = new StackLayout()
         {
             Orientation = Orientation.Horizontal,
@@ -72,7 +71,7 @@ internal class ToolpathGrid : ChildItemStore
             Spacing = 5,
             Items = {
       (StackLayoutItem) imageView,
-      (StackLayoutItem) label2,
+      (StackLayoutItem) label,
       (StackLayoutItem) null
     }
         };
@@ -395,12 +394,12 @@ internal class ToolpathGrid : ChildItemStore
         {
             ToolpathCell cell = tpChild as ToolpathCell;
             if (cell != null)
-                objectList.Add((object)cell.Toolpath);
+                objectList.Add(cell.Toolpath);
             else
             {
                 ToolpathFolderCell folder = tpChild as ToolpathFolderCell;
                 if (folder != null)
-                    objectList.Add((object)folder.ToFolder());
+                    objectList.Add(folder.ToFolder());
             }
         }
         return objectList.ToArray();
