@@ -6,7 +6,7 @@ class ToolListPanel : ScrollableSection
     WidgetFactory.IconButton addButton;
     WidgetFactory.IconButton removeButton;
     WidgetFactory.IconButton clearButton;
-    NumericMaskedTextBox<double> valueField;
+    NumericMaskedTextBox<double> overhangBox;
     TreeGridView componentGrid;
     ToolEditor editor;
     private static int RowHeight = 24; // altura en píxeles para el dibujo de cada fila
@@ -21,8 +21,8 @@ class ToolListPanel : ScrollableSection
         editor = toolEditor;
         DataContext = editor;
 
-        valueField = WidgetFactory.CreateDecimalInput(true, false);
-        valueField.ValueBinding.BindDataContext((ToolEditor m) => m.Overhang, DualBindingMode.TwoWay);
+        overhangBox = WidgetFactory.CreateDecimalInput(true, false);
+        overhangBox.ValueBinding.BindDataContext((ToolEditor m) => m.Overhang, DualBindingMode.TwoWay);
 
         addButton = WidgetFactory.IconButton.CreateIconButtonOne("Add holder part", editor.AddHolderComponent, 24);
         removeButton = WidgetFactory.IconButton.CreateIconButtonTwo("Remove holder part", editor.RemoveSelectedHolder, 24);
@@ -38,7 +38,7 @@ class ToolListPanel : ScrollableSection
             Spacing = new Eto.Drawing.Size(5, 5),
             Rows =
             {
-                new TableRow("Overhang (mm):", valueField, null),
+                new TableRow("Overhang (mm):", overhangBox, null),
                 new StackLayout { Orientation = Orientation.Horizontal, Spacing = 5, Items = { addButton, removeButton, clearButton } },
                 new TableRow(componentGrid) { ScaleHeight = true }
             }
