@@ -284,7 +284,9 @@ namespace RhinoTrim.Models
             switch (gBBox.IsDegenerate(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance))
             {
                 case 0:
-                    //non-degenerate box
+                case 1:
+                case 2:
+                    // Full, flat and linear boxes alike: all eight corners are checked.
                     Point3d[] cpts = gBBox.GetCorners();
                     Point3d[] mapCpts_mm_zeromm = new Point3d[8];
                     for (int i = 0; i < 8; i++)
@@ -294,19 +296,6 @@ namespace RhinoTrim.Models
                     foreach (Point3d mappedPt in mapCpts_mm_zeromm)
                         if (mappedPt[2] > currMaxZ) currMaxZ = mappedPt[2];
                     return currMaxZ;
-                case 1:
-                case 2:
-                    //flat or linear box
-                    Point3d[] other_cpts = gBBox.GetCorners();
-                    // Flat and linear boxes check all eight corners.
-                    Point3d[] other_mapCpts_mm_zeromm = new Point3d[8];
-                    for (int i = 0; i < 8; i++)
-                        other_mapCpts_mm_zeromm[i] = ToLocal(other_cpts[i]);
-                    //return maximum Z-coord
-                    double other_currMaxZ = other_mapCpts_mm_zeromm[0][2];
-                    foreach (Point3d other_mappedPt in other_mapCpts_mm_zeromm)
-                        if (other_mappedPt[2] > other_currMaxZ) other_currMaxZ = other_mappedPt[2];
-                    return other_currMaxZ;
                 case 3:
                     //single point bbox
                     Point3d mapMaxPt_mm_zeromm = ToLocal(gBBox.Max);
