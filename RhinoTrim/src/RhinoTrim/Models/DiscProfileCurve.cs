@@ -116,7 +116,7 @@ namespace RhinoTrim.Models
                 Direction = Direction,
                 IsClosed = IsClosed,
                 Side = Side,
-                StartPoint = StartPoint == Point3d.Unset ? Point3d.Unset : transform * StartPoint,
+                StartPoint = TransformedStartPoint(transform),
                 Tabs = new Point3d[0],
                 Orientation = Orientation == Vector3d.Unset ? Vector3d.Unset : transform * Orientation
             };

@@ -132,7 +132,7 @@ namespace RhinoTrim.Models
                 tabs[i] = transform * Tabs[i];
             var c = Curve.DuplicateCurve();
             c.Transform(transform);
-            Point3d startPoint = StartPoint == Point3d.Unset ? Point3d.Unset : transform * StartPoint;
+            Point3d startPoint = TransformedStartPoint(transform);
             var toolAxes = new List<ToolAxis>();
             // Each tool axis is transformed as well, so the axis points stay on the transformed
             // curve.

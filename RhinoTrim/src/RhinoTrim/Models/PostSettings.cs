@@ -444,6 +444,12 @@ namespace RhinoTrim.Models
         internal abstract void SetDirectionTo(CurveSide side);
         internal abstract void UpdateDirection(ClosedCurveSide side, Vector3d originalDir);
         internal abstract void Draw(Rhino.Display.DisplayPipeline display, bool post, Vector3d vDir);
+
+        /// <summary>
+        /// The start point carried through a transform; an Unset start point stays Unset, as it
+        /// would no longer compare equal to Unset once transformed.
+        /// </summary>
+        protected Point3d TransformedStartPoint(Transform transform) => StartPoint == Point3d.Unset ? Point3d.Unset : transform * StartPoint;
         #endregion
 
         #region Constructor
@@ -632,7 +638,7 @@ namespace RhinoTrim.Models
             }
             var tmpCurve = Curve.DuplicateCurve();
             tmpCurve.Transform(amount);
-            var tmpPoint = StartPoint == Point3d.Unset ? Point3d.Unset : amount * StartPoint;
+            var tmpPoint = TransformedStartPoint(amount);
             var result = new TwoAxisProfileCurve();
             result.Id = Guid.NewGuid();
             result.Curve = tmpCurve;

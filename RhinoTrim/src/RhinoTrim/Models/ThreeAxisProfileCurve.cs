@@ -113,9 +113,7 @@ namespace RhinoTrim.Models
                 tabs[i] = transform * Tabs[i];
             var crv = Curve.DuplicateCurve();
             crv.Transform(transform);
-            // An Unset start point stays Unset; passed through the transform it would no longer
-            // compare equal to Unset.
-            Point3d startPoint = StartPoint == Point3d.Unset ? Point3d.Unset : transform * StartPoint;
+            Point3d startPoint = TransformedStartPoint(transform);
             return new ThreeAxisProfileCurve
             {
                 Id = Guid.NewGuid(),
