@@ -1004,15 +1004,14 @@ internal class RhinoTrimDocument : ChildItemStore
         // every item is a toolpath cell or folder.
         var firstType = _selectedItems[0].GetType();
         var sameType = true;
-        var allToolpaths = true;
+        var allToolpaths = firstType == typeof(ToolpathFolderCell) || firstType == typeof(ToolpathCell);
         for (var i = 1; i < _selectedItems.Length; i++)
         {
             var type = _selectedItems[i].GetType();
             if (sameType && type != firstType)
                 sameType = false;
-            // Only items from index 1 onward are tested here. When the first item is neither
-            // toolpath type, sameType is false and allToolpaths may still be true, so that case
-            // also ends as MixedToolpathItems.
+            // The first item's type was tested above, so a selection that starts with another
+            // kind of item is not taken for toolpaths.
             if (allToolpaths && type != typeof(ToolpathFolderCell) && type != typeof(ToolpathCell))
                 allToolpaths = false;
         }

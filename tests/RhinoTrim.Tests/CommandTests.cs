@@ -66,6 +66,7 @@ namespace RhinoTrim.Tests
 				(toolpaths.Take(1).ToArray(), "ToolpathToolbarPanel", "ToolpathContextMenu"),
 				(toolpaths, "ToolpathButtonPanel", "SecondaryContextMenu"),
 				(toolpaths.Skip(2).ToArray(), "ToolpathToolbar", "ProgramContextMenu2"),
+				(programs.Take(1).Concat(toolpaths).ToArray(), "ScriptActionsPanel", null),
 				(new GridTreeItem[] { RhinoTrimDocument.Tools }, "ToolbarPanel", "EmptyContextMenu2"),
 				(tools.Take(1).ToArray(), "ItemToolbarPanel", "ItemContextMenu"),
 				(tools, "ToolsButtonPanel", "SpareContextMenu"),
