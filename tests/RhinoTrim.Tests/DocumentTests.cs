@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Rhino;
 using Rhino.FileIO;
@@ -180,6 +181,37 @@ namespace RhinoTrim.Tests
 			// A head-head machine saved without its geometry can still be duplicated.
 			var machine = new HeadHeadMachine(Saved<HeadHeadMachine>(("HeadToolLength", 10.0)), default);
 			Assert.Equal(10, ((HeadHeadMachine)machine.Duplicate()).HeadLength);
+
+			// A drill hole saved without its feed rates gets one rate for each of its segments.
+			var hole = new DrillHole
+			{
+				Points = new[] { new MovePoint(new Point3d(0, 0, 0), Vector3d.ZAxis), new MovePoint(new Point3d(0, 0, -5), Vector3d.ZAxis),
+					new MovePoint(new Point3d(0, 0, 5), Vector3d.ZAxis) },
+				FeedRates = new[] { DrillFeedRate.Cutting, DrillFeedRate.Rapid }
+			};
+			var selector = new SurrogateSelector();
+			selector.AddSurrogate(typeof(DrillHole), new StreamingContext(StreamingContextStates.All), new WithoutFeedRates());
+			using (var stream = new MemoryStream())
+			{
+				new BinaryFormatter { SurrogateSelector = selector }.Serialize(stream, hole);
+				Assert.Equal(hole.FeedRates, DocumentResourceFiles.Deserialize<DrillHole>(stream.ToArray()).FeedRates);
+			}
+		}
+
+		/// <summary>Writes a drill hole as data saved before its feed rates were stored.</summary>
+		sealed class WithoutFeedRates : ISerializationSurrogate
+		{
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+				var all = new SerializationInfo(obj.GetType(), new FormatterConverter());
+				((DrillHole)obj).GetObjectData(all, context);
+				foreach (var entry in all)
+					if (entry.Name != StringTable.gyy(21792) && entry.Name != StringTable.gyy(21816))
+						info.AddValue(entry.Name, entry.Value);
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector) =>
+				throw new NotSupportedException();
 		}
 	}
 }

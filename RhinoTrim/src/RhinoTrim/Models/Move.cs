@@ -24,7 +24,7 @@ namespace RhinoTrim.Models
         /// <summary>
         /// Used only during deserialization and cleared afterward.
         /// </summary>
-        MovePoint[] _hookMovePoints;
+        protected MovePoint[] _hookMovePoints;
         /// <summary>
         /// Built lazily by ToolpathCurve. Code that changes Points must rebuild it or leave it
         /// null, or the drawn curve goes stale.

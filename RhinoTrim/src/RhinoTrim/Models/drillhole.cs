@@ -62,11 +62,11 @@ namespace RhinoTrim.Models
                 return;
             }
             // Without the flag, the feed rates are rebuilt as alternating Cutting and Rapid
-            // segments, one fewer than Count - 1, starting with Cutting. This needs Count of at
-            // least 2 or the array size is negative.
+            // segments, one for each segment between the stored points (Points is only filled
+            // once the whole object is read), starting with Cutting.
             Depth = DocumentResourceFiles.GetValueOrDefault<double>(info, StringTable.gyy(21803));
             SerializedFeedRates = null;
-            FeedRates = new DrillFeedRate[Count - 2];
+            FeedRates = new DrillFeedRate[_hookMovePoints.Length - 1];
             for (int i = 0; i < FeedRates.Length; i++)
             {
                 FeedRates[i] = (i % 2 == 0) ? DrillFeedRate.Cutting : DrillFeedRate.Rapid;
