@@ -40,8 +40,8 @@ using RhinoTrim.Models;
 internal sealed class ArcHelpTexts
 {
     /// <summary>
-    /// The drilling direction of a canned cycle, named as ProgramPoster picks it: XZ drills along
-    /// Z (positions X, Y), XY along Y (positions X, Z), YZ along X (positions Y, Z).
+    /// The working plane of a canned cycle, named by the two axes it positions: XY drills along
+    /// Z, XZ along Y, YZ along X.
     /// </summary>
     internal enum DrillAxis
     {
@@ -54,7 +54,7 @@ internal sealed class ArcHelpTexts
     private Program program;
     private readonly Dictionary<string, string> lastWords = new Dictionary<string, string>();
     private double posX, posY, posZ, primaryAngle, secondaryAngle;
-    private DrillAxis cycleAxis = DrillAxis.XZ;
+    private DrillAxis cycleAxis = DrillAxis.XY;
 
     internal ArcHelpTexts(PostSettings settings)
     {
@@ -456,7 +456,7 @@ internal sealed class ArcHelpTexts
         params (string, string)[] extra)
     {
         cycleAxis = axis;
-        string planeCode = axis == DrillAxis.XZ ? settings.HelixCode : axis == DrillAxis.XY ? settings.ThreadCode : settings.SpeedCode;
+        string planeCode = axis == DrillAxis.XY ? settings.HelixCode : axis == DrillAxis.XZ ? settings.ThreadCode : settings.SpeedCode;
         var words = new List<(string, string)>
         {
             ("M", cycleCode ?? ""),
@@ -471,8 +471,8 @@ internal sealed class ArcHelpTexts
         words.AddRange(extra);
         string text = Lines(template, name, true, words.ToArray());
         // The cycle leaves the tool on its reference plane.
-        if (axis == DrillAxis.XZ) posZ = clearance;
-        else if (axis == DrillAxis.XY) posY = clearance;
+        if (axis == DrillAxis.XY) posZ = clearance;
+        else if (axis == DrillAxis.XZ) posY = clearance;
         else posX = clearance;
         ForgetCycleState();
         return text;
@@ -495,22 +495,22 @@ internal sealed class ArcHelpTexts
     {
         switch (cycleAxis)
         {
-            case DrillAxis.XZ: posX = first; posY = second; break;
-            case DrillAxis.XY: posX = first; posZ = second; break;
+            case DrillAxis.XY: posX = first; posY = second; break;
+            case DrillAxis.XZ: posX = first; posZ = second; break;
             default: posY = first; posZ = second; break;
         }
         return new[]
         {
             ("X", cycleAxis == DrillAxis.YZ ? "" : Modal("X", false, Substitute(settings.WorkOffsetCode, "XBlock", ("V", Linear(posX))))),
-            ("Y", cycleAxis == DrillAxis.XY ? "" : Modal("Y", false, Substitute(settings.AbsoluteModeCode, "YBlock", ("V", Linear(posY))))),
-            ("Z", cycleAxis == DrillAxis.XZ ? "" : Modal("Z", false, Substitute(settings.IncrementalModeCode, "ZBlock", ("V", Linear(posZ)))))
+            ("Y", cycleAxis == DrillAxis.XZ ? "" : Modal("Y", false, Substitute(settings.AbsoluteModeCode, "YBlock", ("V", Linear(posY))))),
+            ("Z", cycleAxis == DrillAxis.XY ? "" : Modal("Z", false, Substitute(settings.IncrementalModeCode, "ZBlock", ("V", Linear(posZ)))))
         };
     }
 
     private void ForgetCycleState()
     {
         lastWords.Remove("G");
-        lastWords.Remove(cycleAxis == DrillAxis.XZ ? "Z" : cycleAxis == DrillAxis.XY ? "Y" : "X");
+        lastWords.Remove(cycleAxis == DrillAxis.XY ? "Z" : cycleAxis == DrillAxis.XZ ? "Y" : "X");
     }
 
     private string OrientationWord(double angle)

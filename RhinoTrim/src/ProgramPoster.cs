@@ -325,7 +325,7 @@ internal static class ProgramPoster
                         // it too because Z is tested first.
                         if (Math.Abs(normal[2]) > 0.5)
                         {
-                            coordinates = ArcHelpTexts.DrillAxis.XZ;
+                            coordinates = ArcHelpTexts.DrillAxis.XY;
                             xcoord = start.X;
                             ycoord = start.Y;
                             // Clearance is the first point's coordinate along the tool axis, not a
@@ -337,7 +337,7 @@ internal static class ProgramPoster
                         }
                         else if (Math.Abs(normal[1]) > 0.5)
                         {
-                            coordinates = ArcHelpTexts.DrillAxis.XY;
+                            coordinates = ArcHelpTexts.DrillAxis.XZ;
                             xcoord = start.X;
                             ycoord = start.Z;
                             clearance = dh.FirstPoint.Y;
