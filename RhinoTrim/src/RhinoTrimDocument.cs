@@ -1004,14 +1004,14 @@ internal class RhinoTrimDocument : ChildItemStore
         // every item is a toolpath cell or folder.
         var firstType = _selectedItems[0].GetType();
         var sameType = true;
-        var allToolpaths = firstType == typeof(ToolpathFolderCell) || firstType == typeof(ToolpathCell);
-        for (var i = 1; i < _selectedItems.Length; i++)
+        var allToolpaths = true;
+        // The pass starts at the first item, so a selection that starts with another kind of item
+        // is not taken for toolpaths.
+        for (var i = 0; i < _selectedItems.Length; i++)
         {
             var type = _selectedItems[i].GetType();
             if (sameType && type != firstType)
                 sameType = false;
-            // The first item's type was tested above, so a selection that starts with another
-            // kind of item is not taken for toolpaths.
             if (allToolpaths && type != typeof(ToolpathFolderCell) && type != typeof(ToolpathCell))
                 allToolpaths = false;
         }
