@@ -77,7 +77,8 @@ internal static class ToolpathBuilder2 {
 				case ToolpathType.FiveAxisProfile: {
 					var myCut = toolpath.Curves[i] as FiveAxisProfileCurve;
 
-					newMoves = FiveAxisPlanner.GenerateSegments(myCut, out fiveAxisErrors);
+					newMoves = FiveAxisPlanner.GenerateSegments(myCut, out InputException[] curveErrors);
+					fiveAxisErrors = fiveAxisErrors == null ? curveErrors : fiveAxisErrors.Concat(curveErrors).ToArray();
 					break;
 				}
 			}
@@ -3480,15 +3481,7 @@ internal static class ToolpathBuilder2 {
 											if (secondPolyline.Parameter(p) > secondT) {
 												secondPoints.Add(secondPolyline.PointAt(p));
 											} else {
-												// When two or more second-half points lie past the
-												// meeting parameter, the loop stops without
-												// appending the midpoint; only when fewer remain is
-												// a point halfway from the first collected point
-												// toward the meeting point added.
-												if (secondPoints.Count >= 2) break;
-
-												var last = secondPoints[0];
-												secondPoints.Add(last + 0.5 * (meet - last));
+												secondPoints.Add(meet);
 												break;
 											}
 										}

@@ -72,6 +72,30 @@ namespace RhinoTrim.Tests
 			Assert.All(cut, p => Assert.Equal(0.45 * p.Point.X, Tilt(p), 3));
 		}
 
+		[Fact]
+		public void FiveAxisProfileTurnsTheToolAtCornersAndShowsEachCurvesErrors()
+		{
+			// Two curves with a left turn at x = 50, each with +Z on the first leg and, at the corner, an
+			// axis tilted 55 degrees towards -X. On the first the tilt starts at x = 30, too sharply for any
+			// one region round the corner: an error. On the second it starts at x = 20, and the corner is
+			// cut in two regions that meet at one point, where the tool turns from one axis to the other.
+			var editor = (FiveAxisProfileViewModel)NewProfile("_new5axisToolpath", NewMill(), HeadHead(),
+				new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(50, 0, 0), new Point3d(50, 50, 0) }),
+				new PolylineCurve(new[] { new Point3d(0, 100, 0), new Point3d(50, 100, 0), new Point3d(50, 150, 0) }));
+			foreach (var (node, axes) in new[] { (0, "30,0,0 52246 50,0.5,0 21.4,0.5,20"), (1, "20,100,0 52246 50,100.5,0 21.4,100.5,20") })
+			{
+				editor.SelectCurveNode(editor.CurvesRootNode.nodes[node]);
+				RhinoApp.RunScript("52300 " + axes + " Enter", false);
+				editor.EditProfileCurve();
+			}
+			int shown = 0;
+			TestHost.AnswerNextDialog<MessageDialog2>(d => shown++);
+			TestHost.AnswerNextDialog<MessageDialog2>(d => shown++);
+			var cut = Calculate(editor).OfType<FiveAxisCut>().Last().Points;
+			Assert.Equal(1, shown);
+			Assert.Contains(cut.Zip(cut.Skip(1), (a, b) => (a, b)), p => p.a.Point == p.b.Point && Vector3d.VectorAngle(p.a.ToolAxis, p.b.ToolAxis) > 0.01);
+		}
+
 		[Theory]
 		[InlineData("_new2axisDrilling", false)]
 		[InlineData("_new3axisDrilling", true)]
