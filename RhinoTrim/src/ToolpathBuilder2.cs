@@ -2088,8 +2088,9 @@ internal static class ToolpathBuilder2 {
 						}
 					}
 
-					// A closed path repeats its first point so the loop returns to the start.
-					if (profileCurve.IsClosed) {
+					// A closed path that does not already end at its first point repeats it so the
+					// loop returns to the start.
+					if (profileCurve.IsClosed && holdUpV[holdUpV.Count - 1].DistanceTo(holdUpV[0]) >= profileCut.Tolerance / 4.0) {
 						holdUpV.Add(holdUpV[0]);
 						orientations.Add(orientations[0]);
 					}

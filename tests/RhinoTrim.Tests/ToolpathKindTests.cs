@@ -73,6 +73,22 @@ namespace RhinoTrim.Tests
 		}
 
 		[Fact]
+		public void FiveAxisProfileOfAClosedCurveLeadsInFromTheSideItCuts()
+		{
+			// The path runs 5 inside a 100x50 rectangle from (5, 5); a lead-in arc of radius 5 must stay
+			// inside that path, not swing out across the rectangle's edge at x = 0.
+			var editor = (FiveAxisProfileViewModel)NewProfile("_new5axisToolpath", NewMill(), HeadHead(),
+				new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0) }));
+			editor.SelectCurveNode(editor.CurvesRootNode.nodes[0]);
+			RhinoApp.RunScript("52300 0,0,0 52246 100,0,0 150,0,50 Enter", false);
+			editor.EditProfileCurve();
+			editor.LeadInArcRad = 5;
+			editor.LeadInArcAngle = 90;
+			var leadIn = Calculate(editor).OfType<LeadIn>().Single().Points;
+			Assert.All(leadIn, p => Assert.True(p.Point.X > 5 - 1e-6, p.Point.ToString()));
+		}
+
+		[Fact]
 		public void FiveAxisProfileTurnsTheToolAtCornersAndShowsEachCurvesErrors()
 		{
 			// Two curves with a left turn at x = 50, each with +Z on the first leg and, at the corner, an
