@@ -142,9 +142,7 @@ namespace RhinoTrim.Models
                     {
                         RhinoApp.WriteLine("The point is not an arc, and is the start. Return the direction to the second point.");
 
-                        // For two points Count-2 is 0, so this difference is zero and Unitize
-                        // leaves it unit-less.
-                        direction = (this[0].Point - this[Count-2].Point);// as the hook makes the last point the same as the first, the direction should be taken from the second last point
+                        direction = (this[Count-1].Point - this[Count-2].Point);// as the hook makes the last point the same as the first, the direction should be taken from the second last point
                         direction.Unitize();
                         return direction;
                     }
